@@ -21,7 +21,7 @@ namespace KeycloakCsharpAuthLib
             for (int i = 0; i < host.Length; i++)
             {
                 var t = host[i];
-                if (slashCounter == 2)
+                if (slashCounter == 2 && t != '/')
                 {
                     dnsName += t.ToString();
                 }

@@ -4,16 +4,8 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Windows;
-using telraro.Classes;
-using telraro.Tools;
-using TaldeNix.Classes;
-using TaldeNix.DataClasses;
-using TaldeNix.Draw;
 using TaldeNix.Forms;
-using TaldeNix.PrincShema;
-using TaldeNix.Tools;
-using TaldeNix.Tools.NewPP;
-using KeyCloakPlugin;
+using static TaldeNix.Tools;
 using Microsoft.Win32;
 using System;
 using System.Collections;
@@ -84,8 +76,8 @@ namespace TaldeNix
             // an empty version there.
             RevitVersion = GetRevitVersion(application);
             // Must run before CreateRibbon, because every PushButtonData below takes
-            // RENSALORPaths.thisAssemblyPathAndName as its assembly path.
-            RENSALORPaths.RENSALORPathsIni(RevitVersion); // https://help.autodesk.com/view/RVT/2021/ENU/?guid=GUID-D6457F81-3AE9-4955-9B47-BC1A6E0E32EF
+            // FSKPaths.thisAssemblyPathAndName as its assembly path.
+            FSKPaths.FSKPathsIni(RevitVersion); // https://help.autodesk.com/view/RVT/2021/ENU/?guid=GUID-D6457F81-3AE9-4955-9B47-BC1A6E0E32EF
 
             // Both icons are kept statically so the auth button's LargeImage can be swapped
             // between logged-in and not-logged-in states after startup.
@@ -141,25 +133,25 @@ namespace TaldeNix
             PushButtonData pbD = null;
             PushButton pb = null;
 
-            pbD = new PushButtonData("test11", "Тест", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbTest___");
+            pbD = new PushButtonData("test11", "Тест", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbTest___");
             pb = ribPanelPrincShema.AddItem(pbD) as PushButton;
             // Kept on the panel but always hidden; the visible test button is added further down.
             pb.Visible = false;
 
-            pbD = new PushButtonData("rensalor_forma", "Принципиальная\nсхема", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbPSForma");
+            pbD = new PushButtonData("rensalor_forma", "Принципиальная\nсхема", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbPSForma");
             PushButton pbPSForma = ribPanelPrincShema.AddItem(pbD) as PushButton;
             Uri uri2 = new Uri(_resourcesPath_ribbon + "2_Построить схему2.png", UriKind.RelativeOrAbsolute);
             BitmapImage image_tab2 = new BitmapImage(uri2);
             pbPSForma.LargeImage = image_tab2;
             pbPSForma.ToolTip = "Форма для задания параметров и проведения расчетов";
 
-            pbD = new PushButtonData("rensalor_forma2", "Однолинейные\nсхемы", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbOneLineShema");
+            pbD = new PushButtonData("rensalor_forma2", "Однолинейные\nсхемы", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbOneLineShema");
             PushButton pbOneLineForma = ribPanelPrincShema.AddItem(pbD) as PushButton;
             uri2 = new Uri(_resourcesPath_ribbon + "Однолинейная схема.png", UriKind.RelativeOrAbsolute);
             image_tab2 = new BitmapImage(uri2);
             pbOneLineForma.LargeImage = image_tab2;
 
-            pbD = new PushButtonData("rensalor_ShemaMarkInModel", "Выделить\nв модели", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbShemaMarkInModel");
+            pbD = new PushButtonData("rensalor_ShemaMarkInModel", "Выделить\nв модели", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbShemaMarkInModel");
             PushButton pbShemaMarkInModel = ribPanelPrincShema.AddItem(pbD) as PushButton;
             uri2 = new Uri(_resourcesPath_ribbon + "4_Показать в модели2.png", UriKind.RelativeOrAbsolute);
             image_tab2 = new BitmapImage(uri2);
@@ -168,44 +160,44 @@ namespace TaldeNix
 
             SplitButtonData sbD = new SplitButtonData("rensalor_traces", "splitgroup1");
             SplitButton sb = ribPanelDraw.AddItem(sbD) as SplitButton;
-            PushButtonData pbDsb = new PushButtonData("rensalor_trace_list", "Построение трасс", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbListTraces");
+            PushButtonData pbDsb = new PushButtonData("rensalor_trace_list", "Построение трасс", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbListTraces");
             PushButton pbsb = sb.AddPushButton(pbDsb);
             pbsb.LargeImage = new BitmapImage(new Uri(_resourcesPath_ribbon + "11_Кабельный журнал.png", UriKind.RelativeOrAbsolute));
-            PushButtonData pbDsb2 = new PushButtonData("rensalor_trace_mop", "Указать в модели", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbRazvodkaEtag");
+            PushButtonData pbDsb2 = new PushButtonData("rensalor_trace_mop", "Указать в модели", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbRazvodkaEtag");
             PushButton pbsb2 = sb.AddPushButton(pbDsb2);
             pbsb2.LargeImage = new BitmapImage(new Uri(_resourcesPath_ribbon + "трассы мопов 16х16.png", UriKind.RelativeOrAbsolute));
-            PushButtonData pbDsb3 = new PushButtonData("rensalor_trace_shema", "Указать на схеме", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbProvs4ShemaPanel");
+            PushButtonData pbDsb3 = new PushButtonData("rensalor_trace_shema", "Указать на схеме", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbProvs4ShemaPanel");
             PushButton pbsb22 = sb.AddPushButton(pbDsb3);
             pbsb22.LargeImage = new BitmapImage(new Uri(_resourcesPath_ribbon + "трассы по схеме 16х16.png", UriKind.RelativeOrAbsolute));
             // With synchronisation off, the split button keeps its first item as the face instead
             // of switching to the last one used.
             sb.IsSynchronizedWithCurrentItem = false;
 
-            pbD = new PushButtonData("rensalor_lotok", "Сечение\nпо лотку", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbLotok");
+            pbD = new PushButtonData("rensalor_lotok", "Сечение\nпо лотку", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbLotok");
             RibPushButtons.pb1ProvInLotok = ribPanelOther.AddItem(pbD) as PushButton;
             uri2 = new Uri(_resourcesPath_ribbon + "8_Провода в лотке.png", UriKind.RelativeOrAbsolute);
             image_tab2 = new BitmapImage(uri2);
             RibPushButtons.pb1ProvInLotok.LargeImage = image_tab2;
             RibPushButtons.pb1ProvInLotok.ToolTip = "Вывод информации по наполнению кабельного лотка";
 
-            PushButtonData stopMarkAll = new PushButtonData("stopMarkAll", "Отменить\nвыделения", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbColorReset");
+            PushButtonData stopMarkAll = new PushButtonData("stopMarkAll", "Отменить\nвыделения", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbColorReset");
             PushButton pbstopMarkAll = ribPanelOther.AddItem(stopMarkAll) as PushButton;
             pbstopMarkAll.LargeImage = new BitmapImage(new Uri(_resourcesPath_ribbon + "7_Отменить подкраску.png", UriKind.RelativeOrAbsolute));
             pbstopMarkAll.ToolTip = "Отменить подкраску всех элементов";
 
-            PushButtonData pbDsh2 = new PushButtonData("rensalor_trace_show2", "Выделить\nтрассу", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbShowTrace");
+            PushButtonData pbDsh2 = new PushButtonData("rensalor_trace_show2", "Выделить\nтрассу", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbShowTrace");
             PushButton pbsh2 = ribPanelOther.AddItem(pbDsh2) as PushButton;
             pbsh2.LargeImage = new BitmapImage(new Uri(_resourcesPath_ribbon + "9_Показать трассу.png", UriKind.RelativeOrAbsolute));
             pbsh2.ToolTip = "Подсветка всех проводов, а также начального и конечного элементов трассы для выбранного провода";
 
-            pbD = new PushButtonData("rensalor_delTrPanel", "Удалить\nтрассы", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbDelTrace");
+            pbD = new PushButtonData("rensalor_delTrPanel", "Удалить\nтрассы", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbDelTrace");
             RibPushButtons.pbDelTr = ribPanelOther.AddItem(pbD) as PushButton;
             uri2 = new Uri(_resourcesPath_ribbon + "10_Удалить трассу.png", UriKind.RelativeOrAbsolute);
             image_tab2 = new BitmapImage(uri2);
             RibPushButtons.pbDelTr.LargeImage = image_tab2;
             RibPushButtons.pbDelTr.ToolTip = "Удаление участка трассы, соответствующего выбранному проводу или элементу";
 
-            pbD = new PushButtonData("rensalor_settings", "Настройки", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbSettings");
+            pbD = new PushButtonData("rensalor_settings", "Настройки", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbSettings");
             PushButton pbSettings = ribPanelOther.AddItem(pbD) as PushButton;
             uri2 = new Uri(_resourcesPath_ribbon + "13_Параметры.png", UriKind.RelativeOrAbsolute);
             image_tab2 = new BitmapImage(uri2);
@@ -220,12 +212,12 @@ namespace TaldeNix
                 // Hidden at startup; the delete-trace OK and Cancel buttons appear only while that
                 // mode is active.
                 deltrRibbonPanel.Visible = false;
-                pbD = new PushButtonData("rensalor_del", "Удалить", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbDelTrOK");
+                pbD = new PushButtonData("rensalor_del", "Удалить", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbDelTrOK");
                 pb = deltrRibbonPanel.AddItem(pbD) as PushButton;
                 uri2 = new Uri(_resourcesPath_ribbon + "ok.png", UriKind.RelativeOrAbsolute);
                 image_tab2 = new BitmapImage(uri2);
                 pb.LargeImage = image_tab2;
-                pbD = new PushButtonData("rensalor_delcancel", "Отмена", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbDelTrCancel");
+                pbD = new PushButtonData("rensalor_delcancel", "Отмена", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbDelTrCancel");
                 pb = deltrRibbonPanel.AddItem(pbD) as PushButton;
                 uri2 = new Uri(_resourcesPath_ribbon + "cancel.png", UriKind.RelativeOrAbsolute);
                 image_tab2 = new BitmapImage(uri2);
@@ -233,7 +225,7 @@ namespace TaldeNix
             }
             #endregion
 
-            pbD = new PushButtonData("rensalor_test", "test", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbTest___");
+            pbD = new PushButtonData("rensalor_test", "test", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbTest___");
             PushButton pbTest = ribPanelPrincShema.AddItem(pbD) as PushButton;
             uri2 = new Uri(_resourcesPath_ribbon + "ok.png", UriKind.RelativeOrAbsolute);
             image_tab2 = new BitmapImage(uri2);
@@ -249,35 +241,35 @@ namespace TaldeNix
                 // The whole tray-trace panel and each of its buttons start hidden, so the panel
                 // and the individual buttons have to be made visible separately.
                 ribPanelTraceLotki.Visible = false;
-                pbD = new PushButtonData("rensalor1", "Элементы\nмодели", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbTraceModel");
+                pbD = new PushButtonData("rensalor1", "Элементы\nмодели", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbTraceModel");
                 RibPushButtons.pb1TrMod = ribPanelTraceLotki.AddItem(pbD) as PushButton;
                 uri2 = new Uri(_resourcesPath_ribbon + "tr_mod2.png", UriKind.RelativeOrAbsolute);
                 image_tab2 = new BitmapImage(uri2);
                 RibPushButtons.pb1TrMod.LargeImage = image_tab2;
                 RibPushButtons.pb1TrMod.Visible = false;
 
-                pbD = new PushButtonData("rensalor2", "Щиты\nв диалоге", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbTraceDlg");
+                pbD = new PushButtonData("rensalor2", "Щиты\nв диалоге", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbTraceDlg");
                 RibPushButtons.pb1TrDlg = ribPanelTraceLotki.AddItem(pbD) as PushButton;
                 uri2 = new Uri(_resourcesPath_ribbon + "tr_dlg3.png", UriKind.RelativeOrAbsolute);
                 image_tab2 = new BitmapImage(uri2);
                 RibPushButtons.pb1TrDlg.LargeImage = image_tab2;
                 RibPushButtons.pb1TrDlg.Visible = false;
 
-                pbD = new PushButtonData("rensalor3", "Задать\nлотки", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbSetCableTrays");
+                pbD = new PushButtonData("rensalor3", "Задать\nлотки", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbSetCableTrays");
                 RibPushButtons.pb1SetCables = ribPanelTraceLotki.AddItem(pbD) as PushButton;
                 uri2 = new Uri(_resourcesPath_ribbon + "new_trays.png", UriKind.RelativeOrAbsolute);
                 image_tab2 = new BitmapImage(uri2);
                 RibPushButtons.pb1SetCables.LargeImage = image_tab2;
                 RibPushButtons.pb1SetCables.Visible = false;
 
-                pbD = new PushButtonData("rensalor4", "Выполнить", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbOK_TraceWithLotki");
+                pbD = new PushButtonData("rensalor4", "Выполнить", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbOK_TraceWithLotki");
                 RibPushButtons.pb1OK = ribPanelTraceLotki.AddItem(pbD) as PushButton;
                 uri2 = new Uri(_resourcesPath_ribbon + "ok.png", UriKind.RelativeOrAbsolute);
                 image_tab2 = new BitmapImage(uri2);
                 RibPushButtons.pb1OK.LargeImage = image_tab2;
                 RibPushButtons.pb1OK.Visible = false;
 
-                pbD = new PushButtonData("rensalor5", "Выход", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbCancel_TraceWithLotki");
+                pbD = new PushButtonData("rensalor5", "Выход", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbCancel_TraceWithLotki");
                 RibPushButtons.pb1Cancel = ribPanelTraceLotki.AddItem(pbD) as PushButton;
                 uri2 = new Uri(_resourcesPath_ribbon + "cancel.png", UriKind.RelativeOrAbsolute);
                 image_tab2 = new BitmapImage(uri2);
@@ -297,17 +289,17 @@ namespace TaldeNix
             SplitButtonData t1pdb = new SplitButtonData("rensalor_help_split", "Справка");
             SplitButton pbSplitButtonSprav = ribPanelTask.AddItem(t1pdb) as SplitButton;
 
-            PushButtonData pbsb6 = new PushButtonData("rensalor_help", "Справка", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbHelp");
+            PushButtonData pbsb6 = new PushButtonData("rensalor_help", "Справка", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbHelp");
             PushButton pbHelp = pbSplitButtonSprav.AddPushButton(pbsb6);
             pbHelp.LargeImage = new BitmapImage(new Uri(_resourcesPath_ribbon + "12_Справка3.png", UriKind.RelativeOrAbsolute));
             pbHelp.ToolTip = "Пользовательская инструкция";
 
-            PushButtonData pbDsh6 = new PushButtonData("rensalor_feedback", "Обратная связь", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbFeedback");
+            PushButtonData pbDsh6 = new PushButtonData("rensalor_feedback", "Обратная связь", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbFeedback");
             PushButton pbsh6 = pbSplitButtonSprav.AddPushButton(pbDsh6);
 
             pbSplitButtonSprav.AddSeparator();
 
-            PushButtonData pbsb65 = new PushButtonData("rensalor_about", "О программе", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbAbout");
+            PushButtonData pbsb65 = new PushButtonData("rensalor_about", "О программе", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbAbout");
             PushButton pbsb60 = pbSplitButtonSprav.AddPushButton(pbsb65);
 
             // Keeps "Справка" as the face of the split button whichever item was last clicked.
@@ -318,13 +310,13 @@ namespace TaldeNix
             SplitButtonData authSplitter = new SplitButtonData("auth", "Авторизация");
             var authButtons = ribPanelTask.AddItem(authSplitter) as SplitButton;
 
-            PushButtonData authButton = new PushButtonData("login", "Авторизация", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbAuth");
+            PushButtonData authButton = new PushButtonData("login", "Авторизация", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbAuth");
             RibPushButtons.pbAuth = authButtons.AddPushButton(authButton);
             var image_tabAuth = new Uri(_resourcesPath_ribbon + "auth1.png", UriKind.RelativeOrAbsolute);
             BitmapImage bitmimg_tabAuth = new BitmapImage(image_tabAuth);
             RibPushButtons.pbAuth.LargeImage = bitmimg_tabAuth;
 
-            PushButtonData deauthButton = new PushButtonData("logout", "Logout", RENSALORPaths.thisAssemblyPathAndName, "TaldeNix.rbLogout");
+            PushButtonData deauthButton = new PushButtonData("logout", "Logout", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbLogout");
             var deauthRibButton = authButtons.AddPushButton(deauthButton);
             // Keeps the login button as the face, so its icon can show login state.
             authButtons.IsSynchronizedWithCurrentItem = false;

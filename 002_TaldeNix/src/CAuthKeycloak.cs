@@ -122,7 +122,7 @@ namespace TaldeNix
 				secret = "<client-secret>",
 				client_id = "<client-id>",
 				realm = "dalnotia",
-				host = "https://auth.plugin-vendor.example",
+				host = Environment.GetEnvironmentVariable("TELRARO_AUTH_HOST") ?? "https://auth.plugin-vendor.example",
 				TryDelay = 3000,
 				maxAttempts = 40,
 				

@@ -2,8 +2,8 @@ using Autodesk.Revit.Creation;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using CPSForma;
-using FormData.RP;
+using static TaldeNix.CPSForma;
+using static TaldeNix.FormData.RP;
 using TaldeNix;
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 
 using System.Windows.Forms.VisualStyles;
-using static TaldeNix.CAddShareParam;
 using TaldeNix.Forms;
 using System.Windows;
 using System.Windows.Media;
@@ -209,7 +208,7 @@ namespace TaldeNix
             {
                 balansElement bRP = new balansElement();
                 bRP.allElems = new List<balansElement>();
-                bRP.name = rp.myELSE.RENSALOR_ID_obozn;
+                bRP.name = rp.myELSE.FSK_ID_obozn;
                 foreach (var st in rp.sts)
                 {
                     // Lines with no receivers are left out of both the tree and the grid.
@@ -234,7 +233,7 @@ namespace TaldeNix
                             {
                                 balansElement bLast = new balansElement();
 
-                                Helper.CSetGetParams.GetParamValue(mp.ModelFamInst, RENSALORParams.LookupParams.rensalorID, out string objName);
+                                Helper.CSetGetParams.GetParamValue(mp.ModelFamInst, FSKParams.LookupParams.fskID, out string objName);
                                 bLast.name = objName;
                                 bLast.myELSE = mp;
                                 // The receiver takes its phase count, cosφ and voltage from its
@@ -253,7 +252,7 @@ namespace TaldeNix
                                     // A stored phase number of 0 counts as unset and falls back to
                                     // the round-robin choice. A value outside 1..3 adds no current
                                     // to any phase.
-                                    if (Helper.CSetGetParams.GetParam(mp.ModelFamInst, RENSALORParams.LookupParams.gsNomerFazy, out Parameter prm))
+                                    if (Helper.CSetGetParams.GetParam(mp.ModelFamInst, FSKParams.LookupParams.gsNomerFazy, out Parameter prm))
                                     {
                                         fazBut = prm.AsInteger();
                                         if (fazBut == 0)
@@ -310,7 +309,7 @@ namespace TaldeNix
                         {
                             balansElement bLast = new balansElement();
                             bLast.myELSE = mp;
-                            bLast.name = mp.RENSALOR_ID_obozn;
+                            bLast.name = mp.FSK_ID_obozn;
                             bLast.nFazQty = st.nFazQty;
                             bLast.Prasch = Helper.RR2(mp.powerRasch_kW);
                             bLast.cosf = st.cosFi;
@@ -329,7 +328,7 @@ namespace TaldeNix
                                 if (mp.isKorobka() && mp.nexts.Count > 0)
                                     fi = mp.nexts[0].ModelFamInst;
 
-                                if (Helper.CSetGetParams.GetParam(fi, RENSALORParams.LookupParams.gsNomerFazy, out Parameter prm))
+                                if (Helper.CSetGetParams.GetParam(fi, FSKParams.LookupParams.gsNomerFazy, out Parameter prm))
                                 {
                                     fazBut = prm.AsInteger();
                                     if (fazBut == 0)
@@ -566,13 +565,13 @@ namespace TaldeNix
                                     {
                                         foreach (var k in bLast.myELSE.nexts)
                                         {
-                                            if (Helper.CSetGetParams.GetParam(k.ModelFamInst, RENSALORParams.LookupParams.gsNomerFazy, out Parameter prm))
+                                            if (Helper.CSetGetParams.GetParam(k.ModelFamInst, FSKParams.LookupParams.gsNomerFazy, out Parameter prm))
                                                 prm.Set(nFaz);
                                         }
                                     }
                                     else
                                     {
-                                        if (Helper.CSetGetParams.GetParam(bLast.myELSE.ModelFamInst, RENSALORParams.LookupParams.gsNomerFazy, out Parameter prm))
+                                        if (Helper.CSetGetParams.GetParam(bLast.myELSE.ModelFamInst, FSKParams.LookupParams.gsNomerFazy, out Parameter prm))
                                             prm.Set(nFaz);
                                     }
                                 }

@@ -3,12 +3,12 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using Microsoft.Office.Interop.Excel;
 using System;
+using KeycloakCsharpAuthLib;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using TaldeNix.FSK;
-using TaldeNix.Helper;
+using static TaldeNix.Helper;
 
 namespace TaldeNix
 {

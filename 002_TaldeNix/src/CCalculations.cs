@@ -8,6 +8,7 @@ using Autodesk.Revit.DB.Electrical;
 
 namespace TaldeNix
 {
+    public interface ICalculations { }
     public class CCalculations : ICalculations
     {
         FormPS shemaForm;
@@ -71,7 +72,7 @@ namespace TaldeNix
                             {
                                 t.Start();
                                 foreach (var nxt in myel.nexts)
-                                    Helper.CSetGetParams.SetParam(nxt.ModelFamInst, RENSALORParams.LookupParams.gsUstanMoshn, 10000 * PSParams.ValOnWatt);
+                                    Helper.CSetGetParams.SetParam(nxt.ModelFamInst, FSKParams.LookupParams.gsUstanMoshn, 10000 * PSParams.ValOnWatt);
                                 t.Commit();
                             }
                             myel.powerRasch_kW = UdelnayaRaschNagruzka4Rooms(nextlen, 2) * nextlen;
@@ -82,14 +83,14 @@ namespace TaldeNix
                             using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                             {
                                 t.Start();
-                                Helper.CSetGetParams.SetParam(myel.ModelFamInst, RENSALORParams.LookupParams.gsUstanMoshn,
+                                Helper.CSetGetParams.SetParam(myel.ModelFamInst, FSKParams.LookupParams.gsUstanMoshn,
                                     summ_P_kW * 1000 * PSParams.ValOnWatt);
                                 t.Commit();
                             }
                         }
                         else
                         {
-                            if (Helper.CSetGetParams.GetParamValue(myel.ModelFamInst, RENSALORParams.LookupParams.gsUstanMoshn, out double powerUstanov))
+                            if (Helper.CSetGetParams.GetParamValue(myel.ModelFamInst, FSKParams.LookupParams.gsUstanMoshn, out double powerUstanov))
                             {
                                 myel.powerUstManual_W = powerUstanov / PSParams.ValOnWatt;
                                 myel.powerRasch_kW = myel.powerUstManual_W / 1000.0;
@@ -147,8 +148,8 @@ namespace TaldeNix
                         var nextlen = myel.nexts.Count;
                         if (nextlen == 0)
                         {
-                            if (Helper.CSetGetParams.GetParamValue(myel.ModelFamInst, RENSALORParams.LookupParams.gsUstanMoshn, out double powerUstanov))
-                                if (powerUstanov > RENSALORParams.min_double)
+                            if (Helper.CSetGetParams.GetParamValue(myel.ModelFamInst, FSKParams.LookupParams.gsUstanMoshn, out double powerUstanov))
+                                if (powerUstanov > FSKParams.min_double)
                                 {
                                     havePower = true;
                                     myel.powerUstManual_W = powerUstanov / PSParams.ValOnWatt;
@@ -163,8 +164,8 @@ namespace TaldeNix
                             foreach (var nxt in myel.nexts)
                             {
                                 bool havePower1 = false;
-                                if (Helper.CSetGetParams.GetParamValue(nxt.ModelFamInst, RENSALORParams.LookupParams.gsUstanMoshn, out double powerUstanov))
-                                    if (powerUstanov > RENSALORParams.min_double)
+                                if (Helper.CSetGetParams.GetParamValue(nxt.ModelFamInst, FSKParams.LookupParams.gsUstanMoshn, out double powerUstanov))
+                                    if (powerUstanov > FSKParams.min_double)
                                     {
                                         havePower1 = true;
                                         nxt.powerUstManual_W = powerUstanov / PSParams.ValOnWatt;
@@ -176,8 +177,8 @@ namespace TaldeNix
                                 if (!havePower) break;
                             }
                             if (!havePower)
-                                if (Helper.CSetGetParams.GetParamValue(myel.ModelFamInst, RENSALORParams.LookupParams.gsUstanMoshn, out double powerUstanovOwn))
-                                    if (powerUstanovOwn > RENSALORParams.min_double)
+                                if (Helper.CSetGetParams.GetParamValue(myel.ModelFamInst, FSKParams.LookupParams.gsUstanMoshn, out double powerUstanovOwn))
+                                    if (powerUstanovOwn > FSKParams.min_double)
                                     {
                                         havePower = true;
                                         myel.powerUstManual_W = powerUstanovOwn / PSParams.ValOnWatt;
@@ -206,7 +207,7 @@ namespace TaldeNix
                             var downElemBase = st.rpMyELSE;
                             myel.lenProv2DownElem = CalcLen_m(allModelProvs, myel.ModelFamInstId, downElemBase.ModelFamInstId, st.nJilnost, st.kolichKabLinij);
                             if(myel.lenProv2DownElem > -0.5)
-                                st.lenProvodOK = myel.lenProv2DownElem > RENSALORParams.min_double;
+                                st.lenProvodOK = myel.lenProv2DownElem > FSKParams.min_double;
                             if (st.lenProvodOK) st.Lmax2Floor_m += myel.lenProv2DownElem;
                         }
                     }
@@ -371,8 +372,8 @@ namespace TaldeNix
                     Helper.DisWarn(t);
                     foreach (var lpr in provs1)
                     {
-                        Helper.CSetGetParams.SetParam(lpr, RENSALORParams.LookupParams.gsSechCab, st.provodSechInForm);
-                        Helper.CSetGetParams.SetParam(lpr, RENSALORParams.LookupParams.gsMassaText, st.udVes);
+                        Helper.CSetGetParams.SetParam(lpr, FSKParams.LookupParams.gsSechCab, st.provodSechInForm);
+                        Helper.CSetGetParams.SetParam(lpr, FSKParams.LookupParams.gsMassaText, st.udVes);
                     }
                     t.Commit();
                 }
@@ -400,10 +401,10 @@ namespace TaldeNix
                     if (col++ == 0)
                     {
                         string markaProvodnik;
-                        Helper.CSetGetParams.GetParamValue(proc.provFamInst, RENSALORParams.LookupParams.ProvodMarka, out markaProvodnik);
+                        Helper.CSetGetParams.GetParamValue(proc.provFamInst, FSKParams.LookupParams.ProvodMarka, out markaProvodnik);
 
                     }
-                    Helper.CSetGetParams.GetParamValue(proc.provFamInst, RENSALORParams.FamilyParams.famRazmerDlina, out double len,true);
+                    Helper.CSetGetParams.GetParamValue(proc.provFamInst, FSKParams.FamilyParams.famRazmerDlina, out double len,true);
                     string typeName = (proc.provFamInst.Symbol as FamilySymbol).FamilyName;  
                     var isVert = typeName.Contains("Вертик");// нашел семейство "провод_Вертикальный_фрагмент" 
                     var trans = proc.provFamInst.GetTransform();
@@ -443,14 +444,14 @@ namespace TaldeNix
                             if (ii == 0)
                             {
                                 ii++;
-                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), RENSALORParams.LookupParams.gsSechCab, "1х" + res.Item2);
-                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), RENSALORParams.LookupParams.rensalorPE, st.provodSechInForm);
-                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), RENSALORParams.LookupParams.gsMassaText, st.udVesPE);
+                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), FSKParams.LookupParams.gsSechCab, "1х" + res.Item2);
+                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), FSKParams.LookupParams.fskPE, st.provodSechInForm);
+                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), FSKParams.LookupParams.gsMassaText, st.udVesPE);
                             }
                             else
                             {
-                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), RENSALORParams.LookupParams.gsSechCab, res.Item1);
-                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), RENSALORParams.LookupParams.gsMassaText, st.udVes);
+                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), FSKParams.LookupParams.gsSechCab, res.Item1);
+                                Helper.CSetGetParams.SetParam(doc.GetElement(proc), FSKParams.LookupParams.gsMassaText, st.udVes);
                             }
                         }
                     }
@@ -471,13 +472,13 @@ namespace TaldeNix
             {
                 foreach (FamilyInstance proc in provs20)
                 {
-                    if (Helper.CSetGetParams.GetParam(proc, RENSALORParams.FamilyParams.famRazmerDlina, out Parameter param1))
+                    if (Helper.CSetGetParams.GetParam(proc, FSKParams.FamilyParams.famRazmerDlina, out Parameter param1))
                         len += param1.AsDouble();
                 }
             }
             else
                 return -1;
-            return len > RENSALORParams.min_double ? (len * 0.3048) / nJilElectr : -1;
+            return len > FSKParams.min_double ? (len * 0.3048) / nJilElectr : -1;
         }
 
         public static double Tok4LinNapr(double P_W, double ULin_V, int nFaz, double cosfi)
@@ -576,10 +577,10 @@ namespace TaldeNix
                 {
                     case 1://1-Проводников в пучке 1 шт
                     case 3://3-Проводников в пучке 3 шт
-                        spr = RENSALORParams.PUE_Gost == "1" ? TablesTok2Sech.Tok2Sech_Cup1wire : TablesTok2Sech.Tok2Sech_Cup1wireGOST;
+                        spr = FSKParams.PUE_Gost == "1" ? TablesTok2Sech.Tok2Sech_Cup1wire : TablesTok2Sech.Tok2Sech_Cup1wireGOST;
                         break;
                     default:////2-Кабеля
-                        spr = RENSALORParams.PUE_Gost == "1" ? TablesTok2Sech.Tok2Sech_Cup : TablesTok2Sech.Tok2Sech_CupGOST;
+                        spr = FSKParams.PUE_Gost == "1" ? TablesTok2Sech.Tok2Sech_Cup : TablesTok2Sech.Tok2Sech_CupGOST;
                         break;
                 }
             }
@@ -589,10 +590,10 @@ namespace TaldeNix
                 {
                     case 1://1-Проводников в пучке 1 шт
                     case 3://3-Проводников в пучке 3 шт
-                        spr = RENSALORParams.PUE_Gost == "1" ? TablesTok2Sech.Tok2Sech_Alum1wire : TablesTok2Sech.Tok2Sech_Alum1wireGOST;
+                        spr = FSKParams.PUE_Gost == "1" ? TablesTok2Sech.Tok2Sech_Alum1wire : TablesTok2Sech.Tok2Sech_Alum1wireGOST;
                         break;
                     default:////2-Кабеля
-                        spr = RENSALORParams.PUE_Gost == "1" ? TablesTok2Sech.Tok2Sech_Alum : TablesTok2Sech.Tok2Sech_AlumGOST;
+                        spr = FSKParams.PUE_Gost == "1" ? TablesTok2Sech.Tok2Sech_Alum : TablesTok2Sech.Tok2Sech_AlumGOST;
                         break;
                 }
             }
@@ -645,7 +646,7 @@ namespace TaldeNix
         /// <returns> Номинал, предельная отклонка, производитель, код изделия, имя в таблице, Iутечки, маркер тока</returns>
         public static (int, double, string, string, string, double, string) PodborAvtomata(Document doc, string tip, string charact, double tokRasch, double tokKZ, string sPolus, bool isRP, List<List<string>> vv2 = null)
         {
-            if (tokRasch < RENSALORParams.min_double) return (0, 0, "", "", "", 0, "");
+            if (tokRasch < FSKParams.min_double) return (0, 0, "", "", "", 0, "");
             List<List<string>> vv = null;
             if (vv2 == null)
             {
@@ -657,23 +658,23 @@ namespace TaldeNix
             string proizv = ""; string pol2 = "";
             if (tip == "АВ" || tip == "АB" || tip == "AВ" || tip == "AB")
             {
-                proizv = isRP ? RENSALORParams.proizvZaschUstrRP_AB : RENSALORParams.proizvZaschUstr_AB;
+                proizv = isRP ? FSKParams.proizvZaschUstrRP_AB : FSKParams.proizvZaschUstr_AB;
             }
             else if (tip == "ВН" || tip == "BН" || tip == "ВH" || tip == "BH")
             {
-                proizv = isRP ? RENSALORParams.proizvZaschUstrRP_BH : RENSALORParams.proizvZaschUstr_BH;
+                proizv = isRP ? FSKParams.proizvZaschUstrRP_BH : FSKParams.proizvZaschUstr_BH;
             }
             else if (tip == "АВДТ")
             {
-                proizv = isRP ? RENSALORParams.proizvZaschUstrRP_DIF : RENSALORParams.proizvZaschUstr_DIF;
+                proizv = isRP ? FSKParams.proizvZaschUstrRP_DIF : FSKParams.proizvZaschUstr_DIF;
             }
             else if (tip == "АВДТ" || tip == "ДИФ")
             {
-                proizv = isRP ? RENSALORParams.proizvZaschUstrRP_DIF : RENSALORParams.proizvZaschUstr_DIF;
+                proizv = isRP ? FSKParams.proizvZaschUstrRP_DIF : FSKParams.proizvZaschUstr_DIF;
             }
             else if (tip == "УЗО")
             {
-                proizv = isRP ? RENSALORParams.proizvZaschUstrRP_UZO : RENSALORParams.proizvZaschUstr_UZO;
+                proizv = isRP ? FSKParams.proizvZaschUstrRP_UZO : FSKParams.proizvZaschUstr_UZO;
             }
 
             var riq = vv.FindAll(x => x[0] == proizv && TipEquals(x[1], tip) &&

@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
-using AutodeskRevitSample;
-using RevitUtils;
 using static TaldeNix.rbListTraces;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 
@@ -22,6 +20,15 @@ namespace TaldeNix
         public int nProvsInCabLin;
         public int nCabLinsInLin;
         public int nProvs;
+
+        public TraceParams() { }
+
+		public TraceParams(string o, string n, string lin)
+        {
+			tipCab = o;
+			sechCab = n;
+			linName = lin;
+        }
     }
 
     [Autodesk.Revit.Attributes.TransactionAttribute(Autodesk.Revit.Attributes.TransactionMode.Manual)]

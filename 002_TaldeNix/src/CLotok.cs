@@ -9,6 +9,8 @@ using System.Windows.Shapes;
 using System.Windows.Markup;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Ellipse = System.Windows.Shapes.Ellipse;
+using Color = System.Windows.Media.Color;
 
 namespace TaldeNix
 {

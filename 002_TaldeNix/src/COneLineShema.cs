@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using TaldeNix.Forms;
-using TaldeNix.DraraNo.ЭОМ.Однолинейная_схема;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,6 +5,7 @@ using Autodesk.Revit.UI.Selection;
 using TaldeNix.Forms;
 using TaldeNix.Forms.SmallForms;
 using System;
+using KeycloakCsharpAuthLib;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -171,7 +172,7 @@ namespace TaldeNix
                     tran.Start();
                     foreach (FamilyInstance elem in elems)
                     {
-                        if (paramName == RENSALORParams.LookupParams.gsTipCab)
+                        if (paramName == FSKParams.LookupParams.gsTipCab)
                         {
                             Tools.SetNaim(elem, paramValue);
                         }
@@ -433,12 +434,12 @@ namespace TaldeNix
                         peVal = "0";
                     else if (nJ_New == 2)
                         peVal = "";
-                    GetSetStParams.SetStojak_sParam(RevitModel.doc, RENSALORParams.LookupParams.rensalorPE, peVal, st);
+                    GetSetStParams.SetStojak_sParam(RevitModel.doc, FSKParams.LookupParams.fskPE, peVal, st);
                 }
                 else
                 {
-					GetSetStParams.SetStojak_nParam(RevitModel.doc, RENSALORParams.LookupParams.nJilnost, nJ_New, st);
-                    GetSetStParams.SetStojak_sParam(RevitModel.doc, RENSALORParams.LookupParams.rensalorPE, peVal, st); 
+					GetSetStParams.SetStojak_nParam(RevitModel.doc, FSKParams.LookupParams.nJilnost, nJ_New, st);
+                    GetSetStParams.SetStojak_sParam(RevitModel.doc, FSKParams.LookupParams.fskPE, peVal, st); 
                 }
 
                 // Wires are only rebuilt when the riser already has wires in the model. The groups
@@ -464,14 +465,14 @@ namespace TaldeNix
                                 // The cross-section is read from w[nn], the first wire that
                                 // survives. Its "1х" is then rewritten to "5х" for every id in the
                                 // group.
-                                Helper.CSetGetParams.GetParamValue(RevitModel.doc.GetElement(w[nn]), RENSALORParams.LookupParams.gsSechCab, out string s);
+                                Helper.CSetGetParams.GetParamValue(RevitModel.doc.GetElement(w[nn]), FSKParams.LookupParams.gsSechCab, out string s);
                                 s = s.Replace("1х", "5х");
                                 // The loop also runs over the ids deleted above. GetElement
                                 // returns null for them, so those writes have no effect.
                                 foreach (var eid in w)
                                 {
                                     Element elem = RevitModel.doc.GetElement(eid);
-                                    Helper.CSetGetParams.SetParam(elem, RENSALORParams.LookupParams.gsSechCab, s);
+                                    Helper.CSetGetParams.SetParam(elem, FSKParams.LookupParams.gsSechCab, s);
                                 }
                             }
                         }
@@ -491,12 +492,12 @@ namespace TaldeNix
 
                                 // The copies take the first copy's section with "5х" replaced by
                                 // "1х", and they are coloured red so the new wires stand out.
-                                Helper.CSetGetParams.GetParamValue(RevitModel.doc.GetElement(nlist[0]), RENSALORParams.LookupParams.gsSechCab, out string s);
+                                Helper.CSetGetParams.GetParamValue(RevitModel.doc.GetElement(nlist[0]), FSKParams.LookupParams.gsSechCab, out string s);
                                 s = s.Replace("5х", "1х");
                                 foreach (var eid in nlist)
                                 {
                                     Element elem = RevitModel.doc.GetElement(eid);
-                                    Helper.CSetGetParams.SetParam(elem, RENSALORParams.LookupParams.gsSechCab, s);
+                                    Helper.CSetGetParams.SetParam(elem, FSKParams.LookupParams.gsSechCab, s);
                                 }
                                 Helper.SetColorNoTran(RevitModel.doc, nlist, new Color(255, 0, 0), null, 0);
                                 // The wires that were already there are given the PE value, which
@@ -505,7 +506,7 @@ namespace TaldeNix
                                     foreach (var eid in w)
                                     {
                                         Element elem = RevitModel.doc.GetElement(eid);
-                                        Helper.CSetGetParams.SetParam(elem, RENSALORParams.LookupParams.gsSechCab, peVal);
+                                        Helper.CSetGetParams.SetParam(elem, FSKParams.LookupParams.gsSechCab, peVal);
                                     }
                             }
                             else
@@ -516,7 +517,7 @@ namespace TaldeNix
                                 var items = w.Select(x => (RevitModel.doc.GetElement(x), ""))
                                              .Select(x =>
                                              {
-                                                 Helper.CSetGetParams.GetParamValue(x.Item1, RENSALORParams.LookupParams.gsSechCab, out string ss);
+                                                 Helper.CSetGetParams.GetParamValue(x.Item1, FSKParams.LookupParams.gsSechCab, out string ss);
                                                  return (x.Item1, ss);
                                              }).ToList();
                                 List<string> distsech = items.Select(x => x.ss).Distinct().ToList();
@@ -529,14 +530,14 @@ namespace TaldeNix
                                     var bbss = items.Where(x => x.ss == distsech[1]);
                                     if (bbs.Count() < bbss.Count())
                                         foreach (var elem in bbs)
-                                            Helper.CSetGetParams.SetParam(elem.Item1, RENSALORParams.LookupParams.gsSechCab, peVal);
+                                            Helper.CSetGetParams.SetParam(elem.Item1, FSKParams.LookupParams.gsSechCab, peVal);
                                     else
                                         foreach (var elem in bbss)
-                                            Helper.CSetGetParams.SetParam(elem.Item1, RENSALORParams.LookupParams.gsSechCab, peVal);
+                                            Helper.CSetGetParams.SetParam(elem.Item1, FSKParams.LookupParams.gsSechCab, peVal);
                                 }
                                 else
                                     for (int i = 0; i < st.kolichKabLinij; i++)
-                                        Helper.CSetGetParams.SetParam(items[i].Item1, RENSALORParams.LookupParams.gsSechCab, peVal);
+                                        Helper.CSetGetParams.SetParam(items[i].Item1, FSKParams.LookupParams.gsSechCab, peVal);
                             }
                         }
                         zt.Commit();
@@ -579,9 +580,9 @@ namespace TaldeNix
                 string tipCab = (cell.Value == null) ? "" : cell.Value.ToString();
                 st.markProv = tipCab;
                 if (!st.isKorob)
-                    GetSetStParams.SetStojak_sParam(RevitModel.doc, RENSALORParams.LookupParams.gsTipCab, tipCab, st);
+                    GetSetStParams.SetStojak_sParam(RevitModel.doc, FSKParams.LookupParams.gsTipCab, tipCab, st);
                 else
-                    GetSetStParams.SetStojak_sParam(RevitModel.doc, RENSALORParams.LookupParams.gsTipCab, tipCab, st);
+                    GetSetStParams.SetStojak_sParam(RevitModel.doc, FSKParams.LookupParams.gsTipCab, tipCab, st);
 
                 using (Transaction zt = new Transaction(RevitModel.doc, System.Guid.NewGuid().GetHashCode().ToString()))
                 {
@@ -593,7 +594,7 @@ namespace TaldeNix
                         foreach (var prov in mProvs)
                         {
                             Tools.SetOboznNaim(prov.provFamInst, "", "");
-                            Helper.CSetGetParams.SetParam(prov.provFamInst, RENSALORParams.LookupParams.gsMassaText, "");
+                            Helper.CSetGetParams.SetParam(prov.provFamInst, FSKParams.LookupParams.gsMassaText, "");
                         }
                         zt.Commit();
                         return;
@@ -613,7 +614,7 @@ namespace TaldeNix
                         if (nn == 0)
                         {
                             nn++;
-                            Helper.CSetGetParams.GetParamValue(prov.provFamInst, RENSALORParams.LookupParams.gsSechCab, out sech);
+                            Helper.CSetGetParams.GetParamValue(prov.provFamInst, FSKParams.LookupParams.gsSechCab, out sech);
                             if (sech != "")
                             {
                                 var rr = cableData.Find(x => x[2] == tipCab && x[3] == sech);
@@ -636,9 +637,9 @@ namespace TaldeNix
                         }
                         Tools.SetObozn(prov.provFamInst, tipCab);
                         if (isNew) 
-                            Helper.CSetGetParams.SetParam(prov.provFamInst, RENSALORParams.LookupParams.gsSechCab, sech);
+                            Helper.CSetGetParams.SetParam(prov.provFamInst, FSKParams.LookupParams.gsSechCab, sech);
                         if (m != "0") 
-                            Helper.CSetGetParams.SetParam(prov.provFamInst, RENSALORParams.LookupParams.gsMassaText, m);
+                            Helper.CSetGetParams.SetParam(prov.provFamInst, FSKParams.LookupParams.gsMassaText, m);
                     }
                     zt.Commit();
                 }
@@ -721,15 +722,15 @@ namespace TaldeNix
                     var q = rbPSForma.provsInModel.FindIndex(x => x.Item2 == myELSExemplar.ModelId_int || x.Item3 == myELSExemplar.ModelId_int);
                     if (q != -1)
                     {
-                        Helper.CSetGetParams.GetParamValue(rbPSForma.provsInModel[q].Item1, RENSALORParams.LookupParams.gsTipCab, out st.markProv);
+                        Helper.CSetGetParams.GetParamValue(rbPSForma.provsInModel[q].Item1, FSKParams.LookupParams.gsTipCab, out st.markProv);
                     }
 
                     st.cosFi = CPSForma.GetSetStParams.GetStojak_dParam("GS_Коэффициент мощности", st);
                     // A zero or unset cosφ or demand factor is shown and used as 1.
-                    if (st.cosFi < RENSALORParams.min_double) st.cosFi = 1;
+                    if (st.cosFi < FSKParams.min_double) st.cosFi = 1;
 
                     st.coefSprosa = CPSForma.GetSetStParams.GetStojak_dParam("GS_Коэффициент спроса", st);
-                    if (st.coefSprosa < RENSALORParams.min_double) st.coefSprosa = 1;
+                    if (st.coefSprosa < FSKParams.min_double) st.coefSprosa = 1;
 
                     int nnn = CPSForma.GetSetStParams.GetStojak_nParam("GS_Тип корректировки результатов", st);
                     // The packed parameter is split back into its parts. For example, 13 gives
@@ -858,11 +859,11 @@ namespace TaldeNix
                 {
                     if (k++ == 0)
                     {
-                        Helper.CSetGetParams.GetParamValue(mprov.provFamInst, RENSALORParams.LookupParams.ProvodMarka, out string _markaProv);
+                        Helper.CSetGetParams.GetParamValue(mprov.provFamInst, FSKParams.LookupParams.ProvodMarka, out string _markaProv);
                     }
                     // The end point is origin + axis × length. Vertical families run along BasisZ,
                     // and all others along BasisX.
-                    Helper.CSetGetParams.GetParamValue(mprov.provFamInst, RENSALORParams.FamilyParams.famRazmerDlina, out double length, true);
+                    Helper.CSetGetParams.GetParamValue(mprov.provFamInst, FSKParams.FamilyParams.famRazmerDlina, out double length, true);
                     string famname = mprov.provFamInst.Symbol.FamilyName;
                     bool isVert = famname.Contains("Вертик");
                     Transform t = mprov.provFamInst.GetTransform();
@@ -916,9 +917,9 @@ namespace TaldeNix
             {
                 if (k++ == 0)
                 {
-                    Helper.CSetGetParams.GetParamValue(mprov.provFamInst, RENSALORParams.LookupParams.ProvodMarka, out string _markaProv);
+                    Helper.CSetGetParams.GetParamValue(mprov.provFamInst, FSKParams.LookupParams.ProvodMarka, out string _markaProv);
                 }
-                Helper.CSetGetParams.GetParamValue(mprov.provFamInst, RENSALORParams.FamilyParams.famRazmerDlina, out double length, true);
+                Helper.CSetGetParams.GetParamValue(mprov.provFamInst, FSKParams.FamilyParams.famRazmerDlina, out double length, true);
                 bool isVert = mprov.provFamInst.Symbol.FamilyName.Contains("Вертик");
                 Transform t = mprov.provFamInst.GetTransform();
                 var pBeg = t.Origin;
@@ -1017,7 +1018,7 @@ namespace TaldeNix
                 {
                     if (Helper.CSetGetParams.GetParam(kor.ModelFamInst, "GS_IdOrig", out Helper.parr))
                         Helper.parr.Set(rp_id.IntegerValue);
-                    if (Helper.CSetGetParams.GetParam(kor.ModelFamInst, RENSALORParams.LookupParams.rensalorLineName, out Helper.parr))
+                    if (Helper.CSetGetParams.GetParam(kor.ModelFamInst, FSKParams.LookupParams.fskLineName, out Helper.parr))
                         Helper.parr.Set(curSt.lineName);
                     kor.CircuitNumber = curSt.lineName;
                     kor.classifNagrNoPrefix = curSt.classifNagr;
@@ -1067,7 +1068,7 @@ namespace TaldeNix
                     {
                         zt.Start();
                         foreach (var mel in st.myELSEs)
-                            if (Helper.CSetGetParams.GetParam(mel.ModelFamInst, RENSALORParams.LookupParams.rensalorLineName, out Helper.parr))
+                            if (Helper.CSetGetParams.GetParam(mel.ModelFamInst, FSKParams.LookupParams.fskLineName, out Helper.parr))
                             {
                                 Helper.parr.Set(newName);
                                 mel.LineName = newName;
@@ -1075,14 +1076,14 @@ namespace TaldeNix
                         if (st.classifNagr.Contains("(К)"))
                         {
                             foreach (var melHost in st.hostMyELSE)
-                                if (Helper.CSetGetParams.GetParam(melHost.ModelFamInst, RENSALORParams.LookupParams.rensalorLineName, out Helper.parr))
+                                if (Helper.CSetGetParams.GetParam(melHost.ModelFamInst, FSKParams.LookupParams.fskLineName, out Helper.parr))
                                 {                                    
                                     Helper.parr.Set(newName);
                                     melHost.LineName = newName;
                                 }
                         }
                         foreach (var mprov in st.provoda)
-                            if (Helper.CSetGetParams.GetParam(mprov.provFamInst, RENSALORParams.LookupParams.rensalorLineName, out Parameter par))
+                            if (Helper.CSetGetParams.GetParam(mprov.provFamInst, FSKParams.LookupParams.fskLineName, out Parameter par))
                                 par.Set(newName);
                         zt.Commit();
                     }
@@ -1118,7 +1119,7 @@ namespace TaldeNix
                         continue;
                     if (mel.nexts.Count > 0)
                     {
-                        orderInRevitStruct.Add(mel.RENSALOR_ID_obozn);
+                        orderInRevitStruct.Add(mel.FSK_ID_obozn);
                         rps.Add(mel);
                     }
                 }
@@ -1169,7 +1170,7 @@ namespace TaldeNix
                 for (int i = 0; i < cnt; i++)
                 {
                     MyELSE mel = FormData.RevitStructWithoutCirc[curOrder[i]];
-                    string oboz = mel.RENSALOR_ID_obozn;
+                    string oboz = mel.FSK_ID_obozn;
                     int res = mel.nReserv;
                     dlg.dataGridView1.Rows.Add(new object[] { oboz, res });
                 }
@@ -1194,7 +1195,7 @@ namespace TaldeNix
                         int n = orderInRevitStruct.IndexOf(id_rp); // узнаем RevitStruct
                         curOrder.Add(n); //меняем порядок рп в RevitStruct
                         savedOrder = (savedOrder == "") ? n.ToString() : savedOrder + "#" + n.ToString(); //сохраняем порядок открытия рп при открытии Реестра Электро чтобы в 3дмоделе картинка соответствовала формам.                      
-                        MyELSE myelse = rps.Find(x => x.RENSALOR_ID_obozn == id_rp);
+                        MyELSE myelse = rps.Find(x => x.FSK_ID_obozn == id_rp);
                         System.Diagnostics.Debug.Assert(myelse != null);
                         if (myelse != null)
                         {
@@ -1224,7 +1225,7 @@ namespace TaldeNix
 
                 // The new order and reserve counts are saved to the project before the form is
                 // redrawn.
-                RENSALORRegister.SaveDataParams_IntoFamily(RevitModel.doc);
+                FSKRegister.SaveDataParams_IntoFamily(RevitModel.doc);
                 //формируем форму заново                            
                 while (formPS.dataGridViewKlasifN.Columns.Count > 1) formPS.dataGridViewKlasifN.Columns.RemoveAt(1);
                 formPS.dataGridViewKlasifN.Rows.Clear();

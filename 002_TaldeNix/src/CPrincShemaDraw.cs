@@ -1,12 +1,13 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using CPSForma;
+using static TaldeNix.CPSForma;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace TaldeNix
 {
+    public interface IPrincShema { }
     /// <summary>
     /// Draws the principal power-supply diagram on a drafting view. The annotation symbols and text
     /// types are static and are filled only by the constructor, so construct an instance before
@@ -95,7 +96,7 @@ namespace TaldeNix
             for (int i = 0; i < CRPorderAndReserv.curOrder.Count; i++)
             {
                 string srp = CRPorderAndReserv.orderInRevitStruct[CRPorderAndReserv.curOrder[i]];
-                var instats = formData.allInputStojaks.Where(x => x.rpMyELSE.RENSALOR_ID_obozn == srp).ToList();
+                var instats = formData.allInputStojaks.Where(x => x.rpMyELSE.FSK_ID_obozn == srp).ToList();
                 if (instats.Count == 0) 
                     continue;
                 FormCurRP rpCur = new FormCurRP();
@@ -190,7 +191,7 @@ namespace TaldeNix
             //по ходу раскладываем автоматы по шинам
             foreach (FormCurRP rp in rpsFromShemaForm)
             {
-                Bottom.RP RP = new Bottom.RP(rp.myELSE.RENSALOR_ID_obozn, 0, indexRP, 0, 0);
+                Bottom.RP RP = new Bottom.RP(rp.myELSE.FSK_ID_obozn, 0, indexRP, 0, 0);
                 RP.leftEnd_mm = leftEnd_mm;
                 indexRP++;
                 int firstRpStojakShinaNumber = 0;
@@ -345,7 +346,7 @@ namespace TaldeNix
                 for (int i = 0; i < PSHelper.levelsLowToHigh.Count; i++)
                 {
                     FamilyInstance fi = doc.Create.NewFamilyInstance(pstart, annotSymbolEtag, viewDrafting);
-                    bool got = Helper.CSetGetParams.GetParam(fi, RENSALORParams.LookupParams.gsEtag, out Parameter p);
+                    bool got = Helper.CSetGetParams.GetParam(fi, FSKParams.LookupParams.gsEtag, out Parameter p);
                     if (got) p.Set(PSHelper.levelsLowToHigh[i].LevNameInForm);
                     // The result of GetParam is not checked here. If the family lacks "Длина
                     // схемы", p is not a usable parameter.
@@ -497,7 +498,7 @@ namespace TaldeNix
                         p.Set(Helper.RR2(oneCurStoyak.momentNagr));
                     if (Helper.CSetGetParams.GetParam(fpr, "Потеря напряжения", out p))
                         p.Set(Helper.RR2(oneCurStoyak.padenNapr_proc));
-                    if (Helper.CSetGetParams.GetParam(fpr, RENSALORParams.FamilyParams.annotProvodMarka, out p))
+                    if (Helper.CSetGetParams.GetParam(fpr, FSKParams.FamilyParams.annotProvodMarka, out p))
                         p.Set(oneCurStoyak.markProv + " " + oneCurStoyak.provodSechInForm);
 
                     //Rактив при длине линии
@@ -901,18 +902,18 @@ namespace TaldeNix
                             par3.Set(nFazV);
                     }
                     string lname = "";
-                    if (Helper.CSetGetParams.GetParam(floorP.ModelFamInst, RENSALORParams.LookupParams.rensalorLineName, out par2))
+                    if (Helper.CSetGetParams.GetParam(floorP.ModelFamInst, FSKParams.LookupParams.fskLineName, out par2))
                     {
                         lname = par2.AsString();
-                        if (Helper.CSetGetParams.GetParam(annotInstFloorPanel, RENSALORParams.LookupParams.rensalorLineName, out par2))
+                        if (Helper.CSetGetParams.GetParam(annotInstFloorPanel, FSKParams.LookupParams.fskLineName, out par2))
                             par2.Set(lname);
                     }
-                    if (Helper.CSetGetParams.GetParam(annotInstFloorPanel, RENSALORParams.LookupParams.gsEtag, out Parameter par))
+                    if (Helper.CSetGetParams.GetParam(annotInstFloorPanel, FSKParams.LookupParams.gsEtag, out Parameter par))
                         par.Set(floorP.LevelNameInRevit); 
                     if (Helper.CSetGetParams.GetParam(annotInstFloorPanel, "GS_Напряжение", out par))
                         par.Set(PSParams.ValOnVolt * PSParams.floorVolt); 
                     if (Helper.CSetGetParams.GetParam(annotInstFloorPanel, "GS_Обозначение", out par))
-                        par.Set(floorP.RENSALOR_ID_obozn);
+                        par.Set(floorP.FSK_ID_obozn);
 
                     // Short horizontal stub from the riser at xright-3 to the panel edge at
                     // xright-6.
@@ -948,7 +949,7 @@ namespace TaldeNix
                                 // The final true argument is passed to
                                 // Helper.CSetGetParams.GetParamValue along with the length
                                 // parameter name. The length it returns is read as mm.
-                                Helper.CSetGetParams.GetParamValue(zhr.fi, RENSALORParams.FamilyParams.famRazmerDlina, out double l_mm, true);
+                                Helper.CSetGetParams.GetParamValue(zhr.fi, FSKParams.FamilyParams.famRazmerDlina, out double l_mm, true);
                                 rasstojanie_rl += l_mm;
                             }
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Длина расчетного участка", out Parameter par3))
@@ -1017,7 +1018,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolLampa, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1037,7 +1038,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolRozetka, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1058,7 +1059,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_NagrElem, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1082,7 +1083,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolFloorPanel, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1105,7 +1106,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolFloorPanel, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1125,7 +1126,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_Akumul, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1145,7 +1146,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_PGrAvOsv, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1165,7 +1166,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_PGrRabOsv, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1185,7 +1186,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_JATP, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1206,7 +1207,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, testTypeSymb, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1227,7 +1228,7 @@ namespace TaldeNix
                     fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_JAUpr, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
-                        par.Set(me.RENSALOR_ID_obozn);
+                        par.Set(me.FSK_ID_obozn);
                     t.Commit();
                 }
                 return fi;
@@ -1260,7 +1261,7 @@ namespace TaldeNix
                 doc2.Create.NewFamilyInstance(qu1, annotSymbolRoomPanel, viewDrafting2);
                 string apartName = "";
                 string s;
-                if (Helper.CSetGetParams.GetParamReadOnlyToo(room.ModelFamInst, RENSALORParams.LookupParams.rensalorID, out Parameter par2))
+                if (Helper.CSetGetParams.GetParamReadOnlyToo(room.ModelFamInst, FSKParams.LookupParams.fskID, out Parameter par2))
                 {
                     s = par2.AsString();
                 } else s = null;
@@ -1273,9 +1274,9 @@ namespace TaldeNix
                     par.Set(PSParams.ValOnWatt * PSParams.roomPowerW);
                 if (Helper.CSetGetParams.GetParam(fiRoom, "GS_Напряжение", out par))
                     par.Set(PSParams.ValOnVolt * PSParams.roomVolt);
-                if (Helper.CSetGetParams.GetParam(fiRoom, RENSALORParams.LookupParams.rensalorLineName, out par))
+                if (Helper.CSetGetParams.GetParam(fiRoom, FSKParams.LookupParams.fskLineName, out par))
                     par.Set(floor.LineName);
-                if (Helper.CSetGetParams.GetParam(fiRoom, RENSALORParams.LookupParams.gsEtag, out par))
+                if (Helper.CSetGetParams.GetParam(fiRoom, FSKParams.LookupParams.gsEtag, out par))
                     par.Set(floor.LevelNameInRevit); 
 
                 FamilyInstance fiRoomLine = null;

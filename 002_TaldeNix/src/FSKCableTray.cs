@@ -1,4 +1,3 @@
-using GS_Smart_Electrical_v3.Calculation;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using System;

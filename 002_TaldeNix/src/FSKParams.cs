@@ -9,6 +9,15 @@ using Autodesk.Revit.DB;
 
 namespace TaldeNix
 {
+    public static class FSKLookupBuiltInParameter
+    {
+        public static BuiltInParameter PANELS_CIRCUIT_NUMBER = BuiltInParameter.RBS_ELEC_CIRCUIT_NUMBER;
+    }
+    public static class GSmartConsts
+    {
+        public const double ft2m = 0.3048;
+        public const double ft2mm = 304.8;
+    }
     public class ParamsForCalc
     {
         public ParamsForCalc() { }
@@ -98,6 +107,7 @@ namespace TaldeNix
             public const string polusqty = "GS_Количество полюсов";
             public static string ProvodFazQty = "Количество фаз";
             public static string ProvodMarka = "Марка, сечение проводника";
+            public static BuiltInParameter tipFamily = BuiltInParameter.FAMILY_CONTENT_PART_TYPE;
         }
 
         //кабели и параметры
@@ -204,7 +214,7 @@ namespace TaldeNix
             Assembly thisAssembly = Assembly.GetExecutingAssembly();
             thisAssemblyPathAndName = thisAssembly.Location;
             thisAssemblyPath = Path.GetDirectoryName(thisAssemblyPathAndName);
-            path_FSK_Data = @"C:\ProgramData\G-SMART\";
+            path_FSK_Data = Environment.GetEnvironmentVariable("TELRARO_DATA") ?? @"C:\ProgramData\G-SMART\";
             // path_FSK_Data ends in a backslash, so plain concatenation gives valid paths here.
             path_FSK_Families = path_FSK_Data + "Families" + revit_ver + "\\";
             path_FSK_Template = path_FSK_Data + "GS_R" + revit_ver + ".rvt";

@@ -1,4 +1,4 @@
-using ModelProvod;
+using static TaldeNix.ModelProvod;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,8 +7,8 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using TaldeNix.Forms;
-using ModelProvod;
-using Helper;
+using static TaldeNix.ModelProvod;
+using static TaldeNix.Helper;
 
 namespace TaldeNix
 {

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB;
-using Helper;
+using static TaldeNix.Helper;
 using Autodesk.Revit.UI;
 
 namespace TaldeNix

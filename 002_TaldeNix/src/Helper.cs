@@ -9,7 +9,7 @@ using System.Linq;
 using Excel = Microsoft.Office.Interop.Excel; // add reference Microsoft.Office.Interop.Excel
 using System.Windows.Forms;
 using System.Collections;
-using TaldeNix.FSKParams;
+using static TaldeNix.FSKParams;
 using View = Autodesk.Revit.DB.View;
 
 namespace TaldeNix

@@ -128,7 +128,7 @@ namespace TaldeNix {
         /// </summary>
         internal static ICollection<ElementId>? qt(Document docc, string sKey) {
             ICollection<ElementId> ICollectionElementId = null;
-            Document doctemp = docc.Application.OpenDocumentFile(RENSALORPaths.path_RENSALOR_Template);
+            Document doctemp = docc.Application.OpenDocumentFile(FSKPaths.path_FSK_Template);
             FilteredElementCollector collector = new FilteredElementCollector(doctemp);
             IList<ElementId> viewSchedules = collector.OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>().Where(x => x.Name == sKey).Select(s => s.Id).ToList();
             if (viewSchedules.Count > 0) {

@@ -1,5 +1,5 @@
-using Polyline;
 using System;
+using KeycloakCsharpAuthLib;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -12,18 +12,12 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using Forms;
 using TaldeNix.Forms;
-using TaldeNix.Helper.MiniTools;
-using GSmartModels;
-using iMep;
 using Microsoft.Win32;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Threading;
-using TypesConnect;
-using static TaldeNix.Auth.KeyCloakSSO;
 
 #endregion
 

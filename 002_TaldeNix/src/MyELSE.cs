@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
-using TelraRo;
 
 namespace TaldeNix
 {
@@ -24,6 +23,7 @@ namespace TaldeNix
         public string FSK_ID_obozn;        //построитель->обозначение
         public FamilyInstance ModelFamInst;
         public int tip = 0; // или тип
+        public static class ELE_TYPE { public const int YZEL = 0; public const int GroupGS = 1; }
         public ElementId ModelFamInstId;
 
         public ElementId ShemaRoomId;

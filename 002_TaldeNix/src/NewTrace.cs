@@ -22,15 +22,15 @@ namespace TaldeNix
         /// new path is copied, then the prev chain of the matching tray is walked back and
         /// appended. If several paths hold it, the last match wins; null means no meeting.
         /// </summary>
-        internal static List<RENSALORCableTray> FilterWayToPanel(List<RENSALORCableTray> cur_path_plus_next, List<List<RENSALORCableTray>> work)
+        internal static List<FSKCableTray> FilterWayToPanel(List<FSKCableTray> cur_path_plus_next, List<List<FSKCableTray>> work)
         {
-            List<RENSALORCableTray> lastPath = null;
+            List<FSKCableTray> lastPath = null;
             var lastTray = cur_path_plus_next.Last();
             foreach (var path in work)
             {
                 var found = path.Find(x => x.cabtId == lastTray.cabtId);
                 if (found == null) continue;
-                lastPath = new List<RENSALORCableTray>(cur_path_plus_next);
+                lastPath = new List<FSKCableTray>(cur_path_plus_next);
                 // Walking starts from found.prev so the shared tray itself, already last in
                 // cur_path_plus_next, is not added twice.
                 for (var prev = found.prev; prev != null; prev = prev.prev)
@@ -44,9 +44,9 @@ namespace TaldeNix
         /// millimetres of the last element of curPath, excluding the path itself and anything
         /// already reached by any path in www, so the search never steps back.
         /// </summary>
-        internal static List<RENSALORCableTray> FilterNexts(Document doc2, List<RENSALORCableTray> curPath, List<List<RENSALORCableTray>> www, int nOutQty, double dist)
+        internal static List<FSKCableTray> FilterNexts(Document doc2, List<FSKCableTray> curPath, List<List<FSKCableTray>> www, int nOutQty, double dist)
         {
-            var resic = new List<RENSALORCableTray>();
+            var resic = new List<FSKCableTray>();
             var cab_tray_ids = curPath.Select(x => x.cabtId).ToList();
             Element e = curPath.Last().cabt;
             var cab_tray_Filter = new ElementClassFilter(typeof(Electrical.CableTray));
@@ -87,11 +87,11 @@ namespace TaldeNix
             var p2 = eeLine.GetEndPoint(1);
             nexts = nexts.Where(x => IsWay2NextGood(x, eeDir, p1, p2)).ToList();
             if (nexts.Count == 0) return resic;
-            var eventualy_trays = new List<RENSALORCableTray>();
+            var eventualy_trays = new List<FSKCableTray>();
             // With a single candidate the nOutQty limit is not applied.
             if (nexts.Count == 1) // Если один, то сразу даем
             {
-                eventualy_trays = nexts.Select(x => new RENSALORCableTray(x)).ToList();
+                eventualy_trays = nexts.Select(x => new FSKCableTray(x)).ToList();
             }
             else
             {
@@ -120,17 +120,17 @@ namespace TaldeNix
                 for (int nn = 0; nn < nOutQty && nn < eleme_dist.Count; nn++)
                 {
                     var (eleme, dist_0) = eleme_dist[nn];
-                    eventualy_trays.Add(new RENSALORCableTray(eleme));
+                    eventualy_trays.Add(new FSKCableTray(eleme));
                 }
             }
             //Отсекаем обратный путь
-            resic = new List<RENSALORCableTray>();
+            resic = new List<FSKCableTray>();
             // A candidate already present in any earlier path of the same side is dropped, which
             // keeps the breadth-first search from revisiting trays.
-            foreach (RENSALORCableTray ct in eventualy_trays)
+            foreach (FSKCableTray ct in eventualy_trays)
             {
                 bool canCont = true;
-                foreach (List<RENSALORCableTray> wayz in www)
+                foreach (List<FSKCableTray> wayz in www)
                     if (wayz.Find(x => x.cabtId == ct.cabtId) != null)
                     {
                         canCont = false;
@@ -180,7 +180,7 @@ namespace TaldeNix
         /// missing, and otherwise the result of the stop dialog. mustBeTrays, when given, lists ids
         /// that every accepted route has to contain.
         /// </summary>
-        public static (List<RENSALORCableTray>, MyELSE begElem, MyELSE endElem, int nRet) BuildTraceAuto(
+        public static (List<FSKCableTray>, MyELSE begElem, MyELSE endElem, int nRet) BuildTraceAuto(
             Document doc, MyELSE begElem, MyELSE endElem, int nNext_, double dist2Panel, double dist2Trays, List<ElementId> mustBeTrays = null)
         {
             // Every 30 seconds of searching the stop dialog is shown; the timer is reset when the
@@ -192,7 +192,7 @@ namespace TaldeNix
             int nRet = 0;
 
             //Панель начала
-            List<RENSALORCableTray> startWays = FilterLotkOnPanel(doc, begElem, dist2Panel);
+            List<FSKCableTray> startWays = FilterLotkOnPanel(doc, begElem, dist2Panel);
             // Codes 3 and 4 add up so both missing sides together give 7.
             if (startWays.Count == 0) nRet += 3;
 
@@ -203,11 +203,11 @@ namespace TaldeNix
                 // element origin is used as the search seed.
                 var bs = startWays.Select(v => (Helper.GetProjection(v.cabLine, begElem.origPoint, out _, true, true), v)).ToList();
                 var orbs = bs.OrderBy(x => x.Item1).ToList();
-                startWays = new List<RENSALORCableTray> { orbs[0].v };
+                startWays = new List<FSKCableTray> { orbs[0].v };
             }
 
             //Панель конца
-            List<RENSALORCableTray> endWays = FilterLotkOnPanel(doc, endElem, dist2Panel);
+            List<FSKCableTray> endWays = FilterLotkOnPanel(doc, endElem, dist2Panel);
             if (endWays.Count == 0) nRet += 4;
 
             if (nRet > 0) return (null, begElem, endElem, nRet);
@@ -215,45 +215,45 @@ namespace TaldeNix
             //Выбираем ближайший к конечному элементу
             var ds = endWays.Select(v => (Helper.GetProjection(v.cabLine, endElem.origPoint, out _, true, true), v)).ToList();
             var ords = ds.OrderBy(x => x.Item1).ToList();
-            endWays = new List<RENSALORCableTray> { ords[0].v };
+            endWays = new List<FSKCableTray> { ords[0].v };
 
-            foreach (RENSALORCableTray ctS in startWays)
+            foreach (FSKCableTray ctS in startWays)
             {
-                foreach (RENSALORCableTray ctE in endWays)
+                foreach (FSKCableTray ctE in endWays)
                 {
                     // If start and end share the same nearest tray, that single tray is the whole
                     // route.
                     if (ctS.cabtId == ctE.cabtId)
                     {
-                        return (new List<RENSALORCableTray> { ctE }, begElem, endElem, 0);
+                        return (new List<FSKCableTray> { ctE }, begElem, endElem, 0);
                     }
                 }
             }
 
             while (true)
             {
-                List<List<RENSALORCableTray>> wayToLotokBeg = new List<List<RENSALORCableTray>>();
-                List<List<RENSALORCableTray>> wayToLotokEnd = new List<List<RENSALORCableTray>>();
+                List<List<FSKCableTray>> wayToLotokBeg = new List<List<FSKCableTray>>();
+                List<List<FSKCableTray>> wayToLotokEnd = new List<List<FSKCableTray>>();
 
-                List<List<RENSALORCableTray>> wayToLotokBegAll = new List<List<RENSALORCableTray>>();
-                List<List<RENSALORCableTray>> wayToLotokEndAll = new List<List<RENSALORCableTray>>();
+                List<List<FSKCableTray>> wayToLotokBegAll = new List<List<FSKCableTray>>();
+                List<List<FSKCableTray>> wayToLotokEndAll = new List<List<FSKCableTray>>();
 
-                foreach (RENSALORCableTray ctbeg in startWays)
+                foreach (FSKCableTray ctbeg in startWays)
                 {
-                    wayToLotokBeg.Add(new List<RENSALORCableTray> { ctbeg });
-                    wayToLotokBegAll.Add(new List<RENSALORCableTray> { ctbeg });
+                    wayToLotokBeg.Add(new List<FSKCableTray> { ctbeg });
+                    wayToLotokBegAll.Add(new List<FSKCableTray> { ctbeg });
                 }
-                foreach (RENSALORCableTray ctend in endWays)
+                foreach (FSKCableTray ctend in endWays)
                 {
-                    wayToLotokEnd.Add(new List<RENSALORCableTray> { ctend });
-                    wayToLotokEndAll.Add(new List<RENSALORCableTray> { ctend });
+                    wayToLotokEnd.Add(new List<FSKCableTray> { ctend });
+                    wayToLotokEndAll.Add(new List<FSKCableTray> { ctend });
                 }
 
                 int step = 0;
                 int nDiv = 1;
                 var start = DateTime.Now;
                 int nAmount = 0;
-                List<RENSALORCableTray> resBeg = null;
+                List<FSKCableTray> resBeg = null;
                 // The search alternates one step from the start side and one from the end side per
                 // pass, each a breadth-first queue; a path is accepted as soon as its newest tray
                 // already appears in any path grown from the other side.
@@ -263,15 +263,15 @@ namespace TaldeNix
                     //Можно ли добавить следующий лоток. nOutQty - кол-во проходимых переходов
                     if (wayToLotokBeg.Count > 0)
                     {
-                        List<RENSALORCableTray> cur_path = wayToLotokBeg[0];
+                        List<FSKCableTray> cur_path = wayToLotokBeg[0];
                         wayToLotokBeg.RemoveAt(0);
-                        List<RENSALORCableTray> nexts = FilterNexts(doc, cur_path, wayToLotokBegAll, nOutQty, dist2Trays);
+                        List<FSKCableTray> nexts = FilterNexts(doc, cur_path, wayToLotokBegAll, nOutQty, dist2Trays);
 
                         if (nexts.Count > 0)
                         {
-                            foreach (RENSALORCableTray nt in nexts)
+                            foreach (FSKCableTray nt in nexts)
                             {
-                                var cur_path_plus_next = new List<RENSALORCableTray>(cur_path);
+                                var cur_path_plus_next = new List<FSKCableTray>(cur_path);
                                 var curLast = cur_path_plus_next.Last();
                                 // The prev link set here is what FilterWayToPanel later follows
                                 // back, so each tray object has to stay owned by a single path.
@@ -316,15 +316,15 @@ namespace TaldeNix
                     }
                     if (wayToLotokEnd.Count > 0)
                     {
-                        List<RENSALORCableTray> cur_path = wayToLotokEnd[0];
+                        List<FSKCableTray> cur_path = wayToLotokEnd[0];
                         wayToLotokEnd.RemoveAt(0);
-                        List<RENSALORCableTray> nexts = FilterNexts(doc, cur_path, wayToLotokEndAll, nOutQty, dist2Trays);
+                        List<FSKCableTray> nexts = FilterNexts(doc, cur_path, wayToLotokEndAll, nOutQty, dist2Trays);
 
                         if (nexts.Count > 0)
                         {
-                            foreach (RENSALORCableTray nt in nexts)
+                            foreach (FSKCableTray nt in nexts)
                             {
-                                var cur_path_plus_next = new List<RENSALORCableTray>(cur_path);
+                                var cur_path_plus_next = new List<FSKCableTray>(cur_path);
                                 var curLast = cur_path_plus_next.Last();
                                 curLast.nexts.Add(nt);
                                 nt.prev = curLast;
@@ -421,7 +421,7 @@ namespace TaldeNix
         /// element's box in the active view, trays first, each marked with the element as its start
         /// panel.
         /// </summary>
-        internal static List<RENSALORCableTray> FilterLotkOnPanel(Document doc2, MyELSE elsysPanel, double dist)
+        internal static List<FSKCableTray> FilterLotkOnPanel(Document doc2, MyELSE elsysPanel, double dist)
         {
             //Find around beg panel and end panel    
             Element element = elsysPanel.ModelFamInst;
@@ -436,11 +436,11 @@ namespace TaldeNix
 
             FilteredElementCollector collector2 = new FilteredElementCollector(doc2);
 
-            List<RENSALORCableTray> res1 = collector1.OfClass(typeof(Electrical.CableTray)).WherePasses(room_filter).Cast<Electrical.CableTray>()
-                .Select(x => { var tray = new RENSALORCableTray(x); tray.startPanel = elsysPanel; return tray; }).ToList();
+            List<FSKCableTray> res1 = collector1.OfClass(typeof(Electrical.CableTray)).WherePasses(room_filter).Cast<Electrical.CableTray>()
+                .Select(x => { var tray = new FSKCableTray(x); tray.startPanel = elsysPanel; return tray; }).ToList();
 
-            List<RENSALORCableTray> res2 = collector2.OfClass(typeof(Electrical.Conduit)).WherePasses(room_filter).Cast<Electrical.Conduit>()
-                .Select(x => { var tray = new RENSALORCableTray(x); tray.startPanel = elsysPanel; return tray; }).ToList();
+            List<FSKCableTray> res2 = collector2.OfClass(typeof(Electrical.Conduit)).WherePasses(room_filter).Cast<Electrical.Conduit>()
+                .Select(x => { var tray = new FSKCableTray(x); tray.startPanel = elsysPanel; return tray; }).ToList();
             res1.AddRange(res2);
 
             return res1;
@@ -688,7 +688,7 @@ namespace TaldeNix
             MyELSE begElem, ElementId FinishElem)
         {
             var resError = new List<(MyELSE, MyELSE)>();
-            var allProvs = new List<List<RENSALORCableTray>>();
+            var allProvs = new List<List<FSKCableTray>>();
 
             var start = DateTime.Now;
 
@@ -703,13 +703,13 @@ namespace TaldeNix
                 AdnRme.ProgressForm.nMin4ElemElem = -AdnRme.ProgressForm.nLen4ElemElem;
             }
 
-            var provs = new List<(List<RENSALORCableTray> a, MyELSE bme, MyELSE eme)>();
+            var provs = new List<(List<FSKCableTray> a, MyELSE bme, MyELSE eme)>();
 
             AdnRme.ProgressForm.nMin4ElemElem += AdnRme.ProgressForm.nLen4ElemElem;
             // A neighbour search distance of 500 mm is used here and the search starts with 4
             // candidates per step.
             var trout = BuildTraceAuto(doc, begElem, endElem, 4, RevitModel.low_dist200, 500d, null);
-            (List<RENSALORCableTray> acrs, MyELSE bme, MyELSE eme, int nError) = trout;
+            (List<FSKCableTray> acrs, MyELSE bme, MyELSE eme, int nError) = trout;
 
             if (nError == 3)
             {
@@ -739,7 +739,7 @@ namespace TaldeNix
 
             foreach (var prov in provs)
             {
-                List<RENSALORCableTray> trays = prov.a;
+                List<FSKCableTray> trays = prov.a;
                 MyELSE curPanel = prov.bme;
                 MyELSE endPanel = prov.eme;
 
@@ -820,7 +820,7 @@ namespace TaldeNix
                 if (eId == null) return 1;
                 elem = doc.GetElement(eId);
                 endFI = elem as FamilyInstance;
-                if (MyELSE.isRENSALORElem3(endFI)) break;
+                if (MyELSE.isFSKElem3(endFI)) break;
                 MessageBox.Show("Неверный выбор");
             }
 
@@ -856,10 +856,10 @@ namespace TaldeNix
             }
             else
             {
-                Helper.CSetGetParams.GetParamValue(endFI, RENSALORParams.LookupParams.rensalorLineName, out string sline);
+                Helper.CSetGetParams.GetParamValue(endFI, FSKParams.LookupParams.fskLineName, out string sline);
                 lineElems = circuitElem.nexts.FindAll(x =>
                 {
-                    Helper.CSetGetParams.GetParamValue(x.ModelFamInst, RENSALORParams.LookupParams.rensalorLineName, out string line);
+                    Helper.CSetGetParams.GetParamValue(x.ModelFamInst, FSKParams.LookupParams.fskLineName, out string line);
                     return line == sline;
                 }).Select(x => x.ModelFamInst).ToList();
 
@@ -881,7 +881,7 @@ namespace TaldeNix
                     List<FamilyInstance> korobki = PSHelper.GetKorobkiOnLevel(doc, levelName);
                     korobki = korobki.FindAll(x =>
                     {
-                        Helper.CSetGetParams.GetParamValue(x, RENSALORParams.LookupParams.rensalorLineName, out string line);
+                        Helper.CSetGetParams.GetParamValue(x, FSKParams.LookupParams.fskLineName, out string line);
                         if (line == sline) eCurFI = x;
                         // Boxes with an empty line name are kept as possible points as well; a box
                         // whose line matches becomes the start, later replaced by the first box
@@ -1031,7 +1031,7 @@ namespace TaldeNix
                     foreach (ModelProvod prov in allProvoda)
                     {
                         Tools.SetOboznNaim(prov.provFamInst, ParamsForCalc.cabTipKvart, sech);
-                        if (Helper.CSetGetParams.GetParam(prov.provFamInst, RENSALORParams.LookupParams.rensalorLineName, out Helper.parr))
+                        if (Helper.CSetGetParams.GetParam(prov.provFamInst, FSKParams.LookupParams.fskLineName, out Helper.parr))
                             Helper.parr.Set(circuitElem.CircuitNumber);
                     }
                     trn.Commit();
@@ -1128,7 +1128,7 @@ namespace TaldeNix
                                 nWork++;
                                 break;
                             }
-                            if (MyELSE.isRENSALORElem(elementCur, false))
+                            if (MyELSE.isFSKElem(elementCur, false))
                             {
                                 nWork = -1;
                                 Helper.SetColor(doc, new List<ElementId> { tempId }, okColor, null);
@@ -1158,7 +1158,7 @@ namespace TaldeNix
                             // targets of the current trace.
                             if (elementCur is FamilyInstance && !idPrevs.Contains(tempId)) continue;
 
-                            if (good || (elementCur is FamilyInstance fi && MyELSE.isRENSALORElem(fi, false)))
+                            if (good || (elementCur is FamilyInstance fi && MyELSE.isFSKElem(fi, false)))
                             {
                                 break;
                             }
@@ -1247,7 +1247,7 @@ namespace TaldeNix
                                     var fiw = doc.GetElement(itl) as FamilyInstance;
                                     if (nWork == -1) Tools.SetObozn(fiw, cabLinParams.tipCab);
                                     else Tools.SetOboznNaim(fiw, cabLinParams.tipCab, cabLinParams.sechCab);
-                                    Helper.CSetGetParams.SetParam(fiw as Element, RENSALORParams.LookupParams.rensalorLineName, cabLinParams.linName);
+                                    Helper.CSetGetParams.SetParam(fiw as Element, FSKParams.LookupParams.fskLineName, cabLinParams.linName);
                                 }
                                 tr.Commit();
                             }
@@ -1390,7 +1390,7 @@ namespace TaldeNix
                         if (tempId == null) return (eCur, eeCurr, eCB, NoErrors);
                         begIdCur = tempId;
                         elementCur = doc.GetElement(tempId);
-                        if (MyELSE.isRENSALORElem(elementCur as FamilyInstance, false))
+                        if (MyELSE.isFSKElem(elementCur as FamilyInstance, false))
                         {
                             evElemId = tempId;
                             Helper.SetColor(doc, tempId, new Color(255, 0, 255), null, 0);
@@ -1467,7 +1467,7 @@ namespace TaldeNix
                                     {
                                         if (!idsOnEtag.Contains(elementCur.Id) && !MyELSE.isKorobkaElem(elementCur, false) && elementCur.Id != eCB.Id)
                                             MessageBox.Show("Указанный элемент не входит в выбранную цепь");
-                                        else if (MyELSE.isRENSALORElem(elementCur, false))
+                                        else if (MyELSE.isFSKElem(elementCur, false))
                                         {
                                             nWork = -1;
                                             Helper.SetColor(doc, new List<ElementId> { tempId }, new Color(0, 255, 0), null);
@@ -1493,7 +1493,7 @@ namespace TaldeNix
                                 MessageBox.Show("Указанный элемент не входит в выбранную цепь");
                             else if (Helper.is_element_of_category(elementCur, BuiltInCategory.OST_CableTray)
                                 || Helper.is_element_of_category(elementCur, BuiltInCategory.OST_Conduit)
-                                || (elementCur is FamilyInstance fi2 && MyELSE.isRENSALORElem(fi2, false)))
+                                || (elementCur is FamilyInstance fi2 && MyELSE.isFSKElem(fi2, false)))
                             {
                                 nWork = 1;
                                 break;
@@ -1764,17 +1764,4 @@ namespace TaldeNix
         }
     }
 
-	public class TraceParams
-    {
-		public readonly string tipCab;
-		public readonly string sechCab;
-		public readonly string linName;
-
-		public TraceParams(string o, string n, string lin)
-        {
-			tipCab = o;
-			sechCab = n;
-			linName = lin;
-        }
-    }
 }

@@ -238,7 +238,7 @@ namespace TaldeNix
             // that must match their GS_IdOrig.
             var kvartelewithLineName444 = RevitModel.doc.GetElement(new ElementId(id2));
 
-            Helper.CSetGetParams.GetParamValue(kvartelewithLineName444, RENSALORParams.LookupParams.rensalorLineName, out string sline);
+            Helper.CSetGetParams.GetParamValue(kvartelewithLineName444, FSKParams.LookupParams.fskLineName, out string sline);
 
             var allkorobsWithAnyLineName = KorobsWithAnyLineName(RevitModel.doc);
             var sameLineFLs = KorobsWithLineNameAndRP(RevitModel.doc, allkorobsWithAnyLineName, sline, id1);
@@ -271,7 +271,7 @@ namespace TaldeNix
             var korobs44 = filteredElementCollector.OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(x =>
             {
                 if (MyELSE.isKorobka(x, false) == false) return false;
-                _ = Helper.CSetGetParams.GetParamValue(x, RENSALORParams.LookupParams.rensalorLineName, out string ss2);
+                _ = Helper.CSetGetParams.GetParamValue(x, FSKParams.LookupParams.fskLineName, out string ss2);
                 // Boxes with an empty line name, or with the parameter missing, are left out.
                 return ss2 != "";
             }
@@ -284,7 +284,7 @@ namespace TaldeNix
         {
             var l1 = KorobsWithAnyLineName.FindAll(x =>
             {
-                _ = Helper.CSetGetParams.GetParamValue(x, RENSALORParams.LookupParams.rensalorLineName, out string ss2);
+                _ = Helper.CSetGetParams.GetParamValue(x, FSKParams.LookupParams.fskLineName, out string ss2);
 
                 Helper.CSetGetParams.GetParamValue(x, "GS_IdOrig", out int orig);
 
@@ -304,7 +304,7 @@ namespace TaldeNix
             var all_podsvs = filteredElementCollectorLightingFixtures.Where(x =>
             {
                 // Fixtures without the line-name parameter are never counted for the riser.
-                if (Helper.CSetGetParams.GetParamValue(x, RENSALORParams.LookupParams.rensalorLineName, out string sline))
+                if (Helper.CSetGetParams.GetParamValue(x, FSKParams.LookupParams.fskLineName, out string sline))
                     return sline == st.lineName;
 
                 return false;
@@ -338,7 +338,7 @@ namespace TaldeNix
                 {
                     // The phase number is taken from the first matching fixture only. It stays 0
                     // when the level has no fixtures.
-                    Helper.CSetGetParams.GetParamValue(myPodsvs[0], RENSALORParams.LookupParams.gsNomerFazy, out korobka.nFazNumber);
+                    Helper.CSetGetParams.GetParamValue(myPodsvs[0], FSKParams.LookupParams.gsNomerFazy, out korobka.nFazNumber);
                 }
 
                 korobka.powerUstW = 0; 
@@ -346,10 +346,10 @@ namespace TaldeNix
 
                 myPodsvs.ForEach(x =>
                 {
-                    Helper.CSetGetParams.GetParam(x, RENSALORParams.LookupParams.gsUstanMoshn, out Helper.parr);
+                    Helper.CSetGetParams.GetParam(x, FSKParams.LookupParams.gsUstanMoshn, out Helper.parr);
 
                     if (Helper.parr == null && x as FamilyInstance is FamilyInstance fi)
-                        Helper.CSetGetParams.GetParam(fi.Symbol, RENSALORParams.LookupParams.gsUstanMoshn, out Helper.parr);
+                        Helper.CSetGetParams.GetParam(fi.Symbol, FSKParams.LookupParams.gsUstanMoshn, out Helper.parr);
 
                     if (Helper.parr != null)
                         korobka.powerUstW += Helper.parr.AsDouble() / PSParams.ValOnWatt;
@@ -427,12 +427,12 @@ namespace TaldeNix
                     {
                         Parameter parr;
 
-                        if (Helper.CSetGetParams.GetParam(item, RENSALORParams.LookupParams.gsTipCab, out parr))
+                        if (Helper.CSetGetParams.GetParam(item, FSKParams.LookupParams.gsTipCab, out parr))
                             parr.Set(tip == "не задано" ? "" : tip);
 
                         // The section is cleared based on tip, not sech, so an unset type clears
                         // both values.
-                        if (Helper.CSetGetParams.GetParam(item, RENSALORParams.LookupParams.gsSechCab, out parr))
+                        if (Helper.CSetGetParams.GetParam(item, FSKParams.LookupParams.gsSechCab, out parr))
                             parr.Set(tip == "не задано" ? "" : sech);
 
                         Tools.SetOboznNaim(item, tip == "не задано" ? "" : tip, tip == "не задано" ? "" : sech);
@@ -440,7 +440,7 @@ namespace TaldeNix
                         // A mass of "0" means no row was found, and the existing mass is left
                         // unchanged.
                         if (massa != "0")
-                            Helper.CSetGetParams.SetParam(item, RENSALORParams.LookupParams.gsMassaText, massa);
+                            Helper.CSetGetParams.SetParam(item, FSKParams.LookupParams.gsMassaText, massa);
                     }
                 }
 
@@ -688,7 +688,7 @@ namespace TaldeNix
 
             // A voltage below min_double is read as unset and replaced with 220 V, and the new
             // value is written back into me, so later calls see 220.
-            if (me.napryazhenieV < RENSALORParams.min_double) me.napryazhenieV = 220;
+            if (me.napryazhenieV < FSKParams.min_double) me.napryazhenieV = 220;
 
             // Current in amperes: kW is scaled to W, then divided by the phase factor, voltage and
             // cosFI. Example: 3.3 kW, one phase, 220 V, cosFI 1 gives 3300 / 1 / 220 / 1 = 15 A. A
@@ -774,7 +774,7 @@ namespace TaldeNix
                     classif = classif_orig;
                 else
                 {
-                    classif = Helper.CSetGetParams.GetClassifNagrValue(fi, RENSALORParams.LookupParams.gsClassifNagr);
+                    classif = Helper.CSetGetParams.GetClassifNagrValue(fi, FSKParams.LookupParams.gsClassifNagr);
                 }
 
                 return classif.Contains("Щит этажный распределительный") || classif.Contains("Этажный распределительный щит");
@@ -785,7 +785,7 @@ namespace TaldeNix
                 if (fi == null)
                     classif = classif_orig;
                 else
-                    classif = Helper.CSetGetParams.GetClassifNagrValue(fi, RENSALORParams.LookupParams.gsClassifNagr);
+                    classif = Helper.CSetGetParams.GetClassifNagrValue(fi, FSKParams.LookupParams.gsClassifNagr);
 
                 return classif.Contains("Щит квартирный") || classif.Contains("Квартирный щит");
             }

@@ -1,10 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
-using FSKParams;
+using static TaldeNix.FSKParams;
 using TaldeNix;
-using TaldeNix.Cable;
-using Helper;
+using static TaldeNix.Helper;
 using System;
 using System.Collections;
 using System.Collections.Generic;

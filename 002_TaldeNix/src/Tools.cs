@@ -6,8 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using _RDBApp = Autodesk.Revit.ApplicationServices.Application;
 
-using RENSALORParams = GS.Parameters.Parameters;
-using static Helper;
+using static TaldeNix.Helper;
 
 namespace TaldeNix
 {
@@ -59,24 +58,24 @@ namespace TaldeNix
         {
             // Each parameter is written only when the lookup finds it; a missing parameter is
             // skipped silently.
-            if (CSetGetParams.GetParam(fi, RENSALORParams.LookupParams.gsTipCab, out parr)) parr.Set(obozn);
+            if (CSetGetParams.GetParam(fi, FSKParams.LookupParams.gsTipCab, out parr)) parr.Set(obozn);
             // The unit is always written as metres alongside the cable type.
-            if (CSetGetParams.GetParam(fi, RENSALORParams.LookupParams.gsEdIsm, out parr)) parr.Set("м");
+            if (CSetGetParams.GetParam(fi, FSKParams.LookupParams.gsEdIsm, out parr)) parr.Set("м");
         }
 
         public static void SetNaim(FamilyInstance fi, string naim)
         {
-            if (CSetGetParams.GetParam(fi, RENSALORParams.LookupParams.gsSechCab, out parr)) parr.Set(naim);
-            if (CSetGetParams.GetParam(fi, RENSALORParams.LookupParams.gsEdIsm, out parr)) parr.Set("м");
+            if (CSetGetParams.GetParam(fi, FSKParams.LookupParams.gsSechCab, out parr)) parr.Set(naim);
+            if (CSetGetParams.GetParam(fi, FSKParams.LookupParams.gsEdIsm, out parr)) parr.Set("м");
         }
 
         public static void SetOboznNaim(FamilyInstance fi, string obozn, string naim)
         {
             // Writes type, cross-section and unit in one call; each write is independent of the
             // others.
-            if (CSetGetParams.GetParam(fi, RENSALORParams.LookupParams.gsTipCab, out parr)) parr.Set(obozn);
-            if (CSetGetParams.GetParam(fi, RENSALORParams.LookupParams.gsSechCab, out parr)) parr.Set(naim);
-            if (CSetGetParams.GetParam(fi, RENSALORParams.LookupParams.gsEdIsm, out parr)) parr.Set("м");
+            if (CSetGetParams.GetParam(fi, FSKParams.LookupParams.gsTipCab, out parr)) parr.Set(obozn);
+            if (CSetGetParams.GetParam(fi, FSKParams.LookupParams.gsSechCab, out parr)) parr.Set(naim);
+            if (CSetGetParams.GetParam(fi, FSKParams.LookupParams.gsEdIsm, out parr)) parr.Set("м");
         }
 
     }

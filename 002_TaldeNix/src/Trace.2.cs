@@ -3,8 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using GS.Schema;
-using TelraRoCore;
 using TaldeNix;
 using System;
 using System.Collections.Generic;

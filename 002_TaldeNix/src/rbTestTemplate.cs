@@ -40,6 +40,9 @@ namespace TaldeNix
             id = id_;
         }
     }
+
+    /// <summary>Отрезок границы помещения (GetBoundaries).</summary>
+    public class Segment { }
 }
 
 namespace TaldeNix

@@ -2,7 +2,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
-using TaldeNix.Helper;
+using static TaldeNix.Helper;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using G_SMART;
 using System;
 using System.Collections.Generic;
 using System.Security.Permissions;

@@ -9,11 +9,11 @@ using Newtonsoft.Json;
 namespace KeycloakCsharpAuthLib
 {
     [Obsolete]
-    public class FentavioDotNetAuthService
+    public class FentavioAuthServiceBouncyCastle : IFentavioAuthService
     {
         private IConfig _config;
         private RestClient client;
-        public FentavioDotNetAuthService(IConfig config)
+        public FentavioAuthServiceBouncyCastle(IConfig config)
         {
             _config = config;
             client = new RestClient(_config.host);
@@ -101,7 +101,7 @@ namespace KeycloakCsharpAuthLib
 
         }
 
-        public async Task<FentavioTokenContainer> RefreshDeviceToken(string refresh_token, CancellationToken cToken)
+        public async Task<FentavioTokenContainer> RefreshDeviceToken(string refresh_token, CancellationToken cToken = default(CancellationToken))
         {
             if (refresh_token == null || refresh_token == "")
             {
@@ -135,6 +135,40 @@ namespace KeycloakCsharpAuthLib
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Exchanges the access token for one that carries the user's permissions (the realm's
+        /// UMA ticket grant for this client).
+        /// </summary>
+        public async Task<FentavioTokenContainer> GetDetailsToken(string access_token)
+        {
+            RestRequest req = new RestRequest("/auth/realms/" + _config.realm + "/protocol/openid-connect/token", Method.POST);
+            req.AddHeader("Content-Type", "application/x-www-form-urlencoded");
+            req.AddHeader("Authorization", "Bearer " + access_token);
+            req.AddParameter("grant_type", "urn:ietf:params:oauth:grant-type:uma-ticket", ParameterType.GetOrPost);
+            req.AddParameter("audience", _config.client_id, ParameterType.GetOrPost);
+            var res = await client.ExecuteAsync(req);
+            if (res.StatusCode == HttpStatusCode.OK)
+            {
+                return JsonConvert.DeserializeObject<FentavioTokenContainer>(res.Content);
+            }
+            if (res.StatusCode == 0) throw res.ErrorException;
+            throw new Exception(String.Format("Not Able to get token details. Server status code: {0}", res.StatusCode));
+        }
+
+        /// <summary>
+        /// Ends the user's session on the server for this refresh token.
+        /// </summary>
+        public async Task Logout(string refresh_token)
+        {
+            RestRequest req = new RestRequest("/auth/realms/" + _config.realm + "/protocol/openid-connect/logout", Method.POST);
+            req.AddHeader("Content-Type", "application/x-www-form-urlencoded");
+            req.AddParameter("refresh_token", refresh_token, ParameterType.GetOrPost);
+            req.AddParameter("client_id", _config.client_id, ParameterType.GetOrPost);
+            req.AddParameter("client_secret", _config.secret, ParameterType.GetOrPost);
+            var res = await client.ExecuteAsync(req);
+            if (res.StatusCode == 0) throw res.ErrorException;
         }
 
         private bool PingHost(string nameOrAddress)

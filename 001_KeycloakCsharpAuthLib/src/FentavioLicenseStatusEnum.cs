@@ -1,0 +1,13 @@
+namespace KeycloakCsharpAuthLib
+{
+    public enum FentavioLicenseStatusEnum
+    {
+        Success,
+        AccessDeclined,
+        LicenseServerUnavailable,
+        TokenContainerRequired,
+        UserWebPageAuthorizationRequired,
+        WebFormManualOpenRequired,
+        TokenContainerExpired
+    }
+}
