@@ -40,7 +40,7 @@ namespace TaldeNix
             public bool fromRP;  // линия первого уровня (от РП)
             public string tip = "";   // "0f" - линия стояка этажных щитов
             public List<MyELSE> floorPanels;  // этажные щиты стояка
-            public List<(MyELSE, List<MyELSE>)> roomPanels4FloorPanel;  // щиты стояка и их потребители
+            public List<(MyELSE, List<MyELSE>)> roomPanels4FloorPanel = new List<(MyELSE, List<MyELSE>)>();  // щиты стояка и их потребители
             public int rowIndex = -1;
         }
 
@@ -125,7 +125,7 @@ namespace TaldeNix
             trs.Add(row);
             return row;
         }
-    
+
         /// <summary>
         /// Строит выбранные в форме линии вручную (NewTrace.DrawWiresManual_Elem2Elem); у линий стояков
         /// этажных щитов ставит сжимы на вертикальный провод и провода от сжимов к щитам
@@ -135,8 +135,8 @@ namespace TaldeNix
             foreach (TraceParams tp in traces)
             {
                 // в сечении из грида - код строки справочника ("+" - само сечение)
-                var tbl = KeySpecif.dataTables.Find(x => x.TableName == tp.tipCab);
-                var rowSech = tbl?.Rows.Cast<System.Data.DataRow>().FirstOrDefault(x => (string)x["Code"] == tp.sechCab);
+                var tbl = KeySpecif.dataTables.Find(x => x.TableName == tp.tipCab) ?? KeySpecif.dataTable0;
+                var rowSech = tbl.Rows.Cast<System.Data.DataRow>().FirstOrDefault(x => (string)x["Code"] == tp.sechCab);
                 if (rowSech != null) tp.sechCab = (string)rowSech["Tip"];
                 var (ids, _, _) = NewTrace.DrawWiresManual_Elem2Elem(RevitModel.uidoc, tp.fi1, tp.fi2, tp);
                 if (ids == null) break;

@@ -46,9 +46,9 @@ namespace TaldeNix
         }
 
         /// <summary>
-        /// Автоматически (по лоткам, NewTrace.BuildTraceAutoNew) строит nProvs проводов от этажного щита
-        /// к квартирным щитам схемы без проводов. Щиты модели связаны со схемой по GS_ID = GS_Обозначение
-        /// символа "Щит квартирный"
+        /// Автоматически (по лоткам, NewTrace.BuildTraceAutoNew) строит nProvs проводов от питающего
+        /// (этажного) щита к квартирным щитам схемы, к которым их еще нет. Щиты модели связаны со
+        /// схемой по GS_ID = GS_Обозначение символа "Щит квартирный"
         /// </summary>
         public DrawProvodaResult DrawWires4ShemaRoomPanel(UIDocument uidoc, View psview, int nProvs)
         {
@@ -64,9 +64,11 @@ namespace TaldeNix
                 MessageBox.Show("Квартирные щиты схемы не найдены в модели");
                 return DrawProvodaResult.Fail;
             }
-            var withProvs = ModelProvod.GetGS_IDsOfElemsWithProvoda(doc, rooms.Select(x => x.Id).ToList());
-            rooms = rooms.FindAll(x => { Helper.CSetGetParams.GetParamValue(x, FSKParams.LookupParams.fskID, out string id); return !withProvs.Contains(id); });
-            if (rooms.Count == 0)
+            // щиты, к которым от питающего щита провода еще не проложены
+            var provs = ModelProvod.GetAllProvodaInModelIds(doc);
+            var todo = rooms.Select(x => new MyELSE(x)).Select(me => (me, floor: me.electricalSystem?.BaseEquipment))
+                .Where(x => x.floor == null || ModelProvod.GetProvsWithBegEndIds(provs, x.floor.Id.IntegerValue, x.me.ModelId_int, true).Count == 0).ToList();
+            if (todo.Count == 0)
             {
                 MessageBox.Show("Провода ко всем квартирным щитам схемы уже построены");
                 return DrawProvodaResult.ProvodaOK;
@@ -75,26 +77,24 @@ namespace TaldeNix
             // поиск лотков идет по габаритам элементов на активном виде - нужен 3D вид
             uidoc.ActiveView = Helper.Get3DView(doc);
             var errs = new List<string>();
-            foreach (FamilyInstance room in rooms)
+            foreach (var (me, floor) in todo)
             {
-                var roomME = new MyELSE(room);
-                FamilyInstance floorPanel = roomME.electricalSystem?.BaseEquipment;
-                var fis = floorPanel == null ? new List<FamilyInstance>() : NewTrace.BuildTraceAutoNew(doc, nProvs, new MyELSE(floorPanel), room.Id).Item2;
+                var fis = floor == null ? new List<FamilyInstance>() : NewTrace.BuildTraceAutoNew(doc, nProvs, new MyELSE(floor), me.ModelFamInstId).Item2;
                 if (fis.Count == 0)
                 {
-                    errs.Add(roomME.FSK_ID_obozn);
+                    errs.Add(me.FSK_ID_obozn);
                     continue;
                 }
                 using (Transaction t = new Transaction(doc, "provoda shema"))
                 {
                     t.Start();
-                    fis.ForEach(x => Helper.CSetGetParams.SetParam(x, FSKParams.LookupParams.fskLineName, roomME.LineName));
+                    fis.ForEach(x => Helper.CSetGetParams.SetParam(x, FSKParams.LookupParams.fskLineName, me.LineName));
                     t.Commit();
                 }
             }
             uidoc.ActiveView = psview;
             if (errs.Count > 0) MessageBox.Show("Провода не построены к щитам: " + string.Join(", ", errs));
-            return errs.Count == rooms.Count ? DrawProvodaResult.Fail : DrawProvodaResult.Postroeny;
+            return errs.Count == todo.Count ? DrawProvodaResult.Fail : DrawProvodaResult.Postroeny;
         }
     }
 }

@@ -5,17 +5,14 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementId : IComparable<ElementId>
+    public class ElementId
     {
         public int IntegerValue { get; }
         public ElementId(int id) { IntegerValue = id; }
-        public ElementId(BuiltInCategory c) { IntegerValue = (int)c; }
-        public ElementId(BuiltInParameter p) { IntegerValue = (int)p; }
         public static ElementId InvalidElementId => new ElementId(-1);
         public override bool Equals(object o) => o is ElementId e && e.IntegerValue == IntegerValue;
         public override int GetHashCode() => IntegerValue;
         public override string ToString() => IntegerValue.ToString();
-        public int CompareTo(ElementId o) => IntegerValue.CompareTo(o.IntegerValue);
         public static bool operator ==(ElementId a, ElementId b) => ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
     }
@@ -33,7 +30,7 @@ namespace Autodesk.Revit.DB
     {
         public ElementId Id { get; }
         public string Name { get; }
-        internal Category(BuiltInCategory c) { Id = new ElementId(c); Name = names.TryGetValue(c, out var n) ? n : c.ToString().Substring(4); }
+        internal Category(BuiltInCategory c) { Id = new ElementId((int)c); Name = names.TryGetValue(c, out var n) ? n : c.ToString().Substring(4); }
         static readonly Dictionary<BuiltInCategory, string> names = new Dictionary<BuiltInCategory, string> {
             { BuiltInCategory.OST_ElectricalEquipment, "Электрооборудование" }, { BuiltInCategory.OST_ElectricalFixtures, "Электрические приборы" },
             { BuiltInCategory.OST_LightingFixtures, "Осветительные приборы" }, { BuiltInCategory.OST_LightingDevices, "Выключатели" },
@@ -132,7 +129,6 @@ namespace Autodesk.Revit.DB
 
     public class ElementType : Element
     {
-        public string FamilyName { get; internal set; } = "";
         // копия типа с новым именем и теми же параметрами
         public ElementType Duplicate(string name)
         {
@@ -153,6 +149,7 @@ namespace Autodesk.Revit.DB
     {
         internal ElementId familyId; internal List<Connector> connectors;
         public Family Family => doc.GetElement(familyId) as Family;
+        public string FamilyName => Family?.Name ?? "";
         public bool IsActive { get; private set; }
         public void Activate() { IsActive = true; }
     }

@@ -23,7 +23,13 @@ namespace Autodesk.Revit.UI
         public ApplicationServices.Application Application { get; }
         public UIApplication(ApplicationServices.Application app) { Application = app; if (host == null) host = this; }
         public UIDocument ActiveUIDocument => Application.active == null ? null : UIDocument.Of(Application.active);
-        public UIDocument OpenAndActivateDocument(string path) { Application.active = Application.OpenDocumentFile(path); return ActiveUIDocument; }
+        // открытый документ становится активным, его активный вид - тоже (с событием ViewActivated)
+        public UIDocument OpenAndActivateDocument(string path)
+        {
+            var d = Application.active = Application.OpenDocumentFile(path);
+            if (d.activeView != null) UIControlledApplication.current?.OnViewActivated(d, d.activeView);
+            return ActiveUIDocument;
+        }
     }
 
     public class UIView
@@ -130,7 +136,12 @@ namespace Autodesk.Revit.UI
             var r = new RibbonPanel(name); ps.Add(r); return r;
         }
         public List<RibbonPanel> GetRibbonPanels(string tab) => tabs[tab].ToList();
-        internal void OnViewActivated(Document d, View cur) => ViewActivated?.Invoke(this, new Events.ViewActivatedEventArgs(d, cur));
+        // исключение обработчика хост показывает, а не передаёт дальше
+        internal void OnViewActivated(Document d, View cur)
+        {
+            try { ViewActivated?.Invoke(this, new Events.ViewActivatedEventArgs(d, cur)); }
+            catch (Exception ex) { Console.WriteLine("ViewActivated handler failed: " + ex.GetType().Name + ": " + ex.Message); }
+        }
     }
 }
 

@@ -80,7 +80,7 @@ namespace Autodesk.Revit.DB
         {
             int n = doc.elements.Values.OfType<ViewSheet>().Count() + 1;
             var s = doc.Add(new ViewSheet { ViewType = ViewType.DrawingSheet, name = "Лист " + n, SheetNumber = n.ToString(), Category = new Category(BuiltInCategory.OST_Sheets) });
-            if (doc.GetElement(titleBlockTypeId) is FamilySymbol tb) { tb.Activate(); doc.Create.NewFamilyInstance(XYZ.Zero, tb, s); }
+            if (doc.GetElement(titleBlockTypeId) is FamilySymbol tb) doc.Create.NewFamilyInstance(XYZ.Zero, tb, s);
             return s;
         }
     }

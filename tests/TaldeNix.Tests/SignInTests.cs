@@ -15,8 +15,8 @@ namespace TaldeNix.Tests
     [Collection("host")]
     public class SignInTests
     {
-        private readonly AuthFixture fx;
-        public SignInTests(AuthFixture fx) { this.fx = fx; }
+        private readonly HostFixture fx;
+        public SignInTests(HostFixture fx) { this.fx = fx; }
 
         [Fact]
         public async Task SignInAgainstRefusingServerEndsRefused()

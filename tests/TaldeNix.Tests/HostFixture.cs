@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using KeycloakCsharpAuthLib;
 using LicenceServer;
 using Xunit;
@@ -9,27 +8,30 @@ using Xunit;
 namespace TaldeNix.Tests
 {
     /// <summary>
-    /// One process holds one sign-in controller (a singleton that takes its config once), so all tests share it.
-    /// The refusing licence server runs on this machine; the user's files go to a temporary folder.
+    /// The host started once for all tests, as the host example does: the refusing licence server on this machine,
+    /// the data folder of the repository, the user's files in a temporary folder. The sign-in controller is a
+    /// singleton that takes its config once, so every test shares this start.
     /// </summary>
-    public class AuthFixture : IDisposable
+    public class HostFixture : IDisposable
     {
         public readonly RefusingServer Server;
-        public readonly string ConfigHome;
+        public readonly string Repo, ConfigHome;
         public readonly List<FentavioLicenseStatusEnum> Events = new List<FentavioLicenseStatusEnum>();
         public FentavioAuthController Controller => FentavioAuthController.GetInstance();
 
-        public AuthFixture()
+        public HostFixture()
         {
+            Repo = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(Repo, "TaldeNix.sln"))) Repo = Path.GetDirectoryName(Repo);
             ConfigHome = Path.Combine(Path.GetTempPath(), "telraro-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(ConfigHome);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+            Environment.SetEnvironmentVariable("TELRARO_DATA", Path.Combine(Repo, "002_TaldeNix", "G-SMART") + Path.DirectorySeparatorChar);
             Server = new RefusingServer(18000 + new Random().Next(1000));
             Environment.SetEnvironmentVariable("TELRARO_AUTH_HOST", Server.Address);
-            // Recorded first, before the add-in's own callback is attached.
+            // Recorded first, before the add-in's own callback is attached at the start.
             Controller.AuthorizationEvent += (s, e) => { lock (Events) Events.Add(e.status); };
-            var config = new ClientConfig { scope = "openid", secret = "s", client_id = "c", realm = "dalnotia", host = Server.Address, TryDelay = 10, maxAttempts = 3, certificate = "" };
-            Controller.SetConfig(config).SetService(new FentavioAuthServiceBouncyCastle(config)).SetCancellationToken(new CancellationTokenSource().Token);
+            RevitHost.Host.Start();
         }
 
         public string RefreshFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "fentavio", "refresh.cfg");
@@ -38,5 +40,5 @@ namespace TaldeNix.Tests
     }
 
     [CollectionDefinition("host")]
-    public class HostCollection : ICollectionFixture<AuthFixture> { }
+    public class HostCollection : ICollectionFixture<HostFixture> { }
 }
