@@ -14,7 +14,11 @@ namespace Autodesk.Revit.DB
           "activeView": 10,           id of the view that is active when the model is opened
           "elements": [ { "id": 1, "class": "<class>", "name": "...", ...fields below... } ],
           "bindings": [ { "name": "GS_X", "type": "Text", "instance": true, "categories": ["OST_ElectricalEquipment"], "guid": "...", "group": "PG_DATA" } ],
+                                      project parameters (each becomes a ParameterElement; elements and types of the categories get it)
           "picks": [ { "ids": [4] }, { "point": [1, 2, 0] }, { "link": 13, "ids": [5] }, { "ids": [4], "face": 3 } ]
+                                      scripted answers to PickObject (first id), PickObjects (all ids), PickPoint (point);
+                                      "link": a RevitLinkInstance id, then ids are in the linked model; "face": index of a box face
+                                      (0 bottom, 1 top, 2 -X, 3 +X, 4 -Y, 5 +Y). Tests may add more with Document.Picks.Enqueue.
         }
         Element fields (all optional but "id" and "class"):
           "category": "OST_LightingFixtures"      built-in category name (a symbol or instance takes its family's when absent)
@@ -34,7 +38,8 @@ namespace Autodesk.Revit.DB
           "parameter", ...] (a key schedule: its keys are the elements with "view" = the schedule's id, class Element); ViewFamilyType "viewFamily";
           ElectricalSystem "base": id, "elements": [ids], "circuitNumber", "poles", "hot", "runs", "voltage", "powerFactor";
           RevitLinkType "path" (relative to the model file); FillPatternElement "solid"; TextNote "text";
-          FamilyInstance, CableTray, Conduit, Duct, Wall, Floor, Ceiling, TextNoteType, SketchPlane, DetailLine, ModelLine: common fields only.
+          FamilyInstance, AnnotationSymbol, CableTray, Conduit, Duct, Pipe, Floor, Ceiling, TextNoteType (gets TEXT_SIZE, TEXT_STYLE_BOLD when absent),
+          ElectricalLoadClassification, RevitLinkInstance ("point" places the link), SketchPlane, DetailLine, ModelLine, Element: common fields only.
     */
     public static class ModelFile
     {

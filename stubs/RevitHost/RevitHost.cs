@@ -44,7 +44,7 @@ namespace RevitHost
 
         /// <summary>
         /// The steps of App.OnStartup that need no WPF, through the add-in's own members and in its order: data paths, the
-        /// ribbon panels that the commands switch (App's tab and panel names, no images), the view hook, the level colours,
+        /// ribbon panels and buttons that the commands switch (App's names, no images), the view hook, the level colours,
         /// the sign-in (which disables the panels until the licence server confirms the user) and the parameter map.
         /// </summary>
         public static void StartWithoutWpf(UIControlledApplication application)
@@ -56,6 +56,8 @@ namespace RevitHost
             TaldeNix.App.ribPanelPrincShema = application.CreateRibbonPanel("TELRARO", "Принципиальная схема и расчет");
             TaldeNix.App.ribPanelDraw = application.CreateRibbonPanel("TELRARO", "Построения и подбор сечений");
             TaldeNix.App.ribPanelOther = application.CreateRibbonPanel("TELRARO", "Дополнительно");
+            TaldeNix.App.RibPushButtons.pb1ProvInLotok = TaldeNix.App.ribPanelOther.AddItem(new PushButtonData("rensalor_lotok", "Сечение\nпо лотку", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbLotok")) as PushButton;
+            TaldeNix.App.RibPushButtons.pbDelTr = TaldeNix.App.ribPanelOther.AddItem(new PushButtonData("rensalor_delTrPanel", "Удалить\nтрассы", FSKPaths.thisAssemblyPathAndName, "TaldeNix.rbDelTrace")) as PushButton;
             TaldeNix.App.deltrRibbonPanel = application.CreateRibbonPanel("TELRARO", "Удаление трассы");
             TaldeNix.App.deltrRibbonPanel.Visible = false;
             application.ViewActivated += SettingProject.OnViewActivated;
