@@ -34,6 +34,14 @@ namespace TaldeNix.Tests
             RevitHost.Host.Start();
         }
 
+        /// <summary>Opens a copy of a test model (tests/TaldeNix.Tests/Models/name) as the active document.</summary>
+        public Autodesk.Revit.DB.Document Open(string model)
+        {
+            string copy = Path.Combine(ConfigHome, Guid.NewGuid().ToString("N") + "_" + model);
+            File.Copy(Path.Combine(Repo, "tests", "TaldeNix.Tests", "Models", model), copy);
+            return RevitHost.Host.UIApp.OpenAndActivateDocument(copy).Document;
+        }
+
         public string RefreshFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "fentavio", "refresh.cfg");
 
         public void Dispose() { Server.Dispose(); }

@@ -14,7 +14,7 @@ namespace TaldeNix.Tests
     public class StartTests
     {
         private readonly HostFixture fx;
-        public StartTests(HostFixture fx) { this.fx = fx; Host.UIApp.OpenAndActivateDocument(Path.Combine(fx.Repo, "tests", "TaldeNix.Tests", "Models", "plan.json")); }
+        public StartTests(HostFixture fx) { this.fx = fx; fx.Open("plan.json"); }
 
         [Fact]
         public void StartWithRefusingServerLeavesPanelsDisabled()
