@@ -104,8 +104,8 @@ namespace TaldeNix
 
         /// <summary>
         /// Линия щита по цепи: нагрузка - сумма установленных мощностей ее элементов; классификация,
-        /// маркировка (имя линии, иначе номер цепи) - по первому элементу; марка и сечение - провода,
-        /// подключенного к ее элементу; длина участка - по трассе от щита.
+        /// маркировка (имя линии, иначе номер цепи) - по первому элементу; марка и сечение - провода, по
+        /// трассе от щита (cur2nexts) приходящего к ее элементу; длина участка - по той же трассе.
         /// </summary>
         static COneLineShema.BasePanel.Comp NewComp(MyELSE panel, MyELSE circuit, List<COneLineShema.CalcOLShema.cur2next> cur2nexts)
         {
@@ -129,11 +129,11 @@ namespace TaldeNix
                 polusQty_s = circuit.sGSPolusQty
             };
             List<int> ids = circuit.nexts.Select(x => x.ModelId_int).ToList();
-            int w = allProvs_bid_eid_InModel.FindIndex(x => ids.Contains(x.Item2) || ids.Contains(x.Item3));
-            if (w != -1)
+            COneLineShema.CalcOLShema.nextProvs toComp = cur2nexts.SelectMany(x => x.aa).FirstOrDefault(x => ids.Contains(x.idnext));
+            if (toComp != null)
             {
-                Helper.CSetGetParams.GetParamValue(allProvs_bid_eid_InModel[w].Item1, FSKParams.LookupParams.gsTipCab, out comp.provtip);
-                Helper.CSetGetParams.GetParamValue(allProvs_bid_eid_InModel[w].Item1, FSKParams.LookupParams.gsSechCab, out comp.provsech);
+                Helper.CSetGetParams.GetParamValue(toComp.provstonext[0], FSKParams.LookupParams.gsTipCab, out comp.provtip);
+                Helper.CSetGetParams.GetParamValue(toComp.provstonext[0], FSKParams.LookupParams.gsSechCab, out comp.provsech);
             }
             comp.lenUchast = COneLineShema.CalcOLShema.CalcLenUchast2(comp, cur2nexts);
             return comp;

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace TaldeNix.Tests
@@ -18,6 +20,21 @@ namespace TaldeNix.Tests
                 act(f);
             };
             timer.Start();
+        }
+
+        /// <summary>Answers every message box (Mono's MessageBoxForm) until disposed: keeps its text and clicks the button of that text.</summary>
+        public static IDisposable Messages(List<string> texts, string button = "OK")
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == "MessageBoxForm");
+                if (f == null) return;
+                texts.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f));
+                f.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
+            };
+            timer.Start();
+            return timer;
         }
 
         public static void Click(Form f, string button) => ((Button)f.Controls.Find(button, true).Single()).PerformClick();
