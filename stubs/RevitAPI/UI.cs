@@ -166,7 +166,7 @@ namespace Autodesk.Revit.UI.Selection
         internal Selection(Document d) { doc = d; }
         public bool IsValidObject => doc.Application.documents.Contains(doc);
         public ICollection<ElementId> GetElementIds() => sel.ToList();
-        public void SetElementIds(ICollection<ElementId> ids) { sel = ids.ToList(); }
+        public void SetElementIds(ICollection<ElementId> ids) { sel = ids.Where(i => doc.GetElement(i) != null).ToList(); } // InvalidElementId selects nothing
         ScriptedPick Next()
         {
             if (doc.Picks.Count == 0) throw new Exceptions.OperationCanceledException("The user aborted the pick operation.");
