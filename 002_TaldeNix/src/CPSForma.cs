@@ -1169,7 +1169,7 @@ namespace TaldeNix
                 int cnt = curOrder.Count();
                 for (int i = 0; i < cnt; i++)
                 {
-                    MyELSE mel = FormData.RevitStructWithoutCirc[curOrder[i]];
+                    MyELSE mel = rps[curOrder[i]];
                     string oboz = mel.FSK_ID_obozn;
                     int res = mel.nReserv;
                     dlg.dataGridView1.Rows.Add(new object[] { oboz, res });

@@ -290,7 +290,7 @@ namespace TaldeNix
                     using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                     {
                         t.Start();
-                        st.myELSEs.ForEach(x => Helper.CSetGetParams.SetParam(x.ModelFamInst, FSKParams.LookupParams.fskLineName, st.lineName));
+                        st.myELSEs.ForEach(x => { Helper.CSetGetParams.SetParam(x.ModelFamInst, FSKParams.LookupParams.fskLineName, st.lineName); x.LineName = st.lineName; });
                         t.Commit();
                     }
                 }

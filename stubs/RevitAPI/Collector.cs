@@ -15,7 +15,7 @@ namespace Autodesk.Revit.DB
     public class ElementCategoryFilter : ElementFilter
     {
         readonly int c; public ElementCategoryFilter(BuiltInCategory c) { this.c = (int)c; }
-        internal override bool Passes(Element e) => e.Category?.Id.IntegerValue == c;
+        internal override bool Passes(Element e) => !(e is Family) && e.Category?.Id.IntegerValue == c; // a family itself has no category (only FamilyCategory)
     }
     public class LogicalOrFilter : ElementFilter
     {

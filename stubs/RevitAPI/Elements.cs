@@ -144,6 +144,7 @@ namespace Autodesk.Revit.DB
         public FamilyPlacementType FamilyPlacementType { get; internal set; } = FamilyPlacementType.OneLevelBased;
         // параметры экземпляра по умолчанию (из файла семейства)
         internal List<Parameter> instParms = new List<Parameter>();
+        internal string source; // текст файла, из которого семейство загружено
     }
     public class FamilySymbol : ElementType
     {

@@ -209,11 +209,22 @@ namespace Autodesk.Revit.DB
             if (u < -1e-9 || u > w + 1e-9 || v < -1e-9 || v > h + 1e-9) return null;
             return new IntersectionResult { XYZPoint = Evaluate(new UV(u, v)), Distance = Math.Abs(d.DotProduct(FaceNormal)) };
         }
+        // контур грани от левого нижнего угла; проёмы - боксы экземпляров, размещённых на стене: проём от низа грани - вырез
+        // в нижней кромке, остальные - внутренние контуры (s - вдоль грани, t - вверх)
         public override IList<CurveLoop> GetEdgesAsCurveLoops()
         {
-            XYZ a = Origin, b = Evaluate(new UV(w, 0)), c = Evaluate(new UV(w, h)), e = Evaluate(new UV(0, h));
-            var loop = new CurveLoop(); loop.curves.AddRange(new[] { Line.CreateBound(a, b), Line.CreateBound(b, c), Line.CreateBound(c, e), Line.CreateBound(e, a) });
-            return new List<CurveLoop> { loop };
+            bool up = Math.Abs(XVector.Z) > 0.5; double W = up ? h : w, H = up ? w : h;
+            XYZ P(double s, double t) => up ? Evaluate(new UV(t, s)) : Evaluate(new UV(s, t));
+            (double s, double t) ST(XYZ p) { double u = (p - Origin).DotProduct(XVector), v = (p - Origin).DotProduct(YVector); return up ? (v, u) : (u, v); }
+            var cuts = (Reference?.elem is Wall wall ? wall.doc.elements.Values.OfType<FamilyInstance>().Where(i => i.Host == wall && i.box != null) : Enumerable.Empty<FamilyInstance>())
+                .Select(i => { var (a, b) = (ST(i.box.Min), ST(i.box.Max)); return (s1: Math.Max(0, Math.Min(a.s, b.s)), s2: Math.Min(W, Math.Max(a.s, b.s)), t1: Math.Max(0, Math.Min(a.t, b.t)), t2: Math.Min(H, Math.Max(a.t, b.t))); })
+                .OrderBy(c => c.s1).ToList();
+            var outer = new List<XYZ> { P(0, 0) };
+            foreach (var c in cuts.Where(c => c.t1 < 1e-9)) outer.AddRange(new[] { P(c.s1, 0), P(c.s1, c.t2), P(c.s2, c.t2), P(c.s2, 0) });
+            outer.AddRange(new[] { P(W, 0), P(W, H), P(0, H) });
+            var loops = new List<List<XYZ>> { outer };
+            loops.AddRange(cuts.Where(c => c.t1 >= 1e-9).Select(c => new List<XYZ> { P(c.s1, c.t1), P(c.s2, c.t1), P(c.s2, c.t2), P(c.s1, c.t2) }));
+            return loops.Select(l => { var loop = new CurveLoop(); loop.curves.AddRange(l.Select((p, i) => (Curve)Line.CreateBound(p, l[(i + 1) % l.Count]))); return loop; }).ToList();
         }
         // луч origin+t*dir; t или -1
         internal double Hit(XYZ o, XYZ dir)

@@ -44,7 +44,7 @@ namespace Autodesk.Revit.DB
     public static class ModelFile
     {
         static readonly Dictionary<string, Type> classes = typeof(Element).Assembly.GetTypes().Where(t => typeof(Element).IsAssignableFrom(t) && !t.IsAbstract).ToDictionary(t => t.Name);
-        static XYZ P(JToken t) => t == null ? null : new XYZ((double)t[0], (double)t[1], (double)t[2]);
+        static XYZ P(JToken t) => t == null || t.Type == JTokenType.Null ? null : new XYZ((double)t[0], (double)t[1], (double)t[2]);
         static JArray A(XYZ p) => new JArray(p.X, p.Y, p.Z);
         static T E<T>(JToken t, T def) where T : struct => t == null ? def : (T)Enum.Parse(typeof(T), (string)t);
 

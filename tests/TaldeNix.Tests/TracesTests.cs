@@ -28,12 +28,15 @@ namespace TaldeNix.Tests
                 {
                     if (!f.Visible) continue;
                     o.WriteLine("form " + f.GetType().FullName + " '" + f.Text + "'");
-                    foreach (Control c in f.Controls) o.WriteLine("  " + c.GetType().Name + " " + c.Name + " '" + c.Text + "'");
+                    void Dump(Control p, string ind) { foreach (Control c in p.Controls) { o.WriteLine(ind + c.GetType().Name + " " + c.Name + " '" + c.Text + "'"); Dump(c, ind + "  "); } }
+                    if (!(f is FormfTraces)) Dump(f, "  ");
+                    if (f.GetType().Name == "DialogForm") { f.Close(); continue; }
                     if (f is FormfTraces ft)
                     {
                         t.Stop();
                         foreach (DataGridViewRow r in ft.dataGridView1.Rows)
                             o.WriteLine(string.Join(" | ", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value + "/" + c.FormattedValue)));
+                        ft.Controls.Find("btnCabSchedExt", true)[0].GetType().GetMethod("PerformClick").Invoke(ft.Controls.Find("btnCabSchedExt", true)[0], null);
                         ft.Close();
                     }
                     else f.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "OK")?.PerformClick();

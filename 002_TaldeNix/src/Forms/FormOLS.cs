@@ -385,7 +385,7 @@ rowIndex,
                         if (reserv == "") reserv = "0";
 
                         if (Helper.CSetGetParams.GetParam(basePanel.baseME.ModelFamInst, "GS_Резерв", out Helper.parr))
-                            Helper.parr.Set(reserv);
+                            if (Helper.parr.StorageType == StorageType.Integer) Helper.parr.Set(int.Parse(reserv)); else Helper.parr.Set(reserv);
 
                         basePanel.nReserv = int.Parse(reserv);
 
@@ -584,7 +584,7 @@ rowIndex,
                 }
 
                 if (refresh)
-                    COneLineShema.FormRedraw(dataGridView1);
+                { canreact = false; COneLineShema.FormRedraw(dataGridView1); canreact = true; }
             }
         }
 
