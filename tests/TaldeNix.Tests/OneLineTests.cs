@@ -46,23 +46,34 @@ namespace TaldeNix.Tests
         [Fact]
         public void CalculationPlacesProtectiveDevices()
         {
-            var grid = new Dictionary<string, object>();
+            var phases = new List<string>();
             Run(f =>
             {
                 Dialogs.Click(f, "buttonRaschet");
                 foreach (string c in new[] { "1", "2", "3" })
-                    foreach (string col in new[] { "nomtokavtom", "tipzu", "polusqty", "L1", "L2", "L3", "padnaprproc" })
-                        grid[c + col] = f.dataGridView1[col, Row(c)].Value;
+                    phases.Add(string.Join(" ", new[] { "L1", "L2", "L3" }.Select(l => f.dataGridView1[l, Row(c)].Value)));
             });
-            foreach (var kv in grid) Console.WriteLine(kv.Key + "=" + kv.Value);
-            foreach (var m in messages) Console.WriteLine("MSG " + m);
-            foreach (var z in Instances("GS_Защитное устройство 3D"))
-                Console.WriteLine(z.Id + " host " + z.Host?.Id + " " + z.Symbol.Name + " " + string.Join(";", z.Parameters.Cast<Parameter>().Select(p => p.Definition.Name + "=" + p.AsValueString())));
-            foreach (var w in Instances("провод_Горизонтальный_фрагмент")) Console.WriteLine(w.Id + " dU " + Text(w.Id.IntegerValue, "GS_Падение напряжения"));
+            // Single-phase lines by falling current (2: 9.153 A, 3: 2.415 A, 1: 0.966 A) go to L1, L2, L3.
+            Assert.Equal(new[] { "0 0 0.966", "9.153 0 0", "0 2.415 0" }, phases);
+            var zu = Instances("GS_Защитное устройство 3D");
+            Assert.DoesNotContain(zu, x => x.Id.IntegerValue == 701);
+            // ЩР1: incoming device, lines 1-3, one reserve; ВРУ1: incoming device and the line to ЩР1.
+            var shr = zu.Where(x => x.Host.Id.IntegerValue == 200).ToList();
+            Assert.Equal(new[] { "4 модуля", "1 модуль", "2 модуля", "1 модуль", "1 модуль" }, shr.Select(x => x.Symbol.Name));
+            Assert.Equal(new[] { "OT25E3", "S200 1P C6", "DS201 1P+N C10 30mA", "S200 1P C6", "" }, shr.Select(x => Text(x.Id.IntegerValue, "GS_Марка")));
+            Assert.All(shr, x => Assert.Equal("ЩР1", Text(x.Id.IntegerValue, "GS_ID")));
+            Assert.Equal("S200 3P C6", Text(zu.Single(x => x.Host.Id.IntegerValue == 100 && x.Symbol.Name == "3 модуля").Id.IntegerValue, "GS_Марка"));
+            // On the front face (-Y) of the panel, left to right along the top row.
+            var pts = shr.Select(x => ((LocationPoint)x.Location).Point).ToList();
+            Assert.All(pts, p => Assert.Equal(-0.1, p.Y, 6));
+            Assert.True(pts.Zip(pts.Skip(1), (a, b) => b.X > a.X).All(x => x));
+            Assert.Equal("1P+N", Text(402, "GS_Количество полюсов"));
+            // Drop on wire 200-301 (10 m, 3х1,5): 2 * I(0.2 kW, 230 V, cos 0.9) * 0.017 * 10 / 1.5 * 0.9.
+            Assert.Equal(2 * (200 / 230.0 / 0.9) * (0.017 * 10 / 1.5) * 0.9, doc.GetElement(new ElementId(501)).LookupParameter("GS_Падение напряжения").AsDouble(), 6);
         }
 
         [Fact]
-        public void Explore2()
+        public void SchemasAreDrawnOnSheetsOfTenLines()
         {
             Dialogs.Answer<ShemaName>(f => Dialogs.Click(f, "buttonOK"));
             Run(f =>
@@ -72,44 +83,77 @@ namespace TaldeNix.Tests
                 Raise(f.dataGridView1, "OnCellMouseUp", new DataGridViewCellMouseEventArgs(0, Row("0"), 1, 1, new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0)));
                 Dialogs.Click(f, "button2");
             });
-            foreach (var m in messages) Console.WriteLine("MSG " + m);
-            Console.WriteLine("res " + Text(200, "GS_Резерв"));
-            foreach (var sh in new FilteredElementCollector(doc).OfClass(typeof(ViewSheet)).Cast<ViewSheet>())
-            {
-                Console.WriteLine("SHEET " + sh.Id + " " + sh.Name + " " + sh.SheetNumber + " " + sh.LookupParameter("ADSK_Штамп Раздел проекта")?.AsString());
-                foreach (var e in new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(x => x.OwnerViewId == sh.Id))
-                    Console.WriteLine("  " + e.Symbol.FamilyName + "/" + e.Symbol.Name + " " + string.Join(";", e.Parameters.Cast<Parameter>().Where(p => p.AsValueString() != "0" && p.AsValueString() != "").Select(p => p.Definition.Name + "=" + p.AsValueString())));
-            }
+            var sheets = new FilteredElementCollector(doc).OfClass(typeof(ViewSheet)).Cast<ViewSheet>().ToList();
+            Assert.Equal(2, sheets.Count);
+            Assert.All(sheets, s => Assert.Equal("Однолинейная схема ЩР1", s.Name));
+            Assert.All(sheets, s => Assert.Equal("Однолинейные схемы", s.LookupParameter("ADSK_Штамп Раздел проекта").AsString()));
+            List<FamilyInstance> On(ViewSheet s, string family) => Instances(family).Where(x => x.OwnerViewId == s.Id).ToList();
+            Assert.Equal(new[] { "Форма 3", "Форма 6" }, sheets.Select(s => On(s, "ADSK_ОсновнаяНадпись").Single().Symbol.Name));
+            Assert.All(sheets, s => Assert.Single(On(s, "GS_Шапка")));
+            // 3 lines and 8 reserves: 10 on the first sheet, 1 on the second.
+            var comps = sheets.Select(s => On(s, "GS_Компонент")).ToList();
+            Assert.Equal(new[] { 10, 1 }, comps.Select(c => c.Count));
+            Assert.Equal(new[] { "6", "10", "6" }, comps[0].Take(3).Select(x => Text(x.Id.IntegerValue, "Номинальный ток")));
+            Assert.Equal("ВВГнг(А)-LS 3х2,5", Text(comps[0][1].Id.IntegerValue, "Марка, сечение проводника"));
+            Assert.Equal("Резерв", Text(comps[1][0].Id.IntegerValue, "Назначение линии"));
+            int svodka = On(sheets[0], "GS_РП_однолинейная схема").Single().Id.IntegerValue;
+            Assert.Equal(new[] { "ЩР1", "2.7", "12.53", "9.15" }, new[] { "Имя панели", "Py", "Ip", "L1" }.Select(p => Text(svodka, p)));
+            Assert.Equal("ВРУ1", Text(On(sheets[0], "GS_Вводное устройство_однолинейная схема").Single().Id.IntegerValue, "Комментарий ввода"));
+            Assert.Equal(8, doc.GetElement(new ElementId(200)).LookupParameter("GS_Резерв").AsInteger());
         }
 
         [Fact]
-        public void Explore3()
+        public void DeletingTracesRemovesTheSelectedLinesWires()
         {
-            var got = new List<string>();
+            Run(f =>
+            {
+                f.dataGridView1.ClearSelection();
+                f.dataGridView1["markir", Row("2")].Selected = true;
+                Dialogs.Click(f, "buttonDelTrace");
+                Assert.Equal("0", f.dataGridView1["len", Row("2")].Value);
+            });
+            // Line 2 (sockets 311, 312): its wires and the reserve at 311 go; other lines keep theirs.
+            Assert.All(new[] { 503, 504, 601 }, id => Assert.Null(doc.GetElement(new ElementId(id))));
+            Assert.All(new[] { 501, 502, 505, 506, 602 }, id => Assert.NotNull(doc.GetElement(new ElementId(id))));
+            Assert.DoesNotContain(rbOneLineShema.allProvs_bid_eid_InModel, x => x.Item3 == 311);
+        }
+
+        [Fact]
+        public void CellEditsWriteTheirParameters()
+        {
+            var cells = new List<object>();
             Dialogs.Answer<GetText>(f => { f.textBox1.Text = "щр"; Dialogs.Click(f, "buttonOK"); });
             Run(f =>
             {
                 var g = f.dataGridView1;
-                g.ClearSelection(); g["markir", Row("2")].Selected = true;
-                Dialogs.Click(f, "buttonDelTrace");
-                got.Add("del row: " + g["len", Row("2")].Value + "|" + g["tipprov", Row("2")].Value + "| provs " + rbOneLineShema.allProvs_bid_eid_InModel.Count);
                 g["tipprov", Row("1")].Value = "ВВГнг(А)-FRLS";
-                got.Add("sech1 " + g["sechprov", Row("1")].Value);
                 g["sechprov", Row("3")].Value = "3х2,5";
                 g["markir", Row("3")].Value = "Гр.3";
                 g["tipzu", Row("1")].Value = "ДИФ";
+                g["reserv", Row("0")].Value = "2";
                 Raise(g, "OnCellDoubleClick", new DataGridViewCellEventArgs(g.Columns["polusqty"].Index, Row("1")));
                 Raise(g, "OnCellDoubleClick", new DataGridViewCellEventArgs(g.Columns["haractavtom"].Index, Row("1")));
-                got.Add("pol " + g["polusqty", Row("1")].Value + " har " + g["haractavtom", Row("1")].Value);
+                cells.AddRange(new[] { g["sechprov", Row("1")].Value, g["polusqty", Row("1")].Value, g["haractavtom", Row("1")].Value });
+                // The header filter (right click on "Щит") keeps ЩР1 and its three lines.
                 Raise(g, "OnColumnHeaderMouseClick", new DataGridViewCellMouseEventArgs(2, -1, 1, 1, new MouseEventArgs(MouseButtons.Right, 1, 1, 1, 0)));
-                got.Add("hdr " + g.Columns[2].HeaderText + " rows " + g.Rows.Count);
+                cells.AddRange(new object[] { g.Columns[2].HeaderText, g.Rows.Count });
             });
-            foreach (var m in got.Concat(messages)) Console.WriteLine(m);
-            foreach (var id in new[] { 501, 502, 503, 504, 505, 506, 601, 602, 301, 302, 303, 401, 402, 403 })
-            {
-                var e = doc.GetElement(new ElementId(id));
-                Console.WriteLine(id + (e == null ? " GONE" : " " + string.Join(";", e.Parameters.Cast<Parameter>().Where(p => p.Definition.Name.StartsWith("GS_") && p.AsValueString() != "0" && p.AsValueString() != "").Select(p => p.Definition.Name + "=" + p.AsValueString()))));
-            }
+            Assert.Equal(new object[] { "3х1,5", "1P+N", "D", "Щит: щр", 4 }, cells);
+            Assert.All(new[] { 501, 502 }, id => Assert.Equal("ВВГнг(А)-FRLS 3х1,5", Text(id, "GS_Обозначение") + " " + Text(id, "GS_Наименование")));
+            Assert.Equal("3х2,5", Text(505, "GS_Наименование"));
+            Assert.Equal(new[] { "Гр.3", "Гр.3" }, new[] { 303, 505 }.Select(id => Text(id, "GS_Имя линии(Маркировка)")));
+            Assert.Equal(new[] { "ДИФ", "1P+N" }, new[] { "GS_Тип устройства", "GS_Количество полюсов" }.Select(p => Text(401, p)));
+            Assert.Equal("2", Text(200, "GS_Резерв"));
+        }
+
+        [Fact]
+        public void DrawingNeedsACheckedPanel()
+        {
+            bool open = false;
+            Run(f => { Dialogs.Click(f, "button2"); open = f.Visible; });
+            Assert.True(open);
+            Assert.Contains("Отметьте щиты, для которых строятся однолинейные схемы", messages);
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(ViewSheet)));
         }
     }
 }

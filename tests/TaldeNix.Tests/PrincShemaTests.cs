@@ -123,6 +123,20 @@ namespace TaldeNix.Tests
             .Where(e => v.GetElementOverrides(e).ProjectionLineColor is Color c && c.Red == 255 && c.Blue == 255).Select(e => e.IntegerValue).OrderBy(x => x).ToArray();
 
         [Fact]
+        public void TotalLoadSumsOnlyRisersDrawnOnSchema()
+        {
+            // расчетные мощности стояков, как их оставляет расчет формы; у щита ИС (линия 3) обозначения на схеме нет
+            Run(f =>
+            {
+                var sts = rbPSForma.formData.allInputStojaks;
+                sts[0].PowerRasch_kW = 12.5; sts[1].PowerRasch_kW = 7.5; sts[2].PowerRasch_kW = 30;
+                Draw(f, "ПС");
+            });
+            Assert.Equal("Нагрузка по зданию Pрасч=20кВт", new FilteredElementCollector(doc, doc.ActiveView.Id).OfClass(typeof(TextNote)).Cast<TextNote>().Single().Text);
+            Assert.Equal(new[] { "1:12.5", "Гр.2:7.5" }, OnView(doc.ActiveView, "GS_Кабельная линия").Select(x => S(x, "Маркировка") + ":" + S(x, "Расчетная нагрузка")));
+        }
+
+        [Fact]
         public void RisersAreCircuitsOfPanelSortedTopDownAndBoxLinesReplaceTheirDirectTwin()
         {
             using (var t = new Transaction(doc, "boxes"))

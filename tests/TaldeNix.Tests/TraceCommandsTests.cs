@@ -60,7 +60,7 @@ namespace TaldeNix.Tests
             });
             Assert.Equal(new[] { "0", "0", "50", "0" }, wires.Select(w => P(w, "IdTray")));
             var res = Reserves(doc, 40, 41);
-            Assert.Equal(new[] { Reserve(1, 23), Reserve(0.3, 23) }, res.Select(x => Math.Round(x.LookupParameter("IdLength").AsDouble(), 6)), new RoundEq());
+            Assert.Equal(new[] { Reserve(1, 23), Reserve(0.3, 23) }, res.Select(x => x.LookupParameter("IdLength").AsDouble()), new RoundEq());
             Assert.Equal(new[] { 40, 41 }.Select(i => ((LocationPoint)doc.GetElement(new ElementId(i)).Location).Point.ToString()), res.Select(x => ((LocationPoint)x.Location).Point.ToString()));
         }
 
@@ -93,13 +93,14 @@ namespace TaldeNix.Tests
         }
 
         [Fact]
-        public void TrayFillStopsAtTheWpfWindow()
+        public void TrayFillIsWpfBoundUnderMono()
         {
+            // Execute names the WPF window Lotok, so Mono cannot compile it: it fails before the picks.
             var doc = Open();
-            doc.Picks.Enqueue(new ScriptedPick { Ids = { 50 } });
-            doc.Picks.Enqueue(new ScriptedPick { Point = new XYZ(10, 2.3, 9) });
-            var ex = Assert.ThrowsAny<Exception>(() => Host.Run("TaldeNix.rbLotok", out _));
-            Console.WriteLine("LOTOK: " + ex + " picks left " + doc.Picks.Count + " sketch " + doc.ActiveView.SketchPlane?.Id);
+            Pick(doc, 50);
+            var ex = Assert.Throws<System.IO.FileNotFoundException>(() => Host.Run("TaldeNix.rbLotok", out _));
+            Assert.StartsWith("PresentationFramework", ex.FileName);
+            Assert.Single(doc.Picks);
         }
 
         [Fact]
@@ -153,6 +154,67 @@ namespace TaldeNix.Tests
             Assert.False(Gone(doc, 64));
             Assert.True(App.ribPanelOther.Visible);
             Assert.False(App.deltrRibbonPanel.Visible);
+        }
+
+        [Fact]
+        public void TraceFromRpCabinetStartsAtItsJunctionBoxAndAPickedDeviceGetsADirectWire()
+        {
+            var doc = Open();
+            using (var t = new Transaction(doc, "РП")) { t.Start(); doc.GetElement(new ElementId(40)).LookupParameter("GS_Классификация нагрузок").Set(new ElementId(4)); t.Commit(); }
+            Pick(doc, 41, 41);
+            Dialogs.Answer<PlanViews>(f => Dialogs.Click(f, "buttonOK"));
+            Dialogs.Answer<ThreeButtons>(f => Dialogs.Click(f, "buttonEnd"));
+            Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbRazvodkaEtag", out _));
+            Assert.Equal(new[] { "5,2,9-15,6,9" }, Wires(doc, 44, 41).Select(Ends));
+            Assert.Empty(Wires(doc, 40, 41).Where(w => w.Id.IntegerValue > 67));
+            double len = Math.Sqrt(116);
+            Assert.Equal(new[] { Reserve(0.2, len), Reserve(0.3, len) }, Reserves(doc, 44, 41).Select(x => x.LookupParameter("IdLength").AsDouble()), new RoundEq());
+        }
+
+        [Fact]
+        public void DeleteChosenOnAnEmptyPickRemovesWhatWasDrawn()
+        {
+            var doc = Open();
+            rbRazvodkaEtag.udlins.Clear();
+            int before = ModelProvod.GetAllProvodaInModel(doc).Count;
+            Pick(doc, 41, 50);
+            Dialogs.Answer<PlanViews>(f => Dialogs.Click(f, "buttonOK"));
+            bool delEnabled = false;
+            Dialogs.Answer<ThreeButtons>(f => { delEnabled = f.buttonDel.Enabled; Dialogs.Click(f, "buttonDel"); });
+            Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbRazvodkaEtag", out _));
+            Assert.True(delEnabled);
+            Assert.Equal(before, ModelProvod.GetAllProvodaInModel(doc).Count);
+            Assert.False(Gone(doc, 65, 66, 67));
+        }
+
+        [Fact]
+        public void ShowTraceOfAnEndElementAndOfAnElementWithoutTrace()
+        {
+            var doc = Open();
+            Pick(doc, 42);
+            Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbShowTrace", out _));
+            Assert.Equal(new[] { 60, 61, 64 }, rbShowTrace.idds.Select(x => x.IntegerValue).OrderBy(x => x));
+            Assert.Equal("255,0,255", Color(doc, 10, 64));
+            var texts = new List<string>();
+            Pick(doc, 51);
+            using (Dialogs.Messages(texts)) Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbShowTrace", out _));
+            Assert.Equal(new[] { "Трасса не найдена" }, texts);
+            Assert.Equal("-", Color(doc, 10, 51));
+        }
+
+        [Fact]
+        public void TrayPickForTheSectionProjectsThePointOntoTheTrayAxis()
+        {
+            var doc = Open();
+            var ui = Host.UIApp.ActiveUIDocument;
+            Pick(doc, 50);
+            doc.Picks.Enqueue(new ScriptedPick { Point = new XYZ(10, 2.3, 9) });
+            Assert.True(CGeometry.SetWorkPlaneAndPickObject(ui, out Element tray, out XYZ p));
+            Assert.Equal((50, "(10, 2, 9)"), (tray.Id.IntegerValue, $"({p.X:0.##}, {p.Y:0.##}, {p.Z:0.##})"));
+            Assert.NotNull(doc.ActiveView.SketchPlane);
+            Pick(doc, 41);
+            Assert.False(CGeometry.SetWorkPlaneAndPickObject(ui, out _, out _));
+            Assert.False(CGeometry.SetWorkPlaneAndPickObject(ui, out _, out _));
         }
 
         class RoundEq : IEqualityComparer<double>

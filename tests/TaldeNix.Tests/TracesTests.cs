@@ -21,7 +21,7 @@ namespace TaldeNix.Tests
         public void Explore()
         {
             var doc = fx.Open("traces.json");
-            var t = new Timer { Interval = 100 };
+            var t = new Timer { Interval = 100 }; bool done = false;
             t.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
@@ -33,11 +33,11 @@ namespace TaldeNix.Tests
                     if (f.GetType().Name == "DialogForm") { f.Close(); continue; }
                     if (f is FormfTraces ft)
                     {
-                        t.Stop();
+                        if (done) continue; done = true;
                         foreach (DataGridViewRow r in ft.dataGridView1.Rows)
                             o.WriteLine(string.Join(" | ", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value + "/" + c.FormattedValue)));
                         ft.Controls.Find("btnCabSchedExt", true)[0].GetType().GetMethod("PerformClick").Invoke(ft.Controls.Find("btnCabSchedExt", true)[0], null);
-                        ft.Close();
+                        ft.Close(); t.Stop();
                     }
                     else f.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "OK")?.PerformClick();
                 }
