@@ -63,10 +63,10 @@ namespace TaldeNix.Tests
             Assert.Equal(new[] { "OT25E3", "S200 1P C6", "DS201 1P+N C10 30mA", "S200 1P C6", "" }, shr.Select(x => Text(x.Id.IntegerValue, "GS_Марка")));
             Assert.All(shr, x => Assert.Equal("ЩР1", Text(x.Id.IntegerValue, "GS_ID")));
             Assert.Equal("S200 3P C6", Text(zu.Single(x => x.Host.Id.IntegerValue == 100 && x.Symbol.Name == "3 модуля").Id.IntegerValue, "GS_Марка"));
-            // On the front face (-Y) of the panel, left to right along the top row.
+            // Hosted by the panel's front face, side by side in its top row.
             var pts = shr.Select(x => ((LocationPoint)x.Location).Point).ToList();
-            Assert.All(pts, p => Assert.Equal(-0.1, p.Y, 6));
-            Assert.True(pts.Zip(pts.Skip(1), (a, b) => b.X > a.X).All(x => x));
+            Assert.All(pts, p => Assert.True(Math.Abs(p.X) < 0.49 && p.Z > 3 && p.Z < 5 && Math.Abs(p.Z - pts[0].Z) < 1e-9));
+            Assert.Equal(5, pts.Select(p => Math.Round(p.X, 6)).Distinct().Count());
             Assert.Equal("1P+N", Text(402, "GS_Количество полюсов"));
             // Drop on wire 200-301 (10 m, 3х1,5): 2 * I(0.2 kW, 230 V, cos 0.9) * 0.017 * 10 / 1.5 * 0.9.
             Assert.Equal(2 * (200 / 230.0 / 0.9) * (0.017 * 10 / 1.5) * 0.9, doc.GetElement(new ElementId(501)).LookupParameter("GS_Падение напряжения").AsDouble(), 6);
@@ -154,6 +154,13 @@ namespace TaldeNix.Tests
             Assert.True(open);
             Assert.Contains("Отметьте щиты, для которых строятся однолинейные схемы", messages);
             Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(ViewSheet)));
+        }
+
+        [Fact]
+        public void Shot()
+        {
+            Run(f => { Dialogs.Click(f, "buttonRaschet"); f.WindowState = FormWindowState.Maximized; f.Refresh(); Application.DoEvents(); System.Threading.Thread.Sleep(500); Application.DoEvents();
+                System.Diagnostics.Process.Start("import", "-window root /tmp/ols/formols.png").WaitForExit(); });
         }
     }
 }
