@@ -281,6 +281,13 @@ namespace TaldeNix
                             }
                         }
                     }
+                    else
+                    {
+                        st.provodSechInForm = add.Item4;
+                        st.ro = add.Item1 == 1 ? 0.028 : 0.017;
+                        st.S = add.Item3;
+                        st.calcIsOK = true;
+                    }
                     st.TokKZ = TokKZ4FazNapr(PSParams.naprTokKZ1faza, st.Lmax2Floor_m,
                        st.ro, st.S);
                    

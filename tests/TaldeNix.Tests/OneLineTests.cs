@@ -155,12 +155,5 @@ namespace TaldeNix.Tests
             Assert.Contains("Отметьте щиты, для которых строятся однолинейные схемы", messages);
             Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(ViewSheet)));
         }
-
-        [Fact]
-        public void Shot()
-        {
-            Run(f => { Dialogs.Click(f, "buttonRaschet"); f.WindowState = FormWindowState.Maximized; f.Refresh(); Application.DoEvents(); System.Threading.Thread.Sleep(500); Application.DoEvents();
-                System.Diagnostics.Process.Start("import", "-window root /tmp/ols/formols.png").WaitForExit(); });
-        }
     }
 }

@@ -106,13 +106,14 @@ namespace TaldeNix.Tests
             Assert.Contains("rps=\"0\"", register.LookupParameter("Register Сonfiguration").AsString());
         }
 
-        [Fact]
-        public void CalculationWritesPowersSectionsAndBreakers()
+        [Theory, InlineData(false), InlineData(true)]
+        public void CalculationWritesPowersSectionsAndBreakers(bool withoutDrop)
         {
             var res = new List<object[]>();
             var msgs = RunForm(f =>
             {
-                Dialogs.Answer<PowerAndSech>(d => Dialogs.Click(d, "buttonOK")); // power and sections with voltage drop, 2 %
+                // Power and sections, by current only or also by the voltage drop (2 %).
+                Dialogs.Answer<PowerAndSech>(d => { d.rbWithOutU.Checked = withoutDrop; Dialogs.Click(d, "buttonOK"); });
                 Dialogs.Click(f, "buttonRaschet");
                 for (int c = 1; c <= 2; c++)
                     res.Add(new[] { 0, 1, 2, 3, 4 }.Select(r => f.dataGridViewRaschRes[c, r].Value)
@@ -122,10 +123,10 @@ namespace TaldeNix.Tests
             // Line 1: 2 + 2 flats at 10 kW each (up to 5 flats) = 40 kW; I = 40000 / (380 * √3) = 60.77 A -> 16 mm²
             // (75 A); L = 30 m; ΔU = √3 * 60.77 * 30 * 0.017 / 16 = 3.355 V = 0.88 %; Iкз = 220 / (2 * 30 * 0.017 / 16)
             // = 3450.98 A; breaker 3P C above 60.77 A: 63 A, 6 kA.
-            Assert.Equal(new object[] { 40.0, 1200.0, 60.77, 3450.98, 0.88 + "%", 63, 6.0, "5х16" }, res[0]);
+            Assert.Equal(new object[] { 40.0, 1200.0, 60.77, 3450.98, (withoutDrop ? 0 : 0.88) + "%", 63, 6.0, "5х16" }, res[0]);
             // Line 2: 0.1 + 0.2 kW; I = 300 / 220 = 1.36 A -> 1.5 mm²; L = 20 + 10 m; ΔU = 2 * 1.364 * 30 * 0.017 / 1.5
             // = 0.927 V = 0.42 %; Iкз = 220 / (2 * 30 * 0.017 / 1.5) = 323.53 A; breaker 1P C: 6 A.
-            Assert.Equal(new object[] { 0.3, 9.0, 1.36, 323.53, 0.42 + "%", 6, 6.0, "3х1,5" }, res[1]);
+            Assert.Equal(new object[] { 0.3, 9.0, 1.36, 323.53, (withoutDrop ? 0 : 0.42) + "%", 6, 6.0, "3х1,5" }, res[1]);
             double w = PSParams.ValOnWatt;
             Assert.Equal(10000 * w, P(121, "GS_Номинальная мощность").AsDouble(), 6);
             Assert.Equal(20000 * w, P(102, "GS_Номинальная мощность").AsDouble(), 6);

@@ -125,7 +125,7 @@ namespace TaldeNix.Forms
             // Таблицы без своих полос прокрутки, во всю ширину и высоту: прокручивается вся панель,
             // и колонки стояков всех таблиц остаются друг под другом.
             foreach (DataGridView grid in Grids)
-                grid.Size = new System.Drawing.Size(grid.Columns.GetColumnsWidth(DataGridViewElementStates.Visible) + 3,
+                grid.Size = new System.Drawing.Size(grid.Columns.Cast<DataGridViewColumn>().Where(x => x.Visible).Sum(x => x.Width) + 3,
                     grid.Rows.GetRowsHeight(DataGridViewElementStates.Visible) + 3);
             dataGridView1.SelectionMode = DataGridViewSelectionMode.FullColumnSelect;
             canreact = true;
