@@ -9,12 +9,15 @@ namespace TaldeNix.Tests
     /// <summary>Answers a dialog that a job opens: a timer on the job's thread finds the form, fills it and clicks.</summary>
     public static class Dialogs
     {
-        public static void Answer<T>(Action<T> act) where T : Form
+        public static void Answer<T>(Action<T> act) where T : Form => Answer(x => true, act);
+
+        /// <summary>Answers the first visible form of type T that matches (a form of Mono's own, e.g. by its type name).</summary>
+        public static void Answer<T>(Func<T, bool> match, Action<T> act) where T : Form
         {
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                var f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+                var f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible && match(x));
                 if (f == null) return;
                 timer.Stop(); timer.Dispose();
                 act(f);

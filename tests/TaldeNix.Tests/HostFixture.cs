@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using KeycloakCsharpAuthLib;
 using LicenceServer;
 using Xunit;
@@ -40,6 +41,14 @@ namespace TaldeNix.Tests
             string copy = Path.Combine(ConfigHome, Guid.NewGuid().ToString("N") + "_" + model);
             File.Copy(Path.Combine(Repo, "tests", "TaldeNix.Tests", "Models", model), copy);
             return RevitHost.Host.UIApp.OpenAndActivateDocument(copy).Document;
+        }
+
+        /// <summary>Keeps the static fields of the types; the action gives them back.</summary>
+        public static Action Keep(params Type[] types)
+        {
+            var fields = types.SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, v: f.GetValue(null))).ToList();
+            return () => fields.ForEach(x => x.f.SetValue(null, x.v));
         }
 
         public string RefreshFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "fentavio", "refresh.cfg");

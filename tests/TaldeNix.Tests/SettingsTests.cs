@@ -9,10 +9,13 @@ using Xunit;
 namespace TaldeNix.Tests
 {
     [Collection("host")]
-    public class SettingsTests
+    public class SettingsTests : System.IDisposable
     {
         private readonly HostFixture fx;
+        // The settings live in static fields: they are given back after each test.
+        private readonly System.Action restore = HostFixture.Keep(typeof(ParamsForCalc), typeof(FSKParams), typeof(ModelProvod.CProvUdlin), typeof(CPSForma.CRPorderAndReserv));
         public SettingsTests(HostFixture fx) { this.fx = fx; }
+        public void Dispose() => restore();
 
         static string Register(Document doc) => new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).First(x => x.Name == "GS_Register").LookupParameter("Register Сonfiguration").AsString();
 
@@ -72,7 +75,7 @@ namespace TaldeNix.Tests
             using (Dialogs.Messages(new List<string>()))
                 FSKRegister.LoadDataAll_FromRegister(doc);
             ParamsForCalc.liftsQty = 4; ParamsForCalc.padenNaprStojakProc = 1.5; ParamsForCalc.sechLight = "3х1,5";
-            FSKParams.proizvZaschUstr_DIF = "IEK"; FSKParams.defCosFI_osvMOP = 0.92; CPSForma.CRPorderAndReserv.savedOrder = "1;2";
+            FSKParams.proizvZaschUstr_DIF = "IEK"; FSKParams.defCosFI_osvMOP = 0.92; CPSForma.CRPorderAndReserv.savedOrder = "1#0";
             FSKRegister.SaveDataParams_IntoFamily(doc);
 
             ParamsForCalc.liftsQty = 0; ParamsForCalc.padenNaprStojakProc = 0; ParamsForCalc.sechLight = "";
@@ -84,7 +87,7 @@ namespace TaldeNix.Tests
             Assert.Equal("IEK", FSKParams.proizvZaschUstr_DIF);
             Assert.Equal(0.92, FSKParams.defCosFI_osvMOP);
             Assert.Equal("0", FSKParams.defCosFI_osvMOPSP);
-            Assert.Equal("1;2", CPSForma.CRPorderAndReserv.savedOrder);
+            Assert.Equal("1#0", CPSForma.CRPorderAndReserv.savedOrder);
         }
     }
 }
