@@ -1224,7 +1224,7 @@ namespace TaldeNix
                                     newIds.Remove(lastProv.provTmpId);
                                     trn.Commit();
                                 }
-                            var pnew = ModelProvod.CreateOneProvod(doc, lastProv.elemBegPoint, lastProv.elemEndPoints[0], null, null, null);
+                            var pnew = ModelProvod.CreateOneProvod(doc, lastProv.elemBegPoint, lastProv.elemEndPoints[0], null, null, lastProv.trayId);
                             if (pnew != null) provIds.Add(pnew.provFamInst.Id);
                             for (int t = 1; t < lastProv.elemEndPoints.Count; t++)
                             {

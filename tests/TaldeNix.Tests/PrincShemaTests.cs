@@ -38,6 +38,7 @@ namespace TaldeNix.Tests
         private List<FamilyInstance> OnView(View v, string family) => new FilteredElementCollector(doc, v.Id).OfClass(typeof(FamilyInstance))
             .Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName == family).ToList();
         private static string S(Element e, string p) => e.LookupParameter(p).AsValueString();
+        private string Note(View v) => new FilteredElementCollector(doc, v.Id).OfClass(typeof(TextNote)).Cast<TextNote>().Single().Text;
 
         [Fact]
         public void SchemaIsDrawnOnDraftingViewNamedByUser()
@@ -67,7 +68,7 @@ namespace TaldeNix.Tests
             Assert.Equal(new[] { "1", "Гр.2" }, lines.Select(x => S(x, "Маркировка")).OrderBy(x => x));
             Assert.All(lines, x => Assert.Equal("ВВГнг(А)-LS ", S(x, "Марка, сечение проводника")));
             Assert.Equal(2, OnView(v, "GS_Вертикальный участок").Count);
-            Assert.Equal("Нагрузка по зданию Pрасч=0кВт", new FilteredElementCollector(doc, v.Id).OfClass(typeof(TextNote)).Cast<TextNote>().Single().Text);
+            Assert.Equal("Нагрузка по зданию Pрасч=0кВт", Note(v));
         }
 
         [Fact]
@@ -132,7 +133,7 @@ namespace TaldeNix.Tests
                 sts[0].PowerRasch_kW = 12.5; sts[1].PowerRasch_kW = 7.5; sts[2].PowerRasch_kW = 30;
                 Draw(f, "ПС");
             });
-            Assert.Equal("Нагрузка по зданию Pрасч=20кВт", new FilteredElementCollector(doc, doc.ActiveView.Id).OfClass(typeof(TextNote)).Cast<TextNote>().Single().Text);
+            Assert.Equal("Нагрузка по зданию Pрасч=20кВт", Note(doc.ActiveView));
             Assert.Equal(new[] { "1:12.5", "Гр.2:7.5" }, OnView(doc.ActiveView, "GS_Кабельная линия").Select(x => S(x, "Маркировка") + ":" + S(x, "Расчетная нагрузка")));
         }
 

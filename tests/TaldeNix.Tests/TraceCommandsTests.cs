@@ -130,17 +130,18 @@ namespace TaldeNix.Tests
         public void DeleteTraceMarksItHidesThePanelsAndDeletesOnOk()
         {
             var doc = Open();
-            var panels = Host.UICApp.GetRibbonPanels("TELRARO").ToDictionary(p => p.Name);
+            var panels = Host.UICApp.GetRibbonPanels("TELRARO");
+            bool[] Visible() => panels.Select(p => p.Visible).ToArray(); // три основные панели и "Удаление трассы"
             doc.Picks.Enqueue(new ScriptedPick { Ids = { 60 } });
             Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbDelTrace", out _));
             var marked = new[] { 60, 61, 62, 63, 64 };
             Assert.All(marked, id => Assert.Equal("0,255,255", Color(doc, 10, id)));
             Assert.Equal(4, doc.ActiveView.GetElementOverrides(new ElementId(60)).ProjectionLineWeight);
-            Assert.Equal(new[] { false, false, false, true }, new[] { "Принципиальная схема и расчет", "Построения и подбор сечений", "Дополнительно", "Удаление трассы" }.Select(n => panels[n].Visible));
+            Assert.Equal(new[] { false, false, false, true }, Visible());
             Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbDelTrOK", out _));
             Assert.True(Gone(doc, marked));
             Assert.False(Gone(doc, 65, 66, 67, 42));
-            Assert.Equal(new[] { true, true, true, false }, new[] { "Принципиальная схема и расчет", "Построения и подбор сечений", "Дополнительно", "Удаление трассы" }.Select(n => panels[n].Visible));
+            Assert.Equal(new[] { true, true, true, false }, Visible());
         }
 
         [Fact]
@@ -150,7 +151,7 @@ namespace TaldeNix.Tests
             doc.Picks.Enqueue(new ScriptedPick { Ids = { 64 } });
             Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbDelTrace", out _));
             Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbDelTrCancel", out _));
-            Assert.All(new[] { 64 }, id => Assert.Equal("255,0,0", Color(doc, 10, id)));
+            Assert.Equal(new[] { "255,0,0", "255,0,0" }, new[] { 63, 64 }.Select(i => Color(doc, 10, i)));
             Assert.False(Gone(doc, 64));
             Assert.True(App.ribPanelOther.Visible);
             Assert.False(App.deltrRibbonPanel.Visible);

@@ -115,6 +115,7 @@ namespace TaldeNix.Tests
                 Dialogs.Answer<Forms.GetText>(f => { f.textBox1.Text = ""; Click(f, "buttonOK"); });
                 HeaderRightClick(g, "TraceName");
                 all = Lines(g);
+                // levels: the user clears and ticks the boxes
                 var lev1 = (CheckBox)ft.Controls.Find("checkBoxFromRP", true)[0];
                 var lev2 = (CheckBox)ft.Controls.Find("checkBoxFromFloorPanels", true)[0];
                 lev1.CheckState = CheckState.Unchecked; level2 = Lines(g); lev1.CheckState = CheckState.Checked;
@@ -191,6 +192,7 @@ namespace TaldeNix.Tests
             // ЩЭ1 - ЩК1: up to tray 304, along it, down to the board
             var kv1 = Wires(doc, 103, 105);
             Assert.Equal(14, Length(doc, kv1));
+            Assert.Equal(10, Length(doc, kv1.Where(w => P(doc, w.Id.IntegerValue, "IdTray") == "304")));
             Assert.All(kv1, w => Assert.Equal(("ВВГнг(А)-LS", "3х2,5", "Кв1"), (P(doc, w.Id.IntegerValue, "GS_Обозначение"), P(doc, w.Id.IntegerValue, "GS_Наименование"), P(doc, w.Id.IntegerValue, "GS_Имя линии(Маркировка)"))));
             Assert.Equal(2, Family(doc, "GS_Запас кабельной продукции").Count(x => P(doc, x.Id.IntegerValue, "IdEnd") == "105"));
             // the riser: up tray 303 to ЩЭ2, a clamp on the vertical wire at the height of ЩЭ1 and a wire from it to ЩЭ1
@@ -243,7 +245,8 @@ namespace TaldeNix.Tests
                 Click(ft, "btnCabSchedExt");
                 ft.Close();
             });
-            // built lines only (Л1, К1); the section is the grid's shown text of the section cell
+            // built lines only (Л1, К1); the section is the section cell's formatted value (under Mono's WinForms a combo
+            // cell with a data source formats to its value, the row code of the cable table; .NET shows the section text)
             using (var wb = new XLWorkbook(plain))
             {
                 var ws = wb.Worksheet(1);
