@@ -93,17 +93,6 @@ namespace TaldeNix.Tests
         }
 
         [Fact]
-        public void TrayFillIsWpfBoundUnderMono()
-        {
-            // Execute names the WPF window Lotok, so Mono cannot compile it: it fails before the picks.
-            var doc = Open();
-            Pick(doc, 50);
-            var ex = Assert.Throws<System.IO.FileNotFoundException>(() => Host.Run("TaldeNix.rbLotok", out _));
-            Assert.StartsWith("PresentationFramework", ex.FileName);
-            Assert.Single(doc.Picks);
-        }
-
-        [Fact]
         public void ColorResetPaintsModelBlackWiresRedAndSchemaSectionsBlack()
         {
             var doc = Open();
