@@ -5,7 +5,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Windows;
 using TaldeNix.Forms;
-using static TaldeNix.Tools;
 using Microsoft.Win32;
 using System;
 using System.Collections;

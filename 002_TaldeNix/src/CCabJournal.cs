@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using static TaldeNix.Helper;
 
 namespace TaldeNix
 {

@@ -8,7 +8,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using TaldeNix.Forms;
 using static TaldeNix.ModelProvod;
-using static TaldeNix.Helper;
 
 namespace TaldeNix
 {

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB;
-using static TaldeNix.Helper;
 using Autodesk.Revit.UI;
 
 namespace TaldeNix

@@ -1,9 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
-using static TaldeNix.FSKParams;
 using TaldeNix;
-using static TaldeNix.Helper;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
-using static TaldeNix.Helper;
 using System.Collections.Generic;
 using System.Linq;
 
