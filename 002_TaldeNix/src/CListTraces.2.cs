@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 
 namespace TaldeNix
 {
@@ -128,7 +127,8 @@ namespace TaldeNix
 
         /// <summary>
         /// Строит выбранные в форме линии вручную (NewTrace.DrawWiresManual_Elem2Elem); у линий стояков
-        /// этажных щитов ставит сжимы на вертикальный провод и провода от сжимов к щитам
+        /// этажных щитов ставит сжимы на вертикальный провод и провода от сжимов к щитам, как при
+        /// автоматическом построении (FormfTraces.PutSjimy)
         /// </summary>
         public static void DrawManualWiresAndSjimy(Document doc, List<TraceParams> traces)
         {
@@ -152,57 +152,8 @@ namespace TaldeNix
                     }
                 TraceRow row = trs.Find(x => x.id1 == tp.id1 && x.id2 == tp.id2);
                 if (row != null && row.tip == "0f")
-                    PutSjimy(doc, row, tp, ids.Select(x => doc.GetElement(x) as FamilyInstance).ToList());
+                    FormfTraces.PutSjimy(row, tp, ids.Select(x => doc.GetElement(x) as FamilyInstance).ToList(), tp.linName);
             }
-        }
-
-        /// <summary>
-        /// Сжимы "GS_Сжим" на самом длинном вертикальном проводе стояка на высоте каждого щита стояка,
-        /// кроме конечного: по одному на провод линии (у щита второго типа - на провод каждого его
-        /// потребителя), и провода от сжимов к щитам
-        /// </summary>
-        static void PutSjimy(Document doc, TraceRow row, TraceParams tp, List<FamilyInstance> wires)
-        {
-            FamilyInstance vert = wires.Where(x => x.Name == ModelProvod.symbProvVert)
-                .OrderByDescending(x => { Helper.CSetGetParams.GetParamValue(x, FSKParams.FamilyParams.famRazmerDlina, out double l, true); return l; }).FirstOrDefault();
-            if (vert == null) return;
-            XYZ o = vert.GetTransform().Origin;
-            Line axis = Line.CreateBound(o, o + XYZ.BasisZ);
-            FamilySymbol fs = Helper.GetFamilySymbol(doc, "GS_Сжим", "Y-734 M", "");
-            var pairs = new List<(FamilyInstance, FamilyInstance)>();
-            using (Transaction t = new Transaction(doc, "sjimy"))
-            {
-                t.Start();
-                Helper.DisWarn(t);
-                if (!fs.IsActive) fs.Activate();
-                foreach (var (panel, rooms) in row.roomPanels4FloorPanel.Where(x => x.Item1.ModelId_int != row.id2))
-                {
-                    int n = tp.nProvs * (panel.classifNagrNoPrefix == PSParams.clnagrFloor2.Replace("GS_", "") ? rooms.Count : 1);
-                    Helper.GetProjection(axis, panel.origPoint, out XYZ p, true, false);
-                    for (int i = 0; i < n; i++)
-                    {
-                        var sj = doc.Create.NewFamilyInstance(p, fs, StructuralType.NonStructural);
-                        // параметры изделия - из параметров типоразмера
-                        foreach (var (from, to) in new[] { ("IdPlant", "GS_Завод изготовитель"), ("IdCode", "GS_Код изделия"), ("IdMark", "GS_Марка"), ("IdName", "GS_Наименование") })
-                            if (Helper.CSetGetParams.GetParamValue(fs, from, out string val)) Helper.CSetGetParams.SetParam(sj, to, val);
-                        Helper.CSetGetParams.SetParam(sj, FSKParams.LookupParams.fskLineName, tp.linName);
-                        pairs.Add((sj, panel.ModelFamInst));
-                    }
-                }
-                t.Commit();
-            }
-            var newProvs = pairs.SelectMany(x => ModelProvod.CreateProvod3(doc, x.Item1, x.Item2, 1)).Select(x => x.provFamInst).ToList();
-            using (Transaction t = new Transaction(doc, "sjimy provoda"))
-            {
-                t.Start();
-                foreach (FamilyInstance fi in newProvs)
-                {
-                    Tools.SetOboznNaim(fi, tp.tipCab, tp.sechCab);
-                    Helper.CSetGetParams.SetParam(fi, FSKParams.LookupParams.fskLineName, tp.linName);
-                }
-                t.Commit();
-            }
-            Helper.SetColor(doc, newProvs, new Color(255, 0, 0), null, 0);
         }
 
         /// <summary>

@@ -1233,166 +1233,12 @@ namespace TaldeNix
                     draw_verticalWire = PSHelper.Iss.isClassifEtagPanel(categ_BegProv);
                 }
 
-                Autodesk.Revit.DB.Line wire_isPnt = null;
-                FamilySymbol wire_FamSymb = null;
-                List<FamilyInstance> cbProvFIs = Fun_Result[ik].Item3; // кабельные линии
+                // сжимы на вертикальном проводе стояка и провода от них к щитам
                 if (draw_verticalWire)
                 {
-                    // проверка длины. Фильтрация
-
-                    FamilyInstance firstWireNoRod = cbProvFIs.Find(x => { if (x.Name == "GS_Вертикальный провод")
-                        {
-                            Helper.CSetGetParams.GetParamValue(x, FSKParams.FamilyParams.famRazmerDlina, out double lenBeg, true); // без округления!!!
-                            // The length parameter is read unrounded in Revit internal feet, and
-                            // 304.8 converts it to millimetres. A 20 ft wire gives 6096 mm and
-                            // qualifies; a 16 ft wire gives 4876.8 mm and is skipped.
-                            if (lenBeg * 304.8 > 5000) return true;
-                        }
-                        return false;
-                    });
-
                     curRow = CListTraces.trs.Find(x => x.id1 == Fun_Result[ik].Item1 && x.id2 == Fun_Result[ik].Item2);
-
-                    if (firstWireNoRod != null && curRow != null)
-                    {
-                        XYZ selPointWire = firstWireNoRod.GetTransform().Origin;
-                        // This builds a vertical axis 1 ft long through the chosen wire's origin.
-                        // Each panel point is projected onto it, so the clamps stack on that
-                        // wire's line at the height of their panel.
-                        wire_isPnt = Autodesk.Revit.DB.Line.CreateBound(
-                            selPointWire,
-                            selPointWire + Autodesk.Revit.DB.XYZ.BasisZ);
-                        wire_FamSymb = Helper.GetFamilySymbol(RevitModel.doc, "GS_Сжим", "Y-734 M", "");
-                    }
+                    PutSjimy(curRow, row, Fun_Result[ik].Item3, lineName_comon);
                 }
-
-                // настраиваем и прорисовываем новые пилоны с кабелем
-                List<(FamilyInstance, FamilyInstance)> nsosPlace_Splits = new List<(FamilyInstance, FamilyInstance)>();
-                using (Transaction transaction = new Transaction(RevitModel.doc, Guid.NewGuid().GetHashCode().ToString()))
-                {
-                    transaction.Start();
-                    Helper.DisWarn(transaction);
-                    // создаем семейство внутри новой трансакции
-                    if (draw_verticalWire && wire_isPnt != null)
-                    {
-                        // A family symbol must be active before NewFamilyInstance can place it,
-                        // and activation has to happen inside the open transaction.
-                        if (!wire_FamSymb.IsActive) wire_FamSymb.Activate();
-
-                        // для главных панелей - подчиненные щитки
-                        IEnumerable<MyELSE> nextsQ = from myelse in curRow.roomPanels4FloorPanel.Select(x => x.Item1)
-                                                     where myelse.ModelId_int != curRow.id2
-                                                     select myelse;
-                        foreach (MyELSE mm_ in nextsQ)
-                        {
-                            // j multiplies the clamp count per panel. It is 1 by default. For a
-                            // "GS_Щит этажный распределительный_тип 2" panel it becomes the total
-                            // of nexts counts over its nexts_с entries. With nProvs 5 and two
-                            // entries holding 3 and 2 nexts, j is 5 and 25 clamps are placed. A j
-                            // of 0 places none.
-                            int j = 1;
-                            string cType = "";
-                            if (Helper.CSetGetParams.GetClassifNagrIsParam(mm_.ModelFamInst, FSKParams.LookupParams.gsClassifNagr, out cType)) // щит второго уровня
-                            {
-                                if (cType == "GS_Щит этажный распределительный_тип 2")
-                                {
-                                    j = 0;
-                                    foreach (MyELSE mm2_ in mm_.nexts_с) j += mm2_.nexts.Count; // ОЩ
-                                }
-                            }
-
-
-                            XYZ eltPoint = mm_.ModelFamInst.GetTransform().Origin;
-                            Helper.GetProjection(wire_isPnt, eltPoint, out XYZ eltPoint3, true, false);
-
-
-                            FamilyInstance newWire = null;
-                            for (int i = 0; i < row.nProvs * j; i++)
-                            {
-                                newWire = RevitModel.doc.Create.NewFamilyInstance(eltPoint3, wire_FamSymb, StructuralType.NonStructural);
-
-                                // клонируем параметры типоразмера
-                                if (Helper.CSetGetParams.GetParamValue(
-                                    wire_FamSymb,
-                                    "IdPlant",
-                                    out string sval))
-                                {
-                                    Helper.CSetGetParams.SetParam(
-                                       newWire,
-                                       "GS_Завод изготовитель",
-                                       sval);
-                                }
-                                if (Helper.CSetGetParams.GetParamValue(
-                                    wire_FamSymb,
-                                    "IdCode",
-                                    out sval))
-                                {
-                                    Helper.CSetGetParams.SetParam(
-                                       newWire,
-                                       "GS_Код изделия",
-                                       sval);
-                                }
-                                if (Helper.CSetGetParams.GetParamValue(
-                                    wire_FamSymb,
-                                    "IdMark",
-                                    out sval))
-                                {
-                                    Helper.CSetGetParams.SetParam(
-                                       newWire,
-                                       "GS_Марка",
-                                       sval);
-                                }
-                                if (Helper.CSetGetParams.GetParamValue(
-                                    wire_FamSymb,
-                                    "IdName",
-                                    out sval))
-                                {
-                                    Helper.CSetGetParams.SetParam(
-                                       newWire,
-                                       "GS_Наименование",
-                                       sval);
-                                }
-
-
-                                // The two turns are applied about the clamp's own insertion point:
-                                // a quarter turn about Y, then a half turn about Z. Changing the
-                                // order changes the final orientation.
-                                Helper.Rotate(RevitModel.doc, newWire, eltPoint3, XYZ.BasisY, Math.PI / 2);
-                                Helper.Rotate(RevitModel.doc, newWire, eltPoint3, XYZ.BasisZ, Math.PI);
-                                // Each clamp is paired with the panel it serves. The wires between
-                                // the pair are created only after this transaction commits, so
-                                // both instances already exist in the document.
-                                nsosPlace_Splits.Add((newWire, mm_.ModelFamInst));
-
-                                if (Helper.CSetGetParams.GetParam(
-                                    newWire,
-                                    FSKParams.LookupParams.fskLineName,
-                                    out Autodesk.Revit.DB.Parameter par)) par.Set(row.linName);
-                            }
-                        }
-                    }
-                    transaction.Commit();
-                }
-
-                List<FamilyInstance> newProvFIs = new List<FamilyInstance>();
-                foreach ((FamilyInstance, FamilyInstance) zz in nsosPlace_Splits)
-                {
-                    // CreateProvod3 runs outside any transaction opened here. The names and colour
-                    // for the new wires are set afterwards in a transaction of their own.
-                    List<ModelProvod> mp_ = ModelProvod.CreateProvod3(RevitModel.doc, zz.Item1, zz.Item2, 1);
-                    newProvFIs.AddRange(mp_.Select(x => { return x.provFamInst; }));
-                }
-
-                using (Transaction transaction = new Transaction(RevitModel.doc, Guid.NewGuid().GetHashCode().ToString()))
-                {
-                    transaction.Start();
-                    foreach (FamilyInstance fi in newProvFIs)
-                    {
-                        if (Helper.CSetGetParams.GetParam(fi, FSKParams.LookupParams.fskLineName, out Helper.parr)) Helper.parr.Set(lineName_comon);
-                    }
-                    transaction.Commit();
-                }
-                Helper.SetColor(RevitModel.doc, newProvFIs, new Autodesk.Revit.DB.Color(255, 0, 0), null, 0);
 
                 ik++;
             }
@@ -1418,6 +1264,168 @@ namespace TaldeNix
             // provsInModel is reloaded after building, so later type or name edits in the grid
             // also reach the wires just created.
             provsInModel = ModelProvod.GetAllProvodaInModelIds(RevitModel.doc);  // полный набор всех проводов кабелей пилонов
+        }
+
+        /// <summary>
+        /// Сжимы "GS_Сжим" на вертикальном проводе стояка curRow (длиннее 5 м) на высоте его щитов, кроме
+        /// конечного, и провода от сжимов к щитам с именем линии lineName
+        /// </summary>
+        public static void PutSjimy(CListTraces.TraceRow curRow, TraceParams row, List<FamilyInstance> cbProvFIs, string lineName)
+        {
+            Autodesk.Revit.DB.Line wire_isPnt = null;
+            FamilySymbol wire_FamSymb = null;
+            // проверка длины. Фильтрация
+
+            FamilyInstance firstWireNoRod = cbProvFIs.Find(x => { if (x.Name == "GS_Вертикальный провод")
+                {
+                    Helper.CSetGetParams.GetParamValue(x, FSKParams.FamilyParams.famRazmerDlina, out double lenBeg, true); // без округления!!!
+                    // The length parameter is read unrounded in Revit internal feet, and
+                    // 304.8 converts it to millimetres. A 20 ft wire gives 6096 mm and
+                    // qualifies; a 16 ft wire gives 4876.8 mm and is skipped.
+                    if (lenBeg * 304.8 > 5000) return true;
+                }
+                return false;
+            });
+
+            if (firstWireNoRod != null && curRow != null)
+            {
+                XYZ selPointWire = firstWireNoRod.GetTransform().Origin;
+                // This builds a vertical axis 1 ft long through the chosen wire's origin.
+                // Each panel point is projected onto it, so the clamps stack on that
+                // wire's line at the height of their panel.
+                wire_isPnt = Autodesk.Revit.DB.Line.CreateBound(
+                    selPointWire,
+                    selPointWire + Autodesk.Revit.DB.XYZ.BasisZ);
+                wire_FamSymb = Helper.GetFamilySymbol(RevitModel.doc, "GS_Сжим", "Y-734 M", "");
+            }
+
+            // настраиваем и прорисовываем новые пилоны с кабелем
+            List<(FamilyInstance, FamilyInstance)> nsosPlace_Splits = new List<(FamilyInstance, FamilyInstance)>();
+            using (Transaction transaction = new Transaction(RevitModel.doc, Guid.NewGuid().GetHashCode().ToString()))
+            {
+                transaction.Start();
+                Helper.DisWarn(transaction);
+                // создаем семейство внутри новой трансакции
+                if (wire_isPnt != null)
+                {
+                    // A family symbol must be active before NewFamilyInstance can place it,
+                    // and activation has to happen inside the open transaction.
+                    if (!wire_FamSymb.IsActive) wire_FamSymb.Activate();
+
+                    // для главных панелей - подчиненные щитки
+                    IEnumerable<MyELSE> nextsQ = from myelse in curRow.roomPanels4FloorPanel.Select(x => x.Item1)
+                                                 where myelse.ModelId_int != curRow.id2
+                                                 select myelse;
+                    foreach (MyELSE mm_ in nextsQ)
+                    {
+                        // j multiplies the clamp count per panel. It is 1 by default. For a
+                        // "GS_Щит этажный распределительный_тип 2" panel it becomes the total
+                        // of nexts counts over its nexts_с entries. With nProvs 5 and two
+                        // entries holding 3 and 2 nexts, j is 5 and 25 clamps are placed. A j
+                        // of 0 places none.
+                        int j = 1;
+                        string cType = "";
+                        if (Helper.CSetGetParams.GetClassifNagrIsParam(mm_.ModelFamInst, FSKParams.LookupParams.gsClassifNagr, out cType)) // щит второго уровня
+                        {
+                            if (cType == "GS_Щит этажный распределительный_тип 2")
+                            {
+                                j = 0;
+                                foreach (MyELSE mm2_ in mm_.nexts_с) j += mm2_.nexts.Count; // ОЩ
+                            }
+                        }
+
+
+                        XYZ eltPoint = mm_.ModelFamInst.GetTransform().Origin;
+                        Helper.GetProjection(wire_isPnt, eltPoint, out XYZ eltPoint3, true, false);
+
+
+                        FamilyInstance newWire = null;
+                        for (int i = 0; i < row.nProvs * j; i++)
+                        {
+                            newWire = RevitModel.doc.Create.NewFamilyInstance(eltPoint3, wire_FamSymb, StructuralType.NonStructural);
+
+                            // клонируем параметры типоразмера
+                            if (Helper.CSetGetParams.GetParamValue(
+                                wire_FamSymb,
+                                "IdPlant",
+                                out string sval))
+                            {
+                                Helper.CSetGetParams.SetParam(
+                                   newWire,
+                                   "GS_Завод изготовитель",
+                                   sval);
+                            }
+                            if (Helper.CSetGetParams.GetParamValue(
+                                wire_FamSymb,
+                                "IdCode",
+                                out sval))
+                            {
+                                Helper.CSetGetParams.SetParam(
+                                   newWire,
+                                   "GS_Код изделия",
+                                   sval);
+                            }
+                            if (Helper.CSetGetParams.GetParamValue(
+                                wire_FamSymb,
+                                "IdMark",
+                                out sval))
+                            {
+                                Helper.CSetGetParams.SetParam(
+                                   newWire,
+                                   "GS_Марка",
+                                   sval);
+                            }
+                            if (Helper.CSetGetParams.GetParamValue(
+                                wire_FamSymb,
+                                "IdName",
+                                out sval))
+                            {
+                                Helper.CSetGetParams.SetParam(
+                                   newWire,
+                                   "GS_Наименование",
+                                   sval);
+                            }
+
+
+                            // The two turns are applied about the clamp's own insertion point:
+                            // a quarter turn about Y, then a half turn about Z. Changing the
+                            // order changes the final orientation.
+                            Helper.Rotate(RevitModel.doc, newWire, eltPoint3, XYZ.BasisY, Math.PI / 2);
+                            Helper.Rotate(RevitModel.doc, newWire, eltPoint3, XYZ.BasisZ, Math.PI);
+                            // Each clamp is paired with the panel it serves. The wires between
+                            // the pair are created only after this transaction commits, so
+                            // both instances already exist in the document.
+                            nsosPlace_Splits.Add((newWire, mm_.ModelFamInst));
+
+                            if (Helper.CSetGetParams.GetParam(
+                                newWire,
+                                FSKParams.LookupParams.fskLineName,
+                                out Autodesk.Revit.DB.Parameter par)) par.Set(row.linName);
+                        }
+                    }
+                }
+                transaction.Commit();
+            }
+
+            List<FamilyInstance> newProvFIs = new List<FamilyInstance>();
+            foreach ((FamilyInstance, FamilyInstance) zz in nsosPlace_Splits)
+            {
+                // CreateProvod3 runs outside any transaction opened here. The names and colour
+                // for the new wires are set afterwards in a transaction of their own.
+                List<ModelProvod> mp_ = ModelProvod.CreateProvod3(RevitModel.doc, zz.Item1, zz.Item2, 1);
+                newProvFIs.AddRange(mp_.Select(x => { return x.provFamInst; }));
+            }
+
+            using (Transaction transaction = new Transaction(RevitModel.doc, Guid.NewGuid().GetHashCode().ToString()))
+            {
+                transaction.Start();
+                foreach (FamilyInstance fi in newProvFIs)
+                {
+                    if (Helper.CSetGetParams.GetParam(fi, FSKParams.LookupParams.fskLineName, out Helper.parr)) Helper.parr.Set(lineName);
+                }
+                transaction.Commit();
+            }
+            Helper.SetColor(RevitModel.doc, newProvFIs, new Autodesk.Revit.DB.Color(255, 0, 0), null, 0);
         }
     
         private void button1_Click(object sender, EventArgs e)
