@@ -85,8 +85,7 @@ namespace TaldeNix
         {
             return GetAllProvodaInModel(doc).Select(x =>
             {
-                Helper.CSetGetParams.GetParamValue(x, "IdBegin", out int idb);
-                Helper.CSetGetParams.GetParamValue(x, "IdEnd", out int ide);
+                var (idb, ide) = PSHelper.GetBegEnd(x);
                 Helper.CSetGetParams.GetParamValue(x, "IdTray", out int idt);
                 return (x, idb, ide, idt);
             }).ToList();
@@ -100,8 +99,7 @@ namespace TaldeNix
             return new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
                 .Where(x => x.Symbol.FamilyName == famUdlin).Select(x =>
                 {
-                    Helper.CSetGetParams.GetParamValue(x, "IdBegin", out int idb);
-                    Helper.CSetGetParams.GetParamValue(x, "IdEnd", out int ide);
+                    var (idb, ide) = PSHelper.GetBegEnd(x);
                     return (x, idb, ide);
                 }).ToList();
         }
@@ -115,8 +113,7 @@ namespace TaldeNix
             var res = new List<(XYZ pt12, XYZ pt23, int ContID, List<ModelProvod>)>();
             foreach (FamilyInstance fi in provs ?? GetAllProvodaInModel(doc))
             {
-                Helper.CSetGetParams.GetParamValue(fi, "IdBegin", out int idb);
-                Helper.CSetGetParams.GetParamValue(fi, "IdEnd", out int ide);
+                var (idb, ide) = PSHelper.GetBegEnd(fi);
                 var mp = new ModelProvod(fi, idb, ide);
                 int i = res.FindIndex(x => x.ContID == mp.nIdTray
                     && ((Helper.Eqq(x.pt12, mp.p1, 0.001) && Helper.Eqq(x.pt23, mp.p2, 0.001)) || (Helper.Eqq(x.pt12, mp.p2, 0.001) && Helper.Eqq(x.pt23, mp.p1, 0.001))));
