@@ -370,16 +370,7 @@ namespace TaldeNix
             /// </summary>
             public static void PolusnChange(DataGridViewCell cell)
             {
-                string newPolusn = cell.Value.ToString();
-                //1P  1P+N  3P  3P+N 
-                if (newPolusn == "1P")
-                    newPolusn = "1P+N";
-                else if (newPolusn == "1P+N" || newPolusn == "")
-                    newPolusn = "1P";
-                else if (newPolusn == "3P")
-                    newPolusn = "3P+N";
-                else if (newPolusn == "3P+N")
-                    newPolusn = "3P";
+                string newPolusn = NextPolusn(cell.Value.ToString());
 
                 // The grid shows the new value at once, and the same string is then written to
                 // "GS_Количество полюсов".
@@ -396,17 +387,42 @@ namespace TaldeNix
 		    public static void BCD_Change(DataGridViewCell cell)
 			{
 			    //B C D
-				string newPolusn = cell.Value.ToString();
+				string newPolusn = NextBCD(cell.Value.ToString());
+
+				cell.Value = newPolusn;
+				FormData.RP.PSStoyak st = rbPSForma.formData.allInputStojaks[cell.ColumnIndex - 1];
+			}
+
+            /// <summary>
+            /// Следующее значение полюсности по щелчку (1P ↔ 1P+N, 3P ↔ 3P+N, пусто - 1P).
+            /// </summary>
+            public static string NextPolusn(string newPolusn)
+            {
+                //1P  1P+N  3P  3P+N 
+                if (newPolusn == "1P")
+                    newPolusn = "1P+N";
+                else if (newPolusn == "1P+N" || newPolusn == "")
+                    newPolusn = "1P";
+                else if (newPolusn == "3P")
+                    newPolusn = "3P+N";
+                else if (newPolusn == "3P+N")
+                    newPolusn = "3P";
+                return newPolusn;
+            }
+
+            /// <summary>
+            /// Следующая характеристика по щелчку (B → C → D → B, пусто - C).
+            /// </summary>
+            public static string NextBCD(string newPolusn)
+            {
 				if (newPolusn == "B" || newPolusn == "")
 					newPolusn = "C";
 				else if (newPolusn == "C")
 					newPolusn = "D";
 				else if (newPolusn == "D")
 					newPolusn = "B";
-
-				cell.Value = newPolusn;
-				FormData.RP.PSStoyak st = rbPSForma.formData.allInputStojaks[cell.ColumnIndex - 1];
-			}
+                return newPolusn;
+            }
 
             /// <summary>
             /// Core type is coded 1, 2 or 3. "многожильная" gives 2, any text containing "PE" gives

@@ -140,8 +140,8 @@ namespace TaldeNix
         }
 
         /// <summary>
-        /// Правка ячеек формы, доступная только двойным щелчком (ячейки только для чтения); те же
-        /// переключения, что CPSForma.CFormQuickDo.PolusnChange / BCD_Change, для линий щитов.
+        /// Правка ячеек формы, доступная только двойным щелчком (ячейки только для чтения): переключения
+        /// CPSForma.CFormQuickDo (NextPolusn / NextBCD) для линий щитов.
         /// </summary>
         public class EditForma
         {
@@ -157,8 +157,7 @@ namespace TaldeNix
             {
                 COneLineShema.BasePanel.Comp comp = FindComp(cell.RowIndex);
                 if (comp == null) return;
-                string v = cell.Value.ToString();
-                cell.Value = comp.polusQty_s = v == "1P" ? "1P+N" : v == "1P+N" || v == "" ? "1P" : v == "3P" ? "3P+N" : v == "3P+N" ? "3P" : v;
+                cell.Value = comp.polusQty_s = CPSForma.CFormQuickDo.NextPolusn(cell.Value.ToString());
                 using (Transaction tr = new Transaction(RevitModel.doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     tr.Start();
@@ -174,8 +173,7 @@ namespace TaldeNix
             {
                 COneLineShema.BasePanel.Comp comp = FindComp(cell.RowIndex);
                 if (comp == null) return;
-                string v = cell.Value.ToString();
-                cell.Value = comp.harakt_kaZU = v == "B" || v == "" ? "C" : v == "C" ? "D" : v == "D" ? "B" : v;
+                cell.Value = comp.harakt_kaZU = CPSForma.CFormQuickDo.NextBCD(cell.Value.ToString());
             }
         }
     }
