@@ -191,6 +191,16 @@ namespace TaldeNix
         }
 
         /// <summary>
+        /// Резервная линия щита rp (без элементов и имени линии): автомат 3P, C, 50 А.
+        /// </summary>
+        public static FormData.RP.PSStoyak ReservStojak(MyELSE rp)
+        {
+            var CZaschUstr_i = new CPSForma.CZaschUstr() { kolichPolus = "3P", Charakter_ka = "C", tip = "АВ", nominTok = 50 };
+            var rps_i = new FormData.RP.PSStoyak() { rpMyELSE = rp, avtomatUstr = CZaschUstr_i, classifNagr = "Резерв" };
+            return rps_i;
+        }
+
+        /// <summary>
         /// Builds the circuit list for the form. It may write line names to the model, so it must
         /// run outside any open transaction.
         /// </summary>
@@ -360,11 +370,7 @@ namespace TaldeNix
                 // Adds nReserv spare breakers per board with fixed defaults: 3-pole, curve C, 50
                 // A. They have no elements or line name.
                 for (int i = 0; i < rp.nReserv; i++)
-                {
-                    var CZaschUstr_i = new CPSForma.CZaschUstr() { kolichPolus = "3P", Charakter_ka = "C", tip = "АВ", nominTok = 50 };
-                    var rps_i = new FormData.RP.PSStoyak() { rpMyELSE = rp, avtomatUstr = CZaschUstr_i, classifNagr = "Резерв" };
-                    rpStoyaks.Add(rps_i);
-                }
+                    rpStoyaks.Add(ReservStojak(rp));
                 formData.allInputStojaks.AddRange(rpStoyaks);
             }
 

@@ -53,11 +53,13 @@ namespace TaldeNix.Forms
                 fd.allInputStojaks.RemoveAll(x => x.classifNagr == "Резерв");
                 foreach (MyELSE rp in CPSForma.CRPorderAndReserv.rps)
                     for (int i = 0; i < rp.nReserv; i++)
-                        fd.allInputStojaks.Add(new FormData.RP.PSStoyak()
-                        {
-                            rpMyELSE = rp, classifNagr = "Резерв", polusnost = "3P", characteristika = "C",
-                            avtomatUstr = new CPSForma.CZaschUstr() { kolichPolus = "3P", Charakter_ka = "C", tip = "АВ", nominTok = 50 }
-                        });
+                    {
+                        // полюсность и характеристика - как у резерва в CPSForma.PrepFormPS
+                        FormData.RP.PSStoyak st = rbPSForma.ReservStojak(rp);
+                        st.polusnost = "3P";
+                        st.characteristika = "C";
+                        fd.allInputStojaks.Add(st);
+                    }
             }
             fd.allInputStojaks = fd.allInputStojaks.OrderBy(x => order.IndexOf(oboznach.IndexOf(x.rpMyELSE.FSK_ID_obozn))).ToList();
             fd.allMyELSEinForm = fd.allInputStojaks.SelectMany(x => x.myELSEs).ToList();
