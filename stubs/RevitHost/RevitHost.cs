@@ -1,6 +1,6 @@
 // Stand-in for the host program: does the host's part and no more. Reads the add-in manifest, loads telraro.dll, starts the
-// add-in, opens a model file and runs a command, then prints the result and what the command changed.
-// Usage: RevitHost <model.json> [CommandClass]
+// add-in, opens a model file and runs each command, then prints the result and what the command changed.
+// Usage: RevitHost <model.json> [CommandClass ...] (commands run in order on the same document, in one session)
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -93,13 +93,16 @@ namespace RevitHost
             if (args.Length == 0) return;
             var doc = UIApp.OpenAndActivateDocument(args[0]).Document;
             Console.WriteLine("opened " + doc.PathName);
-            if (args.Length < 2) return;
-            var res = Run(args[1], out string message);
-            Console.WriteLine($"{args[1]}: {res} {message}");
-            foreach (var id in doc.Changes.Added) Console.WriteLine("added " + Describe(doc, id));
-            foreach (var id in doc.Changes.Removed) Console.WriteLine("removed " + id.IntegerValue);
-            foreach (var (e, p, v) in doc.Changes.ParametersWritten) Console.WriteLine($"set {e.IntegerValue} {p} = {v}");
-            foreach (var (v, e, what) in doc.Changes.Overrides) Console.WriteLine($"view {v.IntegerValue}: {e.IntegerValue} {what}");
+            foreach (var command in args.Skip(1)) // the add-in stays loaded between commands, as between button presses
+            {
+                var res = Run(command, out string message);
+                Console.WriteLine($"{command}: {res} {message}");
+                foreach (var id in doc.Changes.Added) Console.WriteLine("added " + Describe(doc, id));
+                foreach (var id in doc.Changes.Removed) Console.WriteLine("removed " + id.IntegerValue);
+                foreach (var (e, p, v) in doc.Changes.ParametersWritten) Console.WriteLine($"set {e.IntegerValue} {p} = {v}");
+                foreach (var (v, e, what) in doc.Changes.Overrides) Console.WriteLine($"view {v.IntegerValue}: {e.IntegerValue} {what}");
+                doc.Changes.Added.Clear(); doc.Changes.Removed.Clear(); doc.Changes.ParametersWritten.Clear(); doc.Changes.Overrides.Clear();
+            }
         }
 
         static string Describe(Document doc, ElementId id)
