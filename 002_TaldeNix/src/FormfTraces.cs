@@ -1185,7 +1185,6 @@ namespace TaldeNix
             // --------------------------------------------------------
             // во всей загружаемой модели родственные одиночных проводов по главному и конца
             List<(int, int, List<FamilyInstance>)> Fun_Result = CListTraces.ProvodaAuto2( dataGridView1);
-            string lineName_comon = "";
             if (Fun_Result != null)
             {
                 foreach ((int, int, List<FamilyInstance>) zz in Fun_Result)
@@ -1193,10 +1192,6 @@ namespace TaldeNix
                     Element myELSE_end = RevitModel.doc.GetElement(new ElementId(zz.Item2));
                     Helper.CSetGetParams.GetParamValue(myELSE_end, FSKParams.LookupParams.fskLineName, out string lineName);
 
-                    // lineName_comon keeps only the name read from the last Fun_Result entry. That
-                    // single name is written to every wire created further down, whatever row it
-                    // belongs to.
-                    lineName_comon = lineName;
                     #region Transaction
                     using (Transaction transaction = new Transaction(RevitModel.doc, Guid.NewGuid().GetHashCode().ToString()))
                     {
@@ -1237,7 +1232,7 @@ namespace TaldeNix
                 if (draw_verticalWire)
                 {
                     curRow = CListTraces.trs.Find(x => x.id1 == Fun_Result[ik].Item1 && x.id2 == Fun_Result[ik].Item2);
-                    PutSjimy(curRow, row, Fun_Result[ik].Item3, lineName_comon);
+                    PutSjimy(curRow, row, Fun_Result[ik].Item3, row.linName);
                 }
 
                 ik++;
@@ -1248,7 +1243,7 @@ namespace TaldeNix
                 foreach ((int, int, List<FamilyInstance>) zz in Fun_Result)
                 {
                     List<CListTraces.TraceRow> builtRows = CListTraces.trs.FindAll(x => x.id1 == zz.Item1 && x.id2 == zz.Item2);
-                    if (builtRows.Count > 0)
+                    if (builtRows.Count > 0 && zz.Item3.Count > 0) // трасса не построена - провода пусты
                     {
                         // Only the first trace with this id pair is marked. Resetting its type to
                         // "не задано" and clearing the section makes Redraw give its Column5 the

@@ -773,7 +773,7 @@ namespace TaldeNix
                             if (xray.Count > 0)
                             {
                                 resFIs.Add(xray[0].provFamInst);
-                                prLen += xray[0].length_m;
+                                prLen += xray[0].length_m / GSmartConsts.ft2m; // в футах, как у InsProvUdlinOnElem
                             }
                         nIdCur++;
                     }

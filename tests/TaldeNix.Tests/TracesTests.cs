@@ -207,12 +207,13 @@ namespace TaldeNix.Tests
         [Fact]
         public void BuildAutomaticallyAlongTraysWithClamps()
         {
-            string status = null;
+            string status = null, statusFailed = null;
             var doc = Run((ft, d) =>
             {
                 Check(ft, 1, 2);
                 Click(ft, "buttonWiresAuto");
                 status = (string)ft.dataGridView1.Rows[1].Cells["linestatus"].Value;
+                statusFailed = (string)ft.dataGridView1.Rows[2].Cells["linestatus"].Value;
                 ft.Close();
             });
             Assert.Contains("Не найдены лотки для трасс:\nКв2: ЩЭ2 - ЩК2", msgs);
@@ -222,12 +223,18 @@ namespace TaldeNix.Tests
             var st = Wires(doc, 101, 104);
             Assert.Equal(21.2, Length(doc, st));
             Assert.Contains(st, w => w.Symbol.Name == "GS_Вертикальный провод" && P(doc, w.Id.IntegerValue, "IdTray") == "303");
+            // each reserve: 1 m at a panel plus 1 % of the 21.2 ft of wire, in feet
+            Assert.All(Family(doc, "GS_Запас кабельной продукции"), x => Assert.Equal(1 / 0.3048 + 0.212, x.LookupParameter("IdLength").AsDouble(), 6));
             Assert.Equal(2, Family(doc, "GS_Запас кабельной продукции").Count);
             var sj = Family(doc, "GS_Сжим").Single();
             Assert.True(((LocationPoint)sj.Location).Point.IsAlmostEqualTo(new XYZ(0, 0.6, 13)));
             Assert.Equal("Ст1", P(doc, sj.Id.IntegerValue, "GS_Имя линии(Маркировка)"));
-            Assert.Equal(0.6, Length(doc, Wires(doc, sj.Id.IntegerValue, 103)));
+            // the clamp's wire to ЩЭ1 takes the riser's name, not that of the other ticked line
+            var sjWires = Wires(doc, sj.Id.IntegerValue, 103);
+            Assert.Equal(0.6, Length(doc, sjWires));
+            Assert.All(sjWires, w => Assert.Equal("Ст1", P(doc, w.Id.IntegerValue, "GS_Имя линии(Маркировка)")));
             Assert.Equal("построена", status);
+            Assert.NotEqual("построена", statusFailed);
         }
 
         [Fact]
