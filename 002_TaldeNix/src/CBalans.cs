@@ -383,7 +383,7 @@ namespace TaldeNix
             }
 
             //************************************************************
-            int col = 0;
+            int col = 1; // данные блока щита - со второй его колонки (первая - отступ Col)
             int row = 0;
             for (int ii = 0; ii < BalansRPs2.Count; ii++)
             {
@@ -408,9 +408,9 @@ namespace TaldeNix
                     dgv.Rows[currRow].Cells[col + 2].Value = Helper.RR2(bSt.Prasch);
                     dgv.Rows[currRow].Cells[col + 3].Value = bSt.nFazQty;
                     dgv.Rows[currRow].Cells[col + 4].Value = bSt.cosf;
-                    dgv.Rows[currRow].Cells["TokL1" + ii3].Value = Helper.RR2(bSt.L1tok);
-                    dgv.Rows[currRow].Cells["TokL2" + ii3].Value = Helper.RR2(bSt.L2tok);
-                    dgv.Rows[currRow].Cells["TokL3" + ii3].Value = Helper.RR2(bSt.L3tok);
+                    dgv.Rows[currRow].Cells[col + 5].Value = Helper.RR2(bSt.L1tok);
+                    dgv.Rows[currRow].Cells[col + 6].Value = Helper.RR2(bSt.L2tok);
+                    dgv.Rows[currRow].Cells[col + 7].Value = Helper.RR2(bSt.L3tok);
                     bSt.nRow = currRow;
                     bRP.allElems.Add(bSt);
                     currRow++;
@@ -450,9 +450,9 @@ namespace TaldeNix
                         dgv.Rows[currRow].Cells[col + 2].Value = Helper.RR2(bLast.Prasch);
                         dgv.Rows[currRow].Cells[col + 3].Value = bLast.nFazQty;
                         dgv.Rows[currRow].Cells[col + 4].Value = bLast.cosf;
-                        dgv.Rows[currRow].Cells["TokL1" + ii3].Value = Helper.RR2(bLast.L1tok);
-                        dgv.Rows[currRow].Cells["TokL2" + ii3].Value = Helper.RR2(bLast.L2tok);
-                        dgv.Rows[currRow].Cells["TokL3" + ii3].Value = Helper.RR2(bLast.L3tok);
+                        dgv.Rows[currRow].Cells[col + 5].Value = Helper.RR2(bLast.L1tok);
+                        dgv.Rows[currRow].Cells[col + 6].Value = Helper.RR2(bLast.L2tok);
+                        dgv.Rows[currRow].Cells[col + 7].Value = Helper.RR2(bLast.L3tok);
                         bLast.nRow = currRow;
                         bRP.allElems.Add(bLast);
                         currRow++;

@@ -382,7 +382,7 @@ namespace TaldeNix
 
 		    /// <summary>
 		    /// A click steps the curve characteristic B → C → D → B, and an empty cell goes to C.
-		    /// Only the cell changes here; nothing is written to the riser or the model.
+		    /// The riser takes the new value; the model has no parameter for it.
 		    /// </summary>
 		    public static void BCD_Change(DataGridViewCell cell)
 			{
@@ -391,6 +391,7 @@ namespace TaldeNix
 
 				cell.Value = newPolusn;
 				FormData.RP.PSStoyak st = rbPSForma.formData.allInputStojaks[cell.ColumnIndex - 1];
+				st.characteristika = newPolusn;
 			}
 
             /// <summary>

@@ -78,7 +78,7 @@ namespace TaldeNix.Tests
                 Assert.Equal(0.8, P(id, "GS_Коэффициент спроса").AsDouble());
                 Assert.Equal("1P+N", P(id, "GS_Количество полюсов").AsString());
             }
-            Assert.Equal("D", bcd); // the characteristic changes the cell only
+            Assert.Equal("D", bcd); // the characteristic changes the cell and the riser, no model parameter
             Assert.DoesNotContain(doc.Changes.ParametersWritten, x => x.Item2 == "GS_Характеристика");
             // Single cores: each of the two segments of line 1 gets four copies of its wire, sections "1х10".
             var wires1 = ModelProvod.GetAllProvodaInModelIds(doc).Where(x => x.provod2 == 102).Select(x => x.provod).ToList();
@@ -139,6 +139,20 @@ namespace TaldeNix.Tests
         }
 
         [Fact]
+        public void CharacteristicToggledToDChoosesADBreaker()
+        {
+            string device = null;
+            RunForm(f =>
+            {
+                DoubleClick(f.dataGridViewC_tokUtech, 1, 0); // C -> D
+                Dialogs.Answer<PowerAndSech>(d => Dialogs.Click(d, "buttonOK"));
+                Dialogs.Click(f, "buttonRaschet");
+                device = rbPSForma.formData.allInputStojaks[0].avtomatKeyName;
+            });
+            Assert.Equal("S200 3P D63", device);
+        }
+
+        [Fact]
         public void PhaseBalanceWritesPhasesOfSinglePhaseReceivers()
         {
             var razbal = new List<object>();
@@ -151,8 +165,9 @@ namespace TaldeNix.Tests
                     var g = b.dataGridView1;
                     razbal.AddRange(g.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["razbal"].Value).Where(x => x != null));
                     // The user moves light 132 (EL.2.1) from L2 to L3.
-                    var row = g.Rows.Cast<DataGridViewRow>().Single(r => Equals(r.Cells["Column1"].Value, "EL.2.1"));
-                    Assert.Equal(0.91, row.Cells["TokL2"].Value);
+                    var row = g.Rows.Cast<DataGridViewRow>().Single(r => Equals(r.Cells["ElectroPr"].Value, "EL.2.1"));
+                    // each value under its header: power, phase count, cos phi, phase currents
+                    Assert.Equal(new object[] { null, 0.2, 1, 1.0, 0.0, 0.91, 0.0 }, new[] { "Col", "PowerUst", "FazQty", "Cosfi", "TokL1", "TokL2", "TokL3" }.Select(c => row.Cells[c].Value));
                     row.Cells["TokL3"].Value = row.Cells["TokL2"].Value;
                     row.Cells["TokL2"].Value = 0.0;
                     Dialogs.Click(b, "buttonOK");
