@@ -221,9 +221,9 @@ namespace TaldeNix
                         //---del provs with not so struct
                         List<(FamilyInstance, int, int)> s = ModelProvod.GetAllUdlinInModel(doc);
                         foreach ((FamilyInstance x, int bid, int eid) in s) {
-                            // Extension elements attached at either end to any element of a
-                            // cleared path are deleted too.
-                            if (!allProvs2Del2.Contains(x.Id) && (goodStruct.Contains(bid) || goodStruct.Contains(eid))) allProvs2Del2.Add(x.Id);
+                            // Extension elements with both ends on the cleared paths are deleted too;
+                            // those of other lines (one end at the shared panel) stay.
+                            if (!allProvs2Del2.Contains(x.Id) && (goodStruct.Contains(bid) && goodStruct.Contains(eid))) allProvs2Del2.Add(x.Id);
                         }
                         allProvs2Del2.ForEach(x => doc.Delete(x));
                         tr.Commit();
@@ -453,16 +453,18 @@ namespace TaldeNix
                         used.Add(endElem);
                         // Installed power is stored in watts; division by 1000 gives kW.
                         endElem.prevProvPower_kW = endElem.powerUstW / 1000;
+                        double carried = endElem.prevProvPower_kW;
                         MyELSE prev_me = endElem.prev2.Item1;
                         while (prev_me != null) {
-                            // An element's own power is seeded only the first time it is reached;
-                            // later visits through other branches only add downstream power, so it
-                            // is not counted twice.
+                            // An element's own power joins the carried power the first time it is
+                            // reached and so goes up to every element above it; later visits through
+                            // other branches only add downstream power, so it is not counted twice.
                             if (used.Find(x => x.ModelFamInstId == prev_me.ModelFamInstId) == null) {
-                                prev_me.prevProvPower_kW = prev_me.powerUstW / 1000;
+                                prev_me.prevProvPower_kW = 0;
+                                carried += prev_me.powerUstW / 1000;
                                 used.Add(prev_me);
                             }
-                            prev_me.prevProvPower_kW += endElem.prevProvPower_kW;
+                            prev_me.prevProvPower_kW += carried;
                             prev_me = prev_me.prev2.Item1;
                         }
                     }

@@ -13,7 +13,8 @@ namespace TaldeNix.Tests
 {
     /// <summary>
     /// One-line schemas (ribbon "Однолинейные схемы"): the panel ВРУ1 feeds ЩР1, which feeds three circuits
-    /// (1: two lights 100 W, 2: two sockets 1000 W, 3: one light 500 W) over wires with IdBegin/IdEnd.
+    /// (1: a chain of lights 301 100 W, 302 and 304 50 W each, 2: two sockets 1000 W, 3: one light 500 W) over wires with
+    /// IdBegin/IdEnd; reserves 601 (200-311), 602 (301-302), 603 (200-304).
     /// </summary>
     [Collection("host")]
     public class OneLineTests
@@ -68,7 +69,7 @@ namespace TaldeNix.Tests
             Assert.All(pts, p => Assert.True(Math.Abs(p.X) < 0.49 && p.Z > 3 && p.Z < 5 && Math.Abs(p.Z - pts[0].Z) < 1e-9));
             Assert.Equal(5, pts.Select(p => Math.Round(p.X, 6)).Distinct().Count());
             Assert.Equal("1P+N", Text(402, "GS_Количество полюсов"));
-            // Drop on wire 200-301 (10 m, 3х1,5): 2 * I(0.2 kW, 230 V, cos 0.9) * 0.017 * 10 / 1.5 * 0.9.
+            // Drop on wire 200-301 (10 m, 3х1,5), carrying the whole chain 301-302-304: 2 * I(0.2 kW, 230 V, cos 0.9) * 0.017 * 10 / 1.5 * 0.9.
             Assert.Equal(2 * (200 / 230.0 / 0.9) * (0.017 * 10 / 1.5) * 0.9, doc.GetElement(new ElementId(501)).LookupParameter("GS_Падение напряжения").AsDouble(), 6);
         }
 
@@ -112,9 +113,10 @@ namespace TaldeNix.Tests
                 Dialogs.Click(f, "buttonDelTrace");
                 Assert.Equal("0", f.dataGridView1["len", Row("2")].Value);
             });
-            // Line 2 (sockets 311, 312): its wires and the reserve at 311 go; other lines keep theirs.
+            // Line 2 (sockets 311, 312): its wires and the reserve at 311 go; other lines keep theirs, also line 1's
+            // reserve 603 with one end at the shared panel.
             Assert.All(new[] { 503, 504, 601 }, id => Assert.Null(doc.GetElement(new ElementId(id))));
-            Assert.All(new[] { 501, 502, 505, 506, 602 }, id => Assert.NotNull(doc.GetElement(new ElementId(id))));
+            Assert.All(new[] { 501, 502, 505, 506, 602, 603 }, id => Assert.NotNull(doc.GetElement(new ElementId(id))));
             Assert.DoesNotContain(rbOneLineShema.allProvs_bid_eid_InModel, x => x.Item3 == 311);
         }
 
