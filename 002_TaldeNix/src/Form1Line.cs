@@ -381,8 +381,8 @@ namespace TaldeNix
         //после окна
         public static void SaveSettings(Document doc, Settings formSettings)
         {
-            // int.Parse throws on empty or non-numeric text, so these fields must hold whole
-            // numbers before the window closes with OK.
+            // int.Parse throws on empty or non-numeric text: the window closes with OK only when
+            // these fields hold whole numbers (Settings.buttonOK_Click).
             ParamsForCalc.floorsQty = int.Parse(formSettings.tbFloors.Text);
             ParamsForCalc.liftsQty = int.Parse(formSettings.textBoxLiftsQty.Text);
 

@@ -51,6 +51,26 @@ namespace TaldeNix.Tests
         }
 
         [Fact]
+        public void OkWithAnEmptyFloorsFieldKeepsTheFormOpenAndSavesNothing()
+        {
+            var doc = fx.Open("settings.json");
+            var texts = new List<string>();
+            var afterOk = DialogResult.OK;
+            Dialogs.Answer<Settings>(f =>
+            {
+                f.tbFloors.Text = "";
+                Dialogs.Click(f, "buttonOK");
+                afterOk = f.DialogResult; // None: the dialog stays open
+                Dialogs.Click(f, "buttonCancel");
+            });
+            using (Dialogs.Messages(texts))
+                Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbSettings", out _));
+            Assert.Equal(DialogResult.None, afterOk);
+            Assert.Equal("Количество этажей и лифтов - целые числа", texts.Last());
+            Assert.Equal("", Register(doc));
+        }
+
+        [Fact]
         public void MissingRegisterIsLoadedOnlyWhenTheUserAgrees()
         {
             var doc = fx.Open("settings.json");

@@ -51,7 +51,8 @@ namespace TaldeNix.Tests
             string shown = null;
             Dialogs.Answer<About>(f => { shown = f.Controls.Find("labelVersion", true).Single().Text; f.Close(); });
             Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbAbout", out _));
-            Assert.Equal("Версия " + App.curVersion, shown);
+            Assert.Equal("Версия " + typeof(App).Assembly.GetName().Version.ToString(3), shown);
+            Assert.NotEqual("Версия 0.0.0", shown);
         }
     }
 }

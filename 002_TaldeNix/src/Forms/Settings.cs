@@ -54,6 +54,18 @@ namespace TaldeNix
                 dataGridView1.Rows.Add(classif, baseId);
         }
 
+        /// <summary>
+        /// CSettings.SaveSettings читает этажи и лифты как целые числа: иначе окно не закрывается.
+        /// </summary>
+        private void buttonOK_Click(object sender, System.EventArgs e)
+        {
+            if (!int.TryParse(tbFloors.Text, out _) || !int.TryParse(textBoxLiftsQty.Text, out _))
+            {
+                MessageBox.Show("Количество этажей и лифтов - целые числа");
+                DialogResult = DialogResult.None;
+            }
+        }
+
         private static void Fill(ComboBox comboBox, object[] items, string value)
         {
             comboBox.Items.AddRange(items);
