@@ -59,11 +59,10 @@ namespace TaldeNix
         /// </summary>
         private void buttonOK_Click(object sender, System.EventArgs e)
         {
-            if (!int.TryParse(tbFloors.Text, out _) || !int.TryParse(textBoxLiftsQty.Text, out _))
-            {
+            if (int.TryParse(tbFloors.Text, out _) && int.TryParse(textBoxLiftsQty.Text, out _))
+                DialogResult = DialogResult.OK;
+            else
                 MessageBox.Show("Количество этажей и лифтов - целые числа");
-                DialogResult = DialogResult.None;
-            }
         }
 
         private static void Fill(ComboBox comboBox, object[] items, string value)
