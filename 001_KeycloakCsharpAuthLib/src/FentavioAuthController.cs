@@ -118,7 +118,7 @@ namespace KeycloakCsharpAuthLib
 
         /// <summary>
         /// Loops until a valid token is held, the task is superseded, the attempt limit or
-        /// cancellation is reached, or a refresh or device poll succeeds, sleeping TryDelay
+        /// cancellation is reached, or a refresh or device poll succeeds, waiting TryDelay
         /// milliseconds between rounds. Each call starts a new LicTask and marks all earlier ones
         /// as stopped, so only the newest check keeps polling.
         /// </summary>
@@ -240,9 +240,9 @@ namespace KeycloakCsharpAuthLib
                     }
                 }
 
-                // Blocks the calling thread rather than awaiting, so a caller on a UI thread is
-                // frozen for TryDelay between rounds.
-                System.Threading.Thread.Sleep(_config.TryDelay);
+                // Waits without blocking the calling thread; a cancellation ends the wait early and
+                // the next round reports it.
+                await Task.WhenAny(Task.Delay(_config.TryDelay, cancelToken));
             }
         }
 
@@ -297,13 +297,21 @@ namespace KeycloakCsharpAuthLib
         }
 
         /// <summary>
-        /// async void: callers cannot await it or observe a failed server logout, and the local
-        /// token is cleared only after the server call returns.
+        /// async void: callers cannot await it or observe a failed server logout; the local token
+        /// is cleared after the server call, also when that call fails.
         /// </summary>
         public async void Logout()
         {
             if (tokenContainer == null) return;
-            await _service.Logout(tokenContainer.GetRefreshTokenAsString());
+            try
+            {
+                await _service.Logout(tokenContainer.GetRefreshTokenAsString());
+            }
+            catch (Exception)
+            {
+                // An unreachable server does not keep the user signed in here: the local token is
+                // cleared below all the same.
+            }
             // Clearing through UpdateTokenContainer also stops the expiry timer, drops the device
             // object and, without saving, leaves the old refresh file in place.
             UpdateTokenContainer(null);
@@ -463,14 +471,14 @@ namespace KeycloakCsharpAuthLib
         /// </summary>
         private bool IsAwaitForTokenContainer()
         { 
-            if (tokenContainer != null && tokenContainer.access_token != null) return false;
+            if (tokenContainer != null && !tokenContainer.IsAccessTokenExpired()) return false;
             if (deviceAuthObject.IsExpire()) return false;
             return true;
         }
 
         /// <summary>
         /// The first call for a task always requests a fresh device code and opens the page; later
-        /// calls do so only when no container and no live device object remain.
+        /// calls do so only when no refreshable container and no live device object remain.
         /// </summary>
         private bool IsDeviceCodeRequired(LicTask t)
         {
@@ -481,7 +489,7 @@ namespace KeycloakCsharpAuthLib
                 return true;
             }
             // to powinno wejsc na gorze w chwili otwierania
-            if (tokenContainer != null) return false;
+            if (!IsRefreshTokenExpired()) return false;
             if (deviceAuthObject != null && !deviceAuthObject.IsExpire()) return false;
             return true;
         }

@@ -138,15 +138,15 @@ namespace TaldeNix
 			// The callback is attached before Initialize starts, so the first status report is not
 			// missed.
 			controller.AuthorizationEvent += authorizationCallback;
-            Task.Run(() => { 
-				controller.Initialize();
-			});
 			IExternalEventHandler handlerLogin = new LoginEvent();
-			// Both ExternalEvents must exist before the callback fires. Initialize runs on another
-			// task and could report before line 262 completes.
+			// Both ExternalEvents must exist before the callback fires, so Initialize, which runs on
+			// another task and reports through the callback, is started only after them.
 			exEventLogin = ExternalEvent.Create(handlerLogin);
 			IExternalEventHandler handlerLogout = new LogoutEvent();
 			exEventLogout = ExternalEvent.Create(handlerLogout);
+            Task.Run(() => { 
+				controller.Initialize();
+			});
 
 
 		}

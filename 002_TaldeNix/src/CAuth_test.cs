@@ -22,7 +22,7 @@ namespace TaldeNix {
             /// here checks for a token.
             /// </summary>
             public static async Task zzz2() {
-                var client = new System.Net.Http.HttpClient();
+                using var client = new System.Net.Http.HttpClient();
                 var values = new Dictionary<string, string> {
                    { "client_id", "YOUR_CLIENT_ID" },
                    { "grant_type", "password" },
@@ -33,16 +33,16 @@ namespace TaldeNix {
                 // FormUrlEncodedContent encodes each key and value and sets the content type to
                 // application/x-www-form-urlencoded.
                 var content = new System.Net.Http.FormUrlEncodedContent(values);
-                var response = await client.PostAsync("http://localhost:8080/auth/realms/master/protocol/openid-connect/token", content);
+                using var response = await client.PostAsync("http://localhost:8080/auth/realms/master/protocol/openid-connect/token", content);
                 var responseString = await response.Content.ReadAsStringAsync();
                 rbTest___.resp = responseString;
             }
             /// <summary>
-            /// Callers cannot await this method. A message box appears only when the body contains
-            /// "access_token"; any other outcome shows nothing.
+            /// A message box appears only when the body contains "access_token"; any other answer
+            /// shows nothing, and a failed request faults the returned task for the caller.
             /// </summary>
-            public static async void zzz() {
-                var client = new System.Net.Http.HttpClient();
+            public static async Task zzz() {
+                using var client = new System.Net.Http.HttpClient();
                 var values = new Dictionary<string, string>  {
                    { "client_id", "YOUR_CLIENT_ID" },
                    { "grant_type", "password" },
@@ -51,7 +51,7 @@ namespace TaldeNix {
                    { "password", "YOUR_PASSWORD" }
                };
                 var content = new System.Net.Http.FormUrlEncodedContent(values);
-                var response = await client.PostAsync("http://localhost:8080/auth/realms/master/protocol/openid-connect/token", content);
+                using var response = await client.PostAsync("http://localhost:8080/auth/realms/master/protocol/openid-connect/token", content);
                 var responseString = await response.Content.ReadAsStringAsync();
                 var res = responseString.Contains("access_token");
                 if (res) { MessageBox.Show("ok3"); } //210922 проверяем в тестовом реалме сервера  ошибку при открытии окна пользователя
@@ -60,7 +60,7 @@ namespace TaldeNix {
             /// Returns the raw body unchanged, so callers must look for the token themselves.
             /// </summary>
             public static async Task<string> zzzTask() {
-                var client = new System.Net.Http.HttpClient();
+                using var client = new System.Net.Http.HttpClient();
                 var values = new Dictionary<string, string> {
                    { "client_id", "YOUR_CLIENT_ID" },
                    { "grant_type", "password" },
@@ -69,7 +69,7 @@ namespace TaldeNix {
                    { "password", "YOUR_PASSWORD" }
                 };
                 var content = new System.Net.Http.FormUrlEncodedContent(values);
-                var response = await client.PostAsync("http://localhost:8080/auth/realms/master/protocol/openid-connect/token", content);
+                using var response = await client.PostAsync("http://localhost:8080/auth/realms/master/protocol/openid-connect/token", content);
                 var responseString = await response.Content.ReadAsStringAsync();
                 var res = responseString.Contains("access_token");
                 return responseString;
@@ -119,7 +119,7 @@ namespace TaldeNix {
                 // login also lands here.
                 try { response1 = (HttpWebResponse)request.GetResponse(); } catch { return false; }
 
-                result = new StreamReader(response1.GetResponseStream()).ReadToEnd();
+                using (response1) result = new StreamReader(response1.GetResponseStream()).ReadToEnd();
                 return result.Contains("access_token");
             }
 

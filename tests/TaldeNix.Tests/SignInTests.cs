@@ -52,6 +52,31 @@ namespace TaldeNix.Tests
             Assert.Empty(fx.Events);
         }
 
+        [Fact]
+        public async Task SignOutWhileTheServerIsDownClearsTheLocalToken()
+        {
+            lock (fx.Events) fx.Events.Clear();
+            fx.Controller.SetRefreshToken(Token(new RSACryptoServiceProvider(2048), DateTime.UtcNow.AddHours(1)));
+            int port = new Uri(fx.Server.Address).Port;
+            fx.Server.Dispose();
+            try
+            {
+                fx.Controller.Logout();
+                for (int i = 0; i < 100 && fx.Controller.GetRefreshToken() != null; i++) await Task.Delay(50);
+            }
+            finally { new LicenceServer.RefusingServer(port); } // the stand-in is back for the other tests
+            Assert.Null(fx.Controller.GetRefreshToken());
+            Assert.Contains(FentavioLicenseStatusEnum.AccessDeclined, fx.Events);
+            Assert.DoesNotContain(FentavioLicenseStatusEnum.Success, fx.Events);
+        }
+
+        [Fact]
+        public async Task TokenHelperFailureReachesItsCaller()
+        {
+            // Nothing listens on the helper's fixed address here, so its request fails.
+            await Assert.ThrowsAnyAsync<System.Net.Http.HttpRequestException>(CAuth_test.asyncTest.zzz);
+        }
+
         internal static string Token(RSA key, DateTime expires)
         {
             var creds = new SigningCredentials(new RsaSecurityKey(key), SecurityAlgorithms.RsaSha256);

@@ -113,9 +113,10 @@ namespace PARMANAGE
                 bool inst_)
             {
                 guid = guid_;
+                customGuid = true;
                 name = name_;
                 type = type_;
-                visibility = true;
+                visibility = visibility_;
                 buildInParamGroup = bipgroup_;
                 inst = inst_;
             }
@@ -214,16 +215,20 @@ namespace PARMANAGE
 
                 try
                 {
-                    // A type binding is always built first and replaced when inst is set. If both
-                    // calls throw, binding keeps the value from the previous item, or stays null
-                    // on the first one.
+                    // A type binding is always built first and replaced when inst is set. If a
+                    // call throws, the item is reported and left unbound.
                     binding = app.Create.NewTypeBinding(prd.category);
 
                     if (prd.inst) { binding = app.Create.NewInstanceBinding(prd.category); }
                 }
 
-                catch { }
+                catch { binding = null; }
 
+                if (binding == null)
+                {
+                    System.Windows.MessageBox.Show($"Ошибка байндинга для набора категорий {prd.category}");
+                    continue;
+                }
 
 
                 // Bindings go into the active UI document, not into a document passed in, so this
@@ -280,10 +285,10 @@ namespace PARMANAGE
                         else { binding = app.Create.NewInstanceBinding(prd.category); }
 
                     }
-                    catch { }
+                    catch { binding = null; }
 
-                    // binding is declared outside the loop, so after a failed call it can still
-                    // hold the previous item's binding and pass this check.
+                    // A failed call clears binding, so the previous item's binding cannot pass
+                    // this check.
                     if (binding == null)
                     {
                         System.Windows.MessageBox.Show($"Ошибка байндинга для набора категорий {prd.category}");
