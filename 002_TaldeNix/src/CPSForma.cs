@@ -284,10 +284,10 @@ namespace TaldeNix
             public static void ShinaChange(DataGridViewCell cell)
             {
                 string sNew = cell.Value?.ToString() ?? "";
-                // An empty cell becomes 0 and is rejected below. The cell is reset to 1 and
-                // nothing is written to the model.
-                int shinNom = (sNew == "") ? 0 : int.Parse(sNew);
-                if (shinNom == 0)
+                // An empty cell or text becomes 0 and is rejected below with any number below 1.
+                // The cell is reset to 1 and nothing is written to the model.
+                int shinNom = int.TryParse(sNew, out int n) ? n : 0;
+                if (shinNom <= 0)
                 {
                     cell.Value = 1;
                     System.Windows.Forms.MessageBox.Show("Номер шины должен быть целым числом больше 0");
@@ -303,10 +303,10 @@ namespace TaldeNix
             public static void KolLinesChange(DataGridViewCell cell)
             {
                 string sNew = cell.Value?.ToString() ?? "";
-                // An empty cell or a 0 is rejected. At least one cable line is required, and the
-                // default is 1.
-                int _nKolKabLinij = (sNew == "") ? 0 : int.Parse(sNew);
-                if (_nKolKabLinij == 0)
+                // An empty cell, text or a number below 1 is rejected. At least one cable line is
+                // required, and the default is 1.
+                int _nKolKabLinij = int.TryParse(sNew, out int n) ? n : 0;
+                if (_nKolKabLinij <= 0)
                 {
                     cell.Value = 1;
                     System.Windows.Forms.MessageBox.Show("Количество кабельных линий должно быть целым числом больше 0");
@@ -475,8 +475,9 @@ namespace TaldeNix
                             {
                                 // Going to multi-core keeps one wire per cable line on each
                                 // segment and deletes the rest. For example, 10 wires with 2 lines
-                                // deletes the first 8 and keeps w[8] and w[9].
-                                int nn = w.Count - st.kolichKabLinij;
+                                // deletes the first 8 and keeps w[8] and w[9]. A segment with fewer
+                                // wires than lines keeps them all.
+                                int nn = Math.Max(0, w.Count - st.kolichKabLinij);
                                 for (int i = 0; i < nn; i++)
                                     RevitModel.doc.Delete(w[i]);
                                 // The cross-section is read from w[nn], the first wire that
@@ -502,7 +503,7 @@ namespace TaldeNix
                             if (w.Count == st.kolichKabLinij)
                             {
                                 List<ElementId> nlist = new List<ElementId>();
-                                for (int j = 0; j < 4 * (st.kolichKabLinij); j++)
+                                for (int j = 0; j < 4; j++)
                                     nlist
                                         .AddRange(ElementTransformUtils.CopyElements(RevitModel.doc, w, XYZ.Zero)
                                                                        .ToList());
@@ -553,7 +554,7 @@ namespace TaldeNix
                                             Helper.CSetGetParams.SetParam(elem.Item1, FSKParams.LookupParams.gsSechCab, peVal);
                                 }
                                 else
-                                    for (int i = 0; i < st.kolichKabLinij; i++)
+                                    for (int i = 0; i < st.kolichKabLinij && i < items.Count; i++)
                                         Helper.CSetGetParams.SetParam(items[i].Item1, FSKParams.LookupParams.gsSechCab, peVal);
                             }
                         }
@@ -626,8 +627,8 @@ namespace TaldeNix
                     foreach (ModelProvod prov in mProvs)
                     {
                         // Only the first wire decides the section for the whole riser. If the
-                        // brand has no row with that section, the section falls back to the first
-                        // row of the schedule and is written to every wire.
+                        // brand has no row with that section, the section falls back to the brand's
+                        // first row of the schedule and is written to every wire.
                         if (nn == 0)
                         {
                             nn++;
@@ -637,9 +638,13 @@ namespace TaldeNix
                                 var rr = cableData.Find(x => x[2] == tipCab && x[3] == sech);
                                 if (rr == null)
                                 {
-                                    // This assumes the schedule has at least one row.
-                                    sech = cableData[0][3];
-                                    isNew = true;
+                                    // A brand without rows keeps the wire's section.
+                                    var r0 = cableData.Find(x => x[2] == tipCab);
+                                    if (r0 != null)
+                                    {
+                                        sech = r0[3];
+                                        isNew = true;
+                                    }
                                 }
                             }
                         }
@@ -673,7 +678,7 @@ namespace TaldeNix
                 // value by one, for example 20 - 1 = 19.
                 int newVal = correctItems.IndexOf(vvv);
                 FormData.RP.PSStoyak st = rbPSForma.formData.allInputStojaks[cell.ColumnIndex - 1];
-                Helper.CSetGetParams.GetParamValue(st.myELSEs[0].ModelFamInst, "GS_Тип корректировки результатов", out int prev_stat);
+                int prev_stat = GetSetStParams.GetStojak_nParam("GS_Тип корректировки результатов", st);
                 int pp = prev_stat / 10;
                 int zxc = pp * 10 + newVal;
                 st.n_correct = newVal;
@@ -853,7 +858,7 @@ namespace TaldeNix
                     st.provoda = provFIs.Select(x => new ModelProvod(x, st.rpMyELSE.ModelId_int, st.topMyELSE.ModelId_int)).ToList();
 
                     // Floor-panel risers also take any wire that touches one of their other
-                    // elements, excluding the top element.
+                    // elements, excluding the top element, once also when it joins two of them.
                     if (st.isEtagn)
                     {
                         int tipId = st.topMyELSE.ModelId_int;
@@ -863,7 +868,7 @@ namespace TaldeNix
                             var rr = allprovs.FindAll(z => z.Item2 == x.ModelId_int || z.Item3 == x.ModelId_int);
                             shorts.AddRange(rr.Select(y => (y.Item1, y.Item2, y.Item3)));
                         });
-                        foreach ((FamilyInstance, int, int) z in shorts)
+                        foreach ((FamilyInstance, int, int) z in shorts.Distinct())
                         {
                             var (fi, i2, i3) = z;
                             st.provoda.Add(new ModelProvod(fi, i2, i3));
@@ -889,12 +894,12 @@ namespace TaldeNix
                     var p2 = p1 + (p01 * length);
                     // A wire drawn in the reverse direction of an already seen segment is flipped,
                     // so both get the same (p1, p2) key and fall into one group.
-                    if (pp.Contains((p1, p2)))
+                    if (pp.Contains((p1, p2), new ComparePP()))
                     {
                         mprov.p1 = p1;
                         mprov.p2 = p2;
                     }
-                    else if (pp.Contains((p2, p1)))
+                    else if (pp.Contains((p2, p1), new ComparePP()))
                     {
                         mprov.p1 = p2;
                         mprov.p2 = p1;
@@ -943,7 +948,7 @@ namespace TaldeNix
                 var pEnd = pBeg + ((isVert ? t.BasisZ : t.BasisX) * length);
                 // A segment is flipped only when the reversed form is already known and the direct
                 // form is not. This keeps the orientation consistent within the group.
-                if (pp.Contains((pEnd, pBeg)) && !pp.Contains((pBeg, pEnd)))
+                if (pp.Contains((pEnd, pBeg), new ComparePP()) && !pp.Contains((pBeg, pEnd), new ComparePP()))
                 {
                     mprov.p1 = pEnd;
                     mprov.p2 = pBeg;
@@ -952,7 +957,7 @@ namespace TaldeNix
                 {
                     mprov.p1 = pBeg;
                     mprov.p2 = pEnd;
-                    if (!pp.Contains((pBeg, pEnd)))
+                    if (!pp.Contains((pBeg, pEnd), new ComparePP()))
                         pp.Add((pBeg, pEnd));
                 }
             }
@@ -1217,7 +1222,8 @@ namespace TaldeNix
                         if (myelse != null)
                         {
                             string st = row.Cells[1].Value.ToString();
-                            int nr = int.Parse(st);
+                            // Text or a number below 0 is no reserve count: the panel keeps its own.
+                            int nr = int.TryParse(st, out int r) && r >= 0 ? r : myelse.nReserv;
                             myelse.nReserv = nr;
                             if (Helper.CSetGetParams.GetParam(myelse.ModelFamInst, "GS_Резерв", out Helper.parr))
                             {

@@ -27,10 +27,10 @@ namespace TaldeNix.Tests
 
         /// <summary>rbPSForma as the host runs it: every message box answered OK (the first one loads the data folder's
         /// families), FormPS answered by act, then closed.</summary>
-        private List<string> RunForm(Action<FormPS> act)
+        private List<string> RunForm(Action<FormPS> act, string model = "psactions.json")
         {
             var msgs = new List<string>();
-            doc = fx.Open("psactions.json");
+            doc = fx.Open(model);
             Dialogs.Answer<FormPS>(f => { act(f); f.Close(); });
             using (Dialogs.Messages(msgs))
                 Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbPSForma", out _));
@@ -88,6 +88,73 @@ namespace TaldeNix.Tests
             // Brand of line 2: on its wire with the mass of "3х1,5" from the cable catalogue.
             Assert.Equal("ВВГнг(А)-FRLS", P(503, "GS_Обозначение").AsString());
             Assert.Equal("151", P(503, "GS_Масса_Текст").AsString());
+        }
+
+        [Fact]
+        public void BadBusAndLineCountsAreRejected()
+        {
+            var msgs = RunForm(f =>
+            {
+                f.dataGridViewShina[1, 0].Value = "-1";
+                f.dataGridViewShina[1, 0].Value = "вторая";
+                f.dataGridViewKolKabLin[1, 0].Value = "-2";
+                f.dataGridViewKolKabLin[1, 0].Value = "две";
+            });
+            Assert.Equal(2, msgs.Count(x => x == "Номер шины должен быть целым числом больше 0"));
+            Assert.Equal(2, msgs.Count(x => x == "Количество кабельных линий должно быть целым числом больше 0"));
+            Assert.DoesNotContain(doc.Changes.ParametersWritten, x => x.Item2 == "GS_Распределение по шинам" || x.Item2 == "GS_Количество кабельных линий");
+        }
+
+        /// <summary>
+        /// pswires.json: line 1 of "Шкаф РП" 100 feeds floor panels 101..103 (top 103) with two cable lines: wires 501 and
+        /// 511 on one segment drawn in opposite directions, 502 and 512 on the next, 505 and 506 joining 101 and 102; line 2
+        /// (lights 131, 132) has two cable lines on its one wire 503 ("3х1,5"). A flat board 140 with its own light is the
+        /// first root of the structure; the panel has one reserve.
+        /// </summary>
+        [Fact]
+        public void CoreTypeChangesOnSegmentsOfTwoCableLines()
+        {
+            RunForm(f =>
+            {
+                f.dataGridViewGilnost[1, 0].Value = "одножильная";
+                f.dataGridViewGilnost[2, 0].Value = "многожильная";
+                Assert.Equal("3х1,5", P(503, "GS_Наименование").AsString()); // the one wire stays
+                f.dataGridViewGilnost[2, 0].Value = PSParams.prefixPE + "1х1,5";
+            }, "pswires.json");
+            // Single cores: each segment's two wires get four copies per cable line, 2 + 8.
+            var wires = ModelProvod.GetAllProvodaInModelIds(doc);
+            Assert.Equal(20, wires.Count(x => x.provod2 == 103));
+            Assert.Equal(16, wires.Count(x => x.provod2 == 103 && x.provod.LookupParameter("GS_Наименование").AsString() == "1х10"));
+            Assert.Equal(10, wires.Count(x => x.provod2 == 101));
+            // Line 2's segment has fewer wires than cable lines: its one wire takes the PE section.
+            Assert.Single(wires, x => x.provod2 == 132);
+            Assert.Equal("1х1,5", P(503, "GS_Наименование").AsString());
+        }
+
+        [Fact]
+        public void PanelOrderListsThePanelsAndKeepsAReserveGivenAsText()
+        {
+            var rows = new List<object>();
+            RunForm(f =>
+            {
+                Dialogs.Answer<RPorder>(d =>
+                {
+                    rows.AddRange(d.dataGridView1.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[0].Value));
+                    d.dataGridView1[1, 0].Value = "два";
+                    Dialogs.Click(d, "buttonOK");
+                });
+                Dialogs.Click(f, "buttonRPorder");
+            }, "pswires.json");
+            Assert.Equal(new object[] { CPSForma.CRPorderAndReserv.rps.Single().FSK_ID_obozn }, rows); // not the flat board 140
+            Assert.Equal(1, P(100, "GS_Резерв").AsInteger());
+        }
+
+        [Fact]
+        public void BrandWithoutTheWiresSectionGivesItsOwnFirstSection()
+        {
+            RunForm(f => f.dataGridViewMarkProv[2, 0].Value = "АВВГнг(А)-LS"); // no "3х1,5" of this brand in the catalogue
+            Assert.Equal("1х2,5", P(503, "GS_Наименование").AsString());
+            Assert.Equal("63", P(503, "GS_Масса_Текст").AsString());
         }
 
         [Fact]
