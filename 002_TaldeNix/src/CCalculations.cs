@@ -129,7 +129,7 @@ namespace TaldeNix
                         i == st.myELSEs.Count - 1 ? st.rpMyELSE.ModelId_int : st.myELSEs[i + 1].ModelId_int);
 
                             el.lenProv2DownElem = ModelProvod.ProvodaLen_m(doc, pr);
-                            st.lenProvodOK = el.lenProv2DownElem > 0.01;
+                            st.lenProvodOK &= el.lenProv2DownElem > 0.01;
                             if (st.lenProvodOK) st.Lmax2Floor_m += el.lenProv2DownElem;
                         }
                     }
@@ -161,6 +161,7 @@ namespace TaldeNix
                         else
                         {
                             havePower = true;
+                            double summ0_kW = summ_P_kW;
                             foreach (var nxt in myel.nexts)
                             {
                                 bool havePower1 = false;
@@ -174,7 +175,9 @@ namespace TaldeNix
                                         nxt.powerRaschProvod_kW = summ_P_kW;
                                     }
                                 havePower &= havePower1;
-                                if (!havePower) break;
+                                // A next without power: the element's own power (or its class default) counts
+                                // instead of the nexts summed so far.
+                                if (!havePower) { summ_P_kW = summ0_kW; break; }
                             }
                             if (!havePower)
                                 if (Helper.CSetGetParams.GetParamValue(myel.ModelFamInst, FSKParams.LookupParams.gsUstanMoshn, out double powerUstanovOwn))
@@ -206,8 +209,7 @@ namespace TaldeNix
                         {
                             var downElemBase = st.rpMyELSE;
                             myel.lenProv2DownElem = CalcLen_m(allModelProvs, myel.ModelFamInstId, downElemBase.ModelFamInstId, st.nJilnost, st.kolichKabLinij);
-                            if(myel.lenProv2DownElem > -0.5)
-                                st.lenProvodOK = myel.lenProv2DownElem > FSKParams.min_double;
+                            st.lenProvodOK = myel.lenProv2DownElem > FSKParams.min_double;
                             if (st.lenProvodOK) st.Lmax2Floor_m += myel.lenProv2DownElem;
                         }
                     }
@@ -546,9 +548,9 @@ namespace TaldeNix
             if (liftQty <= 3) return floorsQty < 12 ? 0.80 : 0.9;
             if (liftQty <= 5) return floorsQty < 12 ? 0.70 : 0.8;
             if (liftQty == 6) return floorsQty < 12 ? 0.65 : 0.75;
-            if (liftQty <= 10) return floorsQty < 12 ? Helper.LinInterpol(6, 10, ParamsForCalc.floorsQty, 0.65, 0.50) : Helper.LinInterpol(6, 10, ParamsForCalc.floorsQty, 0.75, 0.60);
-            if (liftQty <= 20) return floorsQty < 12 ? Helper.LinInterpol(10, 20, ParamsForCalc.floorsQty, 0.50, 0.40) : Helper.LinInterpol(10, 20, ParamsForCalc.floorsQty, 0.6, 0.50);
-            if (liftQty <= 25) return floorsQty < 12 ? Helper.LinInterpol(20, 25, ParamsForCalc.floorsQty, 0.40, 0.35) : Helper.LinInterpol(20, 25, ParamsForCalc.floorsQty, 0.50, 0.40);
+            if (liftQty <= 10) return floorsQty < 12 ? Helper.LinInterpol(6, 10, liftQty, 0.65, 0.50) : Helper.LinInterpol(6, 10, liftQty, 0.75, 0.60);
+            if (liftQty <= 20) return floorsQty < 12 ? Helper.LinInterpol(10, 20, liftQty, 0.50, 0.40) : Helper.LinInterpol(10, 20, liftQty, 0.6, 0.50);
+            if (liftQty <= 25) return floorsQty < 12 ? Helper.LinInterpol(20, 25, liftQty, 0.40, 0.35) : Helper.LinInterpol(20, 25, liftQty, 0.50, 0.40);
             return floorsQty < 12 ? 0.350 : 0.40;
         }
 

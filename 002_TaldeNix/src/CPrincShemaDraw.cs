@@ -181,9 +181,6 @@ namespace TaldeNix
             // 0 only for the very first riser of the whole diagram. That riser gets the 20 mm bus
             // offset and the 30 mm lead-in.
             int firstStojakIndex = 0;
-            // Runs across all RPs. It assumes formData.allInputStojaks lists risers in the same
-            // order as the RPs and their sts here, so that stoyak0 lines up with oneStoyak.
-            int loopStojakIndex = 0;
             
 
             //предварительно подготовим структуру шин, чтобы понять сколько места занимают автоматы и шины
@@ -199,8 +196,10 @@ namespace TaldeNix
                 Bottom.RP.Shina shCur = null;
                 foreach (var oneStoyak in rp.sts)
                 {
+                    // The breaker is linked to this riser itself: the RP order here is the stored
+                    // one, not the order of formData.allInputStojaks.
                     FormData.RP.PSStoyak stoyak0 = null;
-                    stoyak0 = rbPSForma.formData.allInputStojaks[loopStojakIndex++];
+                    stoyak0 = oneStoyak;
                     // The first riser of an RP always opens a new bus bar.
                     if (RP.shinas.Count == 0)
                     {
@@ -946,14 +945,12 @@ namespace TaldeNix
                             double rasstojanie_rl = 0;
                             foreach (var zhr in rirko)
                             {
-                                // The final true argument is passed to
-                                // Helper.CSetGetParams.GetParamValue along with the length
-                                // parameter name. The length it returns is read as mm.
-                                Helper.CSetGetParams.GetParamValue(zhr.fi, FSKParams.FamilyParams.famRazmerDlina, out double l_mm, true);
-                                rasstojanie_rl += l_mm;
+                                // The wire length comes in the host's internal units, feet.
+                                Helper.CSetGetParams.GetParamValue(zhr.fi, FSKParams.FamilyParams.famRazmerDlina, out double l_ft, true);
+                                rasstojanie_rl += l_ft;
                             }
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Длина расчетного участка", out Parameter par3))
-                                par3.Set(rasstojanie_rl / 1000d);
+                                par3.Set(rasstojanie_rl * 0.3048);
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Количество фаз на участке", out Helper.parr))
                                 Helper.parr.Set(nFaz);
 
@@ -965,10 +962,10 @@ namespace TaldeNix
                             P_rasch_kW = 10;
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Расчетная мощность участка", out Helper.parr))
                                 Helper.parr.Set(10);
-                            double l_km = 0;
-                            l_km = rasstojanie_rl * 0.3048;
+                            double l_m = 0;
+                            l_m = rasstojanie_rl * 0.3048;
                             double M_nagr = 0;
-                            M_nagr = P_rasch_kW * l_km;
+                            M_nagr = P_rasch_kW * l_m;
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Момент нагрузки участка", out Helper.parr))
                                 Helper.parr.Set(M_nagr);
 
@@ -982,7 +979,7 @@ namespace TaldeNix
                             double U_paden_per_km = 0;
                             U_paden_per_km = CCalculations.PadenieNapr(nFaz, 0,
                                 1, I_rasch,
-                                l_km, 1, 1);
+                                l_m, 1, 1);
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Потеря напряжения участка", out Helper.parr))
                                 Helper.parr.Set(Math.Round(U_paden_per_km, 2));
                         }

@@ -393,8 +393,9 @@ namespace TaldeNix
                     if (gr.classifNagr.Contains("(К)")) eto = gr;
                     else nrml = gr;
                 }
-                // Groups with no "(К)" entry are left as they are. Both circuits stay in the list.
-                if (eto == null) continue;
+                // Groups with no "(К)" entry, or with no entry without it, are left as they are.
+                // Both circuits stay in the list.
+                if (eto == null || nrml == null) continue;
                 // The "(К)" circuit keeps the direct circuit's elements as its host. The direct
                 // circuit is then dropped, so each line appears once.
                 eto.hostMyELSE = nrml.myELSEs;

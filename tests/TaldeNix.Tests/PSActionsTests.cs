@@ -138,6 +138,30 @@ namespace TaldeNix.Tests
             }
         }
 
+        /// <summary>pscalc.json: "Шкаф РП" 100; line 1: lights 131, 132 (100 W) through the boxes 121 -> 120 -> 100, the wire
+        /// 121 -> 120 missing; line 2: lights 135, 136 (100 W), only 135 wired to the panel (10 m); line 3: the lighting panel 106
+        /// (1 kW, wired 10 m) feeding the light 133 (100 W) and the light 134 without power.</summary>
+        [Fact]
+        public void LinesWithMissingWireGetNoSectionAndPanelPowerIsNotDoubled()
+        {
+            var msgs = new List<string>();
+            var res = new List<string>();
+            doc = fx.Open("pscalc.json");
+            Dialogs.Answer<FormPS>(f =>
+            {
+                int Col(string line) => Enumerable.Range(1, f.dataGridView1.ColumnCount - 1).Single(c => (string)f.dataGridView1[c, 0].Value == line);
+                f.dataGridViewMarkProv[Col("1"), 0].Value = "ВВГнг(А)-LS";
+                Dialogs.Answer<PowerAndSech>(d => { d.rbWithOutU.Checked = true; Dialogs.Click(d, "buttonOK"); });
+                Dialogs.Click(f, "buttonRaschet");
+                res.AddRange(new[] { "1", "2", "3" }.Select(l => $"{l}: {f.dataGridViewRaschRes[Col(l), 0].Value} kW, Iкз {f.dataGridViewRaschRes[Col(l), 3].Value}"));
+                f.Close();
+            });
+            using (Dialogs.Messages(msgs)) Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbPSForma", out _));
+            Assert.Equal("Подбор сечений произведен только для построенных трасс", msgs.Last());
+            // Line 3: the panel's own 1 kW, not plus the 100 W of 133; 4.55 A -> 1.5 mm²; Iкз = 220 / (2 * 10 * 0.017 / 1.5).
+            Assert.Equal(new[] { "1: 0.2 kW, Iкз 0", "2: 0.2 kW, Iкз 0", "3: 1 kW, Iкз 970.59" }, res);
+        }
+
         [Fact]
         public void CharacteristicToggledToDChoosesADBreaker()
         {
@@ -196,6 +220,9 @@ namespace TaldeNix.Tests
             Assert.Equal((1, 3, 4.0, "2(1х4)+1х2,5", 1, "х4"), CCalculations.CalcSech(st, -1));
             Assert.Equal(11.76, CCalculations.PadenieNapr(1, 0.028, 4, 28, 30, 1.0, 1), 6);
             Assert.Equal(-1, CCalculations.CalcSech(new FormData.RP.PSStoyak { markProv = "ВВГ", TokRasch = 2000, nJilnost = 2 }, -1).Item5);
+            // 240 mm² cables carry 440 A (copper) and 345 A (aluminium): none for 500 A and 400 A
+            Assert.Equal(-1, CCalculations.CalcSech(new FormData.RP.PSStoyak { markProv = "ВВГ", TokRasch = 500, nJilnost = 2 }, -1).Item5);
+            Assert.Equal(-1, CCalculations.CalcSech(new FormData.RP.PSStoyak { markProv = "АВВГ", TokRasch = 400, nJilnost = 2 }, -1).Item5);
         }
 
         [Fact]
@@ -213,6 +240,8 @@ namespace TaldeNix.Tests
             Assert.Equal((16, 6.0, "ABB", "d16", "DS201 1P+N C16 30mA", 30.0, "30"), CCalculations.PodborAvtomata(null, "ДИФ", "C", 9, 0, "1P+N", true, zu));
             // Flats: 10 kW each up to 5, 5.1 kW at 6, 3.8 kW at 9, 3.2 kW at 12.
             Assert.Equal(new[] { 10, 5.1, 3.8, 3.2 }, new[] { 5, 6, 9, 12 }.Select(n => Math.Round(CCalculations.UdelnayaRaschNagruzka4Rooms(n), 6)));
+            // Lifts: 0.65 at 6 and 0.5 at 10 (below 12 floors), so 8 lifts take 0.575.
+            Assert.Equal(0.575, CCalculations.CoefficSprosaLift(9, 8), 6);
             Assert.Equal(15.19, Math.Round(CCalculations.Tok4LinNapr(10000, 380, 3, 1), 2));
             Assert.Equal(50.51, Math.Round(CCalculations.Tok4LinNapr(10000, 220, 1, 0.9), 2));
             Assert.Equal(40 + "%", CBalans.PerekosFaz(10, 12, 8));

@@ -17,9 +17,10 @@ namespace TaldeNix.Tests
     [Collection("host")]
     public class PrincShemaTests
     {
-        private readonly Document doc;
+        private readonly HostFixture fx;
+        private Document doc;
         private readonly List<string> messages = new List<string>();
-        public PrincShemaTests(HostFixture fx) { doc = fx.Open("ps.json"); }
+        public PrincShemaTests(HostFixture fx) { this.fx = fx; doc = fx.Open("ps.json"); }
 
         /// <summary>Runs the command; FormPS is answered by act (the project's readiness question with OK).</summary>
         private Result Run(Action<FormPS> act)
@@ -63,6 +64,8 @@ namespace TaldeNix.Tests
             var rooms = OnView(v, "GS_Расчетный участок");
             Assert.Equal(new[] { "1", "1", "1", "2" }, rooms.Select(x => x.Name).OrderBy(x => x));
             Assert.All(rooms, x => Assert.Equal(255, v.GetElementOverrides(x.Id).ProjectionLineColor.Green));
+            // их длина в метрах: провода 7, 7, 7 и 8 футов
+            Assert.Equal(new[] { 2.13, 2.13, 2.13, 2.44 }, rooms.Select(x => Math.Round(x.LookupParameter("Длина расчетного участка").AsDouble(), 2)).OrderBy(x => x));
             // кабельные линии - только у стояков с обозначениями на схеме (у щита ИС его нет)
             var lines = OnView(v, "GS_Кабельная линия");
             Assert.Equal(new[] { "1", "Гр.2" }, lines.Select(x => S(x, "Маркировка")).OrderBy(x => x));
@@ -158,6 +161,21 @@ namespace TaldeNix.Tests
             Assert.Equal("GS_Щит этажный распределительный_тип 1 (К)", sts[2].classifNagr);
             // без имени линии стояк получает номер цепи, и он пишется его элементам
             Assert.Equal("3", S(doc.GetElement(new ElementId(104)), "GS_Имя линии(Маркировка)"));
+        }
+
+        [Fact]
+        public void TwoLinesOfPanelWithOneNameAndBorrowedLoadClassBothStay()
+        {
+            // pssameline.json: "Шкаф РП" 100 feeds the fans 141 and 142 by two circuits, both named "Л1"; fans have no load class,
+            // so both borrow "Освещение (К)" from the light 131 of line "Л1" (on the lighting panel 98)
+            doc = fx.Open("pssameline.json");
+            List<string> lines = null;
+            Assert.Equal(Result.Succeeded, Run(f =>
+            {
+                lines = Enumerable.Range(1, f.dataGridView1.ColumnCount - 1).Select(c => $"{f.dataGridView1[c, 0].Value}:{f.dataGridView1[c, 1].Value}").ToList();
+                f.Close();
+            }));
+            Assert.Equal(new[] { "Л1:Освещение (К)", "Л1:Освещение (К)" }, lines);
         }
     }
 }
