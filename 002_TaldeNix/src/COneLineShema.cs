@@ -368,6 +368,7 @@ namespace TaldeNix
                 int j = 0;
                 foreach (BasePanel.Comp comp in tmpComps2) {
                     comp.nFazNomer = fazOrder[j];
+                    comp.L1 = comp.L2 = comp.L3 = 0;
                     dgv["L1", comp.rowIndex].Value = 0;
                     dgv["L2", comp.rowIndex].Value = 0;
                     dgv["L3", comp.rowIndex].Value = 0;

@@ -791,7 +791,7 @@ namespace TaldeNix
             }
             public static bool isClassifKvartEtagPanel(string classif_orig, FamilyInstance fi = null)
             {
-                return isClassifKvartPanel(classif_orig) || isClassifEtagPanel(classif_orig);
+                return isClassifKvartPanel(classif_orig, fi) || isClassifEtagPanel(classif_orig, fi);
             }
 
         }
@@ -852,9 +852,9 @@ namespace TaldeNix
                         var fch3 = root.nexts.Find(x => x.id == p4id3);
                         if (fch3 == null)
                         {
-                            // When the root is the wire's end, the child is still built from
-                            // Item3, which is the root id itself.
-                            var chld = new CElemtrace(c4id3);
+                            // When the root is the wire's end, the child is the element at the
+                            // wire's begin (Item2).
+                            var chld = new CElemtrace(p4id3);
                             chld.fis.Add(provod);
                             root.nexts.Add(chld);
                             chld.prev = root;
@@ -925,13 +925,14 @@ namespace TaldeNix
 
                             }
                         }
-                        else if (p4id == cur.id)// если не равны сторон, то если вторая сторона текущий Id
+                        else if (c4id == cur.id)// если не равны сторон, то если вторая сторона текущий Id
                         {
                             // второй конец
-                            var fch = cur.nexts.Find(x => x.id == c4id);
+                            var fch = cur.nexts.Find(x => x.id == p4id);
                             if (fch == null)
                             {
-                               var tt = new CElemtrace(c4id);
+                               var tt = new CElemtrace(p4id);
+                                tt.fis.Add(provod);
                                 tt.prev = cur;
                                 cur.nexts.Add(tt);
                                 root44.Add(tt);
@@ -946,6 +947,10 @@ namespace TaldeNix
                                 }
 
                             }
+                            else
+                            {
+                                fch.fis.Add(provod);
+                            }
                         }
                         else 
                         {
@@ -953,7 +958,7 @@ namespace TaldeNix
                             var fch = cur.nexts.Find(x => x.id == p4id);
                             if (fch == null)
                             {
-                                var yf = new CElemtrace(c4id);
+                                var yf = new CElemtrace(p4id);
                                 yf.fis.Add(provod);
                                 cur.nexts.Add(yf);
                                 root44.Add(yf);

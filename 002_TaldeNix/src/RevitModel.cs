@@ -563,7 +563,7 @@ namespace TaldeNix
         internal static (MyELSE, List<MyELSE>) tree_from_zero_in_s_circuits_with_circuits_ext(FamilyInstance RootPanel)
         {
             MyELSE rootMe = new MyELSE(RootPanel) { isBase = true };
-            List<MyELSE> alreadyCircuitsMe = new List<MyELSE>() { rootMe };
+            List<MyELSE> alreadyCircuitsMe = new List<MyELSE>();
             List<MyELSE> elemsInTree = new List<MyELSE>() { rootMe };
             List<ElementId> meIds = new List<ElementId>() { RootPanel.Id };
             while (elemsInTree.Count > 0)

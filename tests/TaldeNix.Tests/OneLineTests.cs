@@ -149,6 +149,21 @@ namespace TaldeNix.Tests
         }
 
         [Fact]
+        public void ATypeWithoutSizesForTheLineLeavesTheSizeEmptyAndLaterEditsWorking()
+        {
+            Exception error = null;
+            Run(f =>
+            {
+                // АВВГнг(А)-LS has no "3х" size for the single-phase line 1.
+                error = Record.Exception(() => f.dataGridView1["tipprov", Row("1")].Value = "АВВГнг(А)-LS");
+                f.dataGridView1["markir", Row("3")].Value = "Гр.3";
+            });
+            Assert.Null(error);
+            Assert.All(new[] { 501, 502 }, id => Assert.Equal("АВВГнг(А)-LS/", Text(id, "GS_Обозначение") + "/" + Text(id, "GS_Наименование")));
+            Assert.Equal("Гр.3", Text(303, "GS_Имя линии(Маркировка)"));
+        }
+
+        [Fact]
         public void DrawingNeedsACheckedPanel()
         {
             bool open = false;

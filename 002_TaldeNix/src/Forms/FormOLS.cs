@@ -321,17 +321,17 @@ rowIndex,
 
                             // A single-phase line only offers sizes containing "3х", and a
                             // three-phase line only sizes containing "5х". Any other phase count
-                            // keeps the full list.
+                            // keeps the full list. A type with no such size leaves the size empty.
                             if (qtyfaz == 1)
                                 ss2 = ss2.Where(x => x.Contains("3х")).ToList();
                             else if (qtyfaz == 3)
                                 ss2 = ss2.Where(x => x.Contains("5х")).ToList();
 
                             ccc2.DataSource = ss2;
-                            ccc2.Value = ss2[0];
+                            ccc2.Value = ss2.FirstOrDefault();
 
                             comp.provtip = newTip;
-                            comp.provsech = ccc2.Value.ToString();
+                            comp.provsech = ccc2.Value?.ToString() ?? "";
                         }
                     }
 
@@ -494,6 +494,8 @@ rowIndex,
         /// </summary>
         private void dataGridView1_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
+            if (e.RowIndex == -1) return;
+
             var columnIndex = e.ColumnIndex;
             var rowIndex = e.RowIndex;
             var columnName = dataGridView1.Columns[columnIndex].Name;
