@@ -105,10 +105,11 @@ namespace TaldeNix
         {
             res = new List<FSKCableTray>();
             List<XYZ> myp2 = new List<XYZ>();// из на котоорые пришли не брать
-            var bb = cabt.get_BoundingBox(doc.ActiveView);
+            var bb = cabt.get_BoundingBox(doc.ActiveView) ?? cabt.get_BoundingBox(null);
             var ee = RevitModel.big_dist;
-            // The search box is the element's bounding box in the active view grown by big_dist on
-            // every axis, so elements touching or just short of this tray are included.
+            // The search box is the element's bounding box in the active view (its model box where
+            // the tray is not visible there) grown by big_dist on every axis, so elements touching
+            // or just short of this tray are included.
             XYZ xx = new XYZ(ee, ee, ee);
             Outline oo = new Outline(bb.Min - xx, bb.Max + xx);
             BoundingBoxIntersectsFilter filter = new BoundingBoxIntersectsFilter(oo);
@@ -146,7 +147,11 @@ namespace TaldeNix
                     {
                         if (cc2.owner_other_elem is CableTray ct2)
                         {
-                            mct = new FSKCableTray(ct2);
+                            // Each tray beyond the fitting is linked at once, so every branch of a
+                            // tee or cross is kept.
+                            var mct2 = new FSKCableTray(ct2) { prev = this };
+                            nexts.Add(mct2);
+                            res.Add(mct2);
                             idsExclude2.Add(ct2.Id);
                             // The stored point is the connector on this tray, not on the far tray,
                             // so the proximity test below is measured against this tray's own
@@ -156,8 +161,7 @@ namespace TaldeNix
                     }
                 }
 
-                // When several trays hang off one fitting, mct holds only the last one found, so
-                // only that one is linked into nexts and res.
+                // A tray joined directly is linked here; trays beyond a fitting were linked above.
                 if (mct != null)
                 {
                     mct.prev = this;

@@ -202,7 +202,7 @@ namespace TaldeNix
             // Takes the first system whose base equipment is not this element, meaning the circuit
             // that feeds it rather than one it feeds. It stays null when every system starts at
             // this element, and the next calls receive that null.
-            electricalSystem = elSystems.Find(x => x.BaseEquipment.Id != ModelFamInstId);
+            electricalSystem = elSystems.Find(x => x.BaseEquipment == null || x.BaseEquipment.Id != ModelFamInstId);
 
             //выборка из парамеров
 
@@ -430,9 +430,9 @@ namespace TaldeNix
         }
         public List<FSKCableTray> GetCableTraysNearFloorPanel(Document doc, List<ElementId> idsExclude)
         {
-            // The box comes from the active view, so the result depends on the view and can be
-            // null if the element is not visible there.
-            BoundingBoxXYZ localbb = ModelFamInst.get_BoundingBox(doc.ActiveView); //загрузим в перемнную ешьклатру
+            // The box comes from the active view; where the element is not visible there, the
+            // model box is taken.
+            BoundingBoxXYZ localbb = ModelFamInst.get_BoundingBox(doc.ActiveView) ?? ModelFamInst.get_BoundingBox(null); //загрузим в перемнную ешьклатру
             double distlow = RevitModel.low_dist;
             // RevitModel.low_dist is used as a margin in feet on every side of the element box.
             XYZ dd = new XYZ(distlow, distlow, distlow); //от элемента отступ в футах 
@@ -460,7 +460,7 @@ namespace TaldeNix
         {
             #region
             List<FSKCableTray> lout = new List<FSKCableTray>();
-            BoundingBoxXYZ localbb = ModelFamInst.get_BoundingBox(doc.ActiveView); //загрузим в перемнную ешьклатру
+            BoundingBoxXYZ localbb = ModelFamInst.get_BoundingBox(doc.ActiveView) ?? ModelFamInst.get_BoundingBox(null); //загрузим в перемнную ешьклатру
             // The margin is 5000 mm converted to feet, about 16.4 ft.
             double distlow = 5000 / 304.8;
             XYZ dd = new XYZ(distlow, distlow, distlow); //от элемента отступ в футах 

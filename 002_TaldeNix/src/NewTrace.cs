@@ -57,12 +57,12 @@ namespace TaldeNix
 
             //Находим все лотки и трубы рядом                
             double dist_mm = dist;
-            // Any failure while collecting neighbours, for example an element with no bounding box
-            // in the active view, leaves the list empty and the branch ends with no next steps.
+            // Any failure while collecting neighbours leaves the list empty and the branch ends with
+            // no next steps; an element not visible in the active view is boxed by its model box.
             try
             {
                 Element element = doc2.GetElement(cab_tray_ids.Last());
-                BoundingBoxXYZ eleBox = element.get_BoundingBox(doc2.ActiveView);
+                BoundingBoxXYZ eleBox = element.get_BoundingBox(doc2.ActiveView) ?? element.get_BoundingBox(null);
                 // Revit internal units are feet; 304.8 mm is one foot, so for example 500 mm
                 // becomes about 1.64 ft of expansion on every side.
                 double dist_feet = dist_mm / 304.8;
@@ -230,6 +230,7 @@ namespace TaldeNix
                 }
             }
 
+            var start = DateTime.Now;
             while (true)
             {
                 List<List<FSKCableTray>> wayToLotokBeg = new List<List<FSKCableTray>>();
@@ -251,7 +252,6 @@ namespace TaldeNix
 
                 int step = 0;
                 int nDiv = 1;
-                var start = DateTime.Now;
                 int nAmount = 0;
                 List<FSKCableTray> resBeg = null;
                 // The search alternates one step from the start side and one from the end side per
@@ -425,7 +425,7 @@ namespace TaldeNix
         {
             //Find around beg panel and end panel    
             Element element = elsysPanel.ModelFamInst;
-            BoundingBoxXYZ eleBox = element.get_BoundingBox(doc2.ActiveView);
+            BoundingBoxXYZ eleBox = element.get_BoundingBox(doc2.ActiveView) ?? element.get_BoundingBox(null);
 
             double dist_feet = dist / 304.8;
             XYZ expan = new XYZ(dist_feet, dist_feet, dist_feet);
@@ -1154,6 +1154,8 @@ namespace TaldeNix
                             }
 
                             elementCur = doc.GetElement(tempId);
+                            good = Helper.is_element_of_category(elementCur, BuiltInCategory.OST_CableTray)
+                                || Helper.is_element_of_category(elementCur, BuiltInCategory.OST_Conduit);
                             // A family instance is accepted only if it is one of the expected
                             // targets of the current trace.
                             if (elementCur is FamilyInstance && !idPrevs.Contains(tempId)) continue;
@@ -1330,10 +1332,9 @@ namespace TaldeNix
                             if (pnew != null) provIds.Add(pnew.provFamInst.Id);
                         }
                         curProv.allProvoda = new List<ElementId>(provIds);
-                        // This call has no null check.
-                        ElementId curProvId = ModelProvod.CreateOneProvod(doc, curProv.elemBegPoint, curProv.elemEndPoints[0], null, null, curProv.trayId).provFamInst.Id;
+                        ElementId curProvId = ModelProvod.CreateOneProvod(doc, curProv.elemBegPoint, curProv.elemEndPoints[0], null, null, curProv.trayId)?.provFamInst.Id;
                         curProv.provTmpId = curProvId;
-                        provIds.Add(curProvId);
+                        if (curProvId != null) provIds.Add(curProvId);
                         newIds.AddRange(provIds);
                         Helper.SetColor(doc, provIds, new Color(255, 0, 0), null);
                     }
@@ -1707,7 +1708,12 @@ namespace TaldeNix
             if (result == SetComparisonResult.Overlap)
             {
                 inter_next_pArray = resultArray.get_Item(0).XYZPoint;
-                doc.Delete(prov_tmp_cur.provFamInst.Id);
+                using (Transaction trn = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
+                {
+                    trn.Start();
+                    doc.Delete(prov_tmp_cur.provFamInst.Id);
+                    trn.Commit();
+                }
 
                 List<ModelProvod> provs_before = ModelProvod.CreateProvods(doc, prov_tmp_cur.provsQty, prov_tmp_cur.p1, inter_next_pArray, nIdBegin, nIdEnd, new ElementId(nIdTray));
                 provTmp = provs_before[0];
@@ -1724,8 +1730,8 @@ namespace TaldeNix
 
                 List<ModelProvod> provs_before2 = ModelProvod.CreateProvods(doc, 1, inter_next_pArray, other_pArray, nIdBegin, nIdEnd, idLotok_next);
                 provTmp2 = provs_before2[0];
-                provTmp.provsQty = provsQty;
-                provTmp.provsFIs = provs_before2.Select(x => x.provFamInst).ToList();
+                provTmp2.provsQty = provsQty;
+                provTmp2.provsFIs = provs_before2.Select(x => x.provFamInst).ToList();
 
                 return (provTmp, null, provTmp2);
             }
@@ -1742,7 +1748,7 @@ namespace TaldeNix
                 {
                     Line iPointUp = Line.CreateUnbound(iPoint, XYZ.BasisZ);
 
-                    result = LINE2.Intersect(lotok_next, out resultArray);
+                    result = LINE2.Intersect(iPointUp, out resultArray);
                     if (result == SetComparisonResult.Overlap)
                     {
                         inter_next_pArray = resultArray.get_Item(0).XYZPoint;

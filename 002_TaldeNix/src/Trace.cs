@@ -28,7 +28,8 @@ namespace TaldeNix
                     if (formTraceExists.ShowDialog() == System.Windows.Forms.DialogResult.Yes)
                     {
                         // The new wires are excluded from deletion, so only the pre-existing wires
-                        // between the two devices are removed.
+                        // between the two devices are removed, and with them the old reserve
+                        // elements, because new ones are inserted below.
                         var nPr = newProvoda;
                         using (var t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                         {
@@ -38,11 +39,13 @@ namespace TaldeNix
                                 if (x.IsValidObject && !nPr.Contains(x.Id))
                                     doc.Delete(x.Id);
                             });
+                            udlins.ForEach(x =>
+                            {
+                                if (x.IsValidObject)
+                                    doc.Delete(x.Id);
+                            });
                             t.Commit();
                         }
-                        // Reserve elements are created here, but unlike the non-dialog branch they
-                        // are not added to rbRazvodkaEtag.udlins.
-                        SetBegEnd4Provoda(doc, nBegId, nEndId, nPr);
                     }
                     else
                     {
@@ -61,6 +64,9 @@ namespace TaldeNix
                         return false;
                     }
                 }
+                // Reserve elements are created here, also when no old wires exist, but unlike the
+                // non-dialog branch they are not added to rbRazvodkaEtag.udlins.
+                SetBegEnd4Provoda(doc, nBegId, nEndId, newProvoda);
             }
             else
             {
@@ -295,7 +301,7 @@ namespace TaldeNix
                             // approach. The first leg runs along the axis with the larger offset.
                             // For example, a device offset by 0.2 in X and 3 in Y goes along Y
                             // first to (p1.X, pr2.Y). It then goes along X onto the tray.
-                            var pr = Math.Abs(p1.X - pr2.X) < Math.Abs(p1.Y - pr2.Y) ? new XYZ(pr2.X, p1.Y, p1.Z) : new XYZ(p1.X, pr2.Y, p1.Z);
+                            var pr = Math.Abs(p1.X - pr2.X) < Math.Abs(p1.Y - pr2.Y) ? new XYZ(p1.X, pr2.Y, p1.Z) : new XYZ(pr2.X, p1.Y, p1.Z);
                             result.Add((p1, pr, null));
                             if (!Helper.Eqq(pr, pr2, 0.001))
                                 result.Add((pr, pr2, null));

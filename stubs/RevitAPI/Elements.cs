@@ -65,7 +65,8 @@ namespace Autodesk.Revit.DB
         public Parameter get_Parameter(Definition d) => parms.FirstOrDefault(p => p.Definition.Name == d.Name);
         public ElementId ChangeTypeId(ElementId id) { doc.Modify(this); typeId = id; return Id; }
         public static ChangeType GetChangeTypeParameter(Parameter p) => new ChangeType { param = p.Id };
-        public virtual BoundingBoxXYZ get_BoundingBox(View v) => box == null ? null : new BoundingBoxXYZ { Min = box.Min, Max = box.Max };
+        // на виде, где элемент скрыт, габарита нет (null), как у хоста
+        public virtual BoundingBoxXYZ get_BoundingBox(View v) => box == null || (v != null && v.hidden.Contains(Id)) ? null : new BoundingBoxXYZ { Min = box.Min, Max = box.Max };
         internal Solid Solid() => Autodesk.Revit.DB.Solid.OfBox(box, this);
         public GeometryElement get_Geometry(Options o) { if (box == null) return null; var g = new GeometryElement(); g.items.Add(Solid()); return g; }
         public GeometryObject GetGeometryObjectFromReference(Reference r) => r.face >= 0 ? Solid().Faces.items[r.face] : null;

@@ -93,6 +93,18 @@ namespace TaldeNix.Tests
         }
 
         [Fact]
+        public void WiresForSchemaPanelsNameABoardWhoseCircuitHasNoPanelYet()
+        {
+            var doc = fx.Open("trace_nopanel.json"); // цепь 46 щита КВ1 еще не подключена к щиту
+            SettingProject.CheckLoad_Families(doc, false);
+            var texts = new List<string>();
+            Dialogs.Answer<System.Windows.Forms.Form>(f => f.Name == "SelectPrincShema", f => Dialogs.Click(f, "buttonOK"));
+            using (Dialogs.Messages(texts)) Assert.Equal(Result.Failed, Host.Run("TaldeNix.rbProvs4ShemaPanel", out _));
+            Assert.Equal(new[] { "Провода не построены к щитам: КВ1" }, texts);
+            Assert.Empty(Wires(doc, 40, 43));
+        }
+
+        [Fact]
         public void ColorResetPaintsModelBlackWiresRedAndSchemaSectionsBlack()
         {
             var doc = Open();

@@ -205,6 +205,24 @@ namespace TaldeNix.Tests
         }
 
         [Fact]
+        public void BuildManuallyTakesNoWallForATray()
+        {
+            var doc = fx.Open("traces_wall.json");
+            Dialogs.Answer<FormfTraces>(ft =>
+            {
+                ft.dataGridView1.Rows[3].Cells["Column4"].Value = "ВВГнг(А)-LS";
+                ft.dataGridView1.Rows[3].Cells["Column5"].Value = "3х2,5";
+                Check(ft, 3);
+                foreach (int id in new[] { 304, 500, 105 }) doc.Picks.Enqueue(new ScriptedPick { Ids = { id } }); // лоток, стена, щит
+                Click(ft, "buttonWiresUser");
+            });
+            using (Dialogs.Messages(msgs)) Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbListTraces", out _));
+            var kv1 = Wires(doc, 103, 105);
+            Assert.Equal(14, Length(doc, kv1));
+            Assert.DoesNotContain(kv1, w => P(doc, w.Id.IntegerValue, "IdTray") == "500");
+        }
+
+        [Fact]
         public void BuildAutomaticallyAlongTraysWithClamps()
         {
             string status = null, statusFailed = null;
@@ -235,6 +253,35 @@ namespace TaldeNix.Tests
             Assert.All(sjWires, w => Assert.Equal("Ст1", P(doc, w.Id.IntegerValue, "GS_Имя линии(Маркировка)")));
             Assert.Equal("построена", status);
             Assert.NotEqual("построена", statusFailed);
+        }
+
+        [Fact]
+        public void BuildAutomaticallyWithThePanelAndTraysHiddenInTheView()
+        {
+            Exception err = null;
+            Dialogs.Answer<Forms.Stop>(f => Click(f, "buttonStop")); // a search that finds no way is stopped here
+            var doc = Run((ft, d) =>
+            {
+                using (var t = new Transaction(d, "hide")) { t.Start(); d.ActiveView.HideElements(new[] { 101, 302, 303 }.Select(i => new ElementId(i)).ToList()); t.Commit(); }
+                Check(ft, 0);
+                // a failure is kept, so that the form still closes
+                try { Click(ft, "buttonWiresAuto"); } catch (Exception ex) { err = ex; }
+                ft.Close();
+            });
+            Assert.Null(err);
+            // Л1 from ЩО1: conduit 302, tray 301, riser tray 303 down to ВРУ1
+            Assert.Equal(new[] { "301", "302", "303" }, Wires(doc, 102, 101).Select(w => P(doc, w.Id.IntegerValue, "IdTray")).Where(x => x != "0").Distinct().OrderBy(x => x));
+        }
+
+        [Fact]
+        public void BuildAutomaticallyStopsASearchThatFindsNoWay()
+        {
+            var doc = fx.Open("traces_apart.json"); // ЩК2 has a tray of its own, joined to no other
+            Dialogs.Answer<Forms.Stop>(f => Click(f, "buttonStop"));
+            Dialogs.Answer<FormfTraces>(ft => { Check(ft, 2); Click(ft, "buttonWiresAuto"); ft.Close(); });
+            using (Dialogs.Messages(msgs)) Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbListTraces", out _));
+            Assert.Contains("Не найдены лотки для трасс:\nКв2: ЩЭ2 - ЩК2", msgs);
+            Assert.Empty(Wires(doc, 104, 106));
         }
 
         [Fact]
