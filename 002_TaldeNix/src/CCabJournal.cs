@@ -324,15 +324,17 @@ namespace TaldeNix
 			// through the dialog under a new name.
 			string path = nWithLotki == 0 ? FSKPaths.path_FSK_Data + "Журнал.xlsx" : FSKPaths.path_FSK_Data + "Журнал с лотком.xlsx";
 
+			Microsoft.Office.Interop.Excel.Application excelapp = null;
+			Workbook workbook = null;
 			try {
-				Microsoft.Office.Interop.Excel.Application excelapp = new Microsoft.Office.Interop.Excel.Application {
+				excelapp = new Microsoft.Office.Interop.Excel.Application {
 					Visible = false
 				};
 				Logger.log("excelapp");
 
 				Workbooks wbooks = excelapp.Workbooks;
 				wbooks.Open(path);
-				Workbook workbook =wbooks[1];
+				workbook =wbooks[1];
 				Logger.log("excelWorkbook");
 
 				Sheets workSheets = workbook.Worksheets;
@@ -414,9 +416,12 @@ namespace TaldeNix
 				excelapp.Quit();
 			}
 			catch (Exception ex) {
-				// Any Excel failure is only logged. If the exception comes before Quit, the hidden
-				// Excel process stays open.
+				// Any Excel failure is logged and shown; the workbook is closed without saving
+				// and the hidden Excel process quits.
 				Logger.log("Excel catch:\n" + ex.Message);
+				workbook?.Close(0);
+				excelapp?.Quit();
+				MessageBox.Show("Журнал не создан:\n" + ex.Message);
 				return;
 			}
 

@@ -75,6 +75,7 @@ namespace TaldeNix
                 // no model changes.
                 CListTraces.DrawManualWiresAndSjimy(doc, SelectedTraces);
             }
+            form.Dispose(); // ShowDialog не освобождает форму при закрытии
             #endregion
 
             return Result.Succeeded;

@@ -101,11 +101,10 @@ namespace TaldeNix
                 TextBlock numb = new TextBlock();
                 numb.Text = counter.ToString(); // номер пп
                 
-                // A cable with zero diameter still gets a row in the table but takes no space in
-                // the sketch.
-                if (!Helper.Eqq(pp.diam, 0, 0.0001))
+                // A cable with zero diameter, or one that finds no place in the tray (wider than
+                // it), still gets a row in the table but takes no space in the sketch.
+                if (!Helper.Eqq(pp.diam, 0, 0.0001) && pg(pp.diam, current_provs) is Krug4Provod p00)
                 {
-                    Krug4Provod p00 = pg(pp.diam, current_provs);
                     // area_all_prov is never changed from 0, so this shift adds nothing.
                     p00.centr_x = p00.centr_x + area_all_prov;
                     
@@ -188,7 +187,8 @@ namespace TaldeNix
         private Krug4Provod pg(double diam_mm, List<Krug4Provod> current_provs)
         {
             Krug4Provod rrr;
-            // A zero diameter returns null and places nothing.
+            // A zero diameter, or no place for the circle in the tray, returns null and places
+            // nothing.
             if (Helper.Eqq(diam_mm, 0, 0.0001))
                 rrr = null;
             else
@@ -268,8 +268,9 @@ namespace TaldeNix
                         foreach (var krurg in current_provs)
                         {
                             double rast = Math.Sqrt(((krurg.centr_x - new_krug_X) * (krurg.centr_x - new_krug_X)) + ((krurg.centr_y - new_krug_Y) * (krurg.centr_y - new_krug_Y)));
-                            // The candidate is dropped if it overlaps any placed circle at all.
-                            if (rast < radius + krurg.radius)
+                            // The candidate is dropped if it overlaps any placed circle; a touching
+                            // one passes, within 0.0001 of the sum of the radii.
+                            if (rast < radius + krurg.radius - 0.0001)
                             {
                                 all = false;
                                 break;
@@ -279,6 +280,7 @@ namespace TaldeNix
                             yy0.Add((new_krug_X, new_krug_Y));
                     }
                     //выбираем первую подходящую точку (с наименьшей высотой)
+                    if (yy0.Count == 0) return null; // провод шире лотка
                     double new_krug_X1 = yy0[0].new_krug_X;
                     double new_krug_Y1 = yy0[0].new_krug_Y;
                     foreach (var yyy in yy0)

@@ -1227,6 +1227,7 @@ namespace TaldeNix
                     categ_BegProv = Helper.CSetGetParams.GetClassifNagrValue(fiBeg_, FSKParams.LookupParams.gsClassifNagr);
                     draw_verticalWire = PSHelper.Iss.isClassifEtagPanel(categ_BegProv);
                 }
+                else draw_verticalWire = false; // линия через коробки - без сжимов
 
                 // сжимы на вертикальном проводе стояка и провода от них к щитам
                 if (draw_verticalWire)
