@@ -187,10 +187,10 @@ namespace TaldeNix
 
                 // The sign of the 2D cross product of the curve direction (p3) and the vector from
                 // p1 to the face point (p5) decides the side: positive means the face point lies
-                // to the left of the curve direction, and it is reported here as RIGHT. Zero falls
-                // into LEFT, so the branches after this pair are never reached.
+                // to the left of the curve direction, and it is reported here as RIGHT. Zero (the
+                // face point on the curve's line) goes on to the BEHIND, BEYOND and BETWEEN checks.
                 if (Z > 0) return Position.RIGHT;
-                else if (Z <= 0) return Position.LEFT;
+                else if (Z < 0) return Position.LEFT;
                 else if (p3.X * p5.X < 0 || p3.Y * p5.Y < 0) return Position.BEHIND;
                 else if (curve.Length < p6.Length) return Position.BEYOND;
                 else if (p1 == p4) return Position.ORIGIN;

@@ -62,7 +62,8 @@ namespace TaldeNix
             // A room needs a space when no existing space contains its internal point.
             var roomsForCreateSpace = p.FindAll(w => spacesInMain.Find(y=>y.IsPointInSpace(w.Item1))==null);
             // Rooms in linked models are matched by level elevation within 0.1 ft of the active
-            // level. Their points are used in host coordinates without the link transform.
+            // level. Their points and levels are taken into host coordinates by the link's
+            // transform.
             var roomLinks = GetLinkRoomsDatas(doc, doc.ActiveView.GenLevel.Elevation);
             var roomLinksForCreateToo = roomLinks.FindAll(x=>spacesInMain.Find(y=>y.IsPointInSpace(x.Item1))==null);
 
@@ -539,7 +540,8 @@ namespace TaldeNix
         /// <summary>
         /// Builds the four sides of the space's axis-aligned bounding rectangle in clockwise order
         /// from the top-left corner and records door and window openings on them. It returns those
-        /// sides, the top-left corner, and the wall faces with link references.
+        /// sides, the top-left corner, and the wall faces with their references (link references
+        /// for linked walls).
         /// </summary>
         static (List<WallLine>, XYZ, List<(Face, Reference)>) GetWallProfile(Space sp, ref DocContext context)
         {
@@ -620,6 +622,12 @@ namespace TaldeNix
                             doc = ri.GetLinkDocument();
                             hostWall = doc.GetElement(hostWallEleId) as Wall;
                         }
+                        // A boundary that is not a wall, such as a column or a room separation
+                        // line, has no side faces and no openings, so it is skipped.
+                        if (hostWall == null) continue;
+                        // Edges of a linked wall are in the link's coordinates and are taken into
+                        // the host's by the link instance's transform.
+                        Transform linkTr = ri == null ? Transform.Identity : ri.GetTotalTransform();
 
                         IList<Reference> sidefaceList = HostObjectUtils.GetSideFaces(hostWall, ShellLayerType.Exterior);
                         Face bwf2 = hostWall.GetGeometryObjectFromReference(sidefaceList[0]) as Face;
@@ -640,9 +648,9 @@ namespace TaldeNix
                                     if (fc.Reference != null)
                                     {
 
-                                        // The link reference is created from ri, which is null for
-                                        // walls in the host model.
-                                        Reference rr11 = fc.Reference.CreateLinkReference(ri);
+                                        // A host-model wall's face reference is used as it is; a
+                                        // linked wall's is made into a link reference through ri.
+                                        Reference rr11 = ri == null ? fc.Reference : fc.Reference.CreateLinkReference(ri);
                                         backFaces.Add((fc, rr11));
                                     }
                                 }
@@ -655,8 +663,8 @@ namespace TaldeNix
                         foreach (Curve cur in CurveLoop2[0])
                         {
                             Line l = cur as Line;
-                            XYZ p1 = l.GetEndPoint(0);
-                            XYZ p2 = l.GetEndPoint(1);
+                            XYZ p1 = linkTr.OfPoint(l.GetEndPoint(0));
+                            XYZ p2 = linkTr.OfPoint(l.GetEndPoint(1));
                             if (yyyy == 0)
                             {
                                 pnts.Add(p1);
@@ -701,8 +709,8 @@ namespace TaldeNix
                                     Line tempLine = crv as Line;
                                     if (Helper.Eqq(tempLine.Direction.DotProduct(XYZ.BasisZ), 0.0, 0.0001))
                                     {
-                                        XYZ pr1 = tempLine.GetEndPoint(0);
-                                        XYZ pr2 = tempLine.GetEndPoint(1);
+                                        XYZ pr1 = linkTr.OfPoint(tempLine.GetEndPoint(0));
+                                        XYZ pr2 = linkTr.OfPoint(tempLine.GetEndPoint(1));
                                         WallLine.AddWinDoorIntoWallLine(windowsStenaArea, pr1, pr2);
                                     }
                                 }
@@ -1081,6 +1089,9 @@ namespace TaldeNix
 
                 List<WallLine> windows = profil.Item1;
                 double tempIntervalM = spaceData.rozInterval_mm / 304.8;
+                // A cleared, zero or negative interval takes the default of 3000 mm, as
+                // FormRasstRoz does for an unset one, so the steps below always advance.
+                if (tempIntervalM < FSKParams.min_double) tempIntervalM = 9.84251968503937;
                 double RozHeight = spaceData.rozSmeschenie_mm/304.8 + spaceData.levelHeight;
 
 
@@ -1230,7 +1241,11 @@ namespace TaldeNix
                             if (backFace.Item2 == null) continue;
 
                             XYZ p12 = pvalE2.Item1;
-                            IntersectionResult resb0 = backFace.Item1.Project(p12);
+                            // A linked wall's face is in the link's coordinates: the point is taken
+                            // into them, and the face normal out of them, by the link's transform.
+                            RevitLinkInstance faceLink = context.doc.GetElement(backFace.Item2.ElementId) as RevitLinkInstance;
+                            Transform linkTr = faceLink == null ? Transform.Identity : faceLink.GetTotalTransform();
+                            IntersectionResult resb0 = backFace.Item1.Project(linkTr.Inverse.OfPoint(p12));
 
                             if (resb0 == null) continue;
 
@@ -1250,7 +1265,7 @@ namespace TaldeNix
                                 continue;
                             }
 
-                            XYZ normal22 = backFace.Item1.ComputeNormal(new UV(0, 0));
+                            XYZ normal22 = linkTr.OfVector(backFace.Item1.ComputeNormal(new UV(0, 0)));
 
                             View3D vv = new FilteredElementCollector(context.doc)
             .OfClass(typeof(View3D))
@@ -1350,11 +1365,12 @@ namespace TaldeNix
                 {
                     Reference ref4 = ref3.GetReference();
                     // The cast yields a link instance only when the hit wall lives in a linked
-                    // model. A wall in the host model gives null here.
+                    // model. A wall in the host model gives null here and is read from the host
+                    // itself by the reference's own element id.
                     var r11 = doc.GetElement(ref4.ElementId) as RevitLinkInstance;
-                    XYZ orgg = r11.GetTransform().Origin;
-                    Document dc11 = r11.GetLinkDocument();
-                    Wall wl = dc11.GetElement(ref4.LinkedElementId) as Wall;
+                    Transform linkTr = r11 == null ? Transform.Identity : r11.GetTotalTransform();
+                    Document dc11 = r11 == null ? doc : r11.GetLinkDocument();
+                    Wall wl = dc11.GetElement(r11 == null ? ref4.ElementId : ref4.LinkedElementId) as Wall;
                     Options opt = new Options();
                     opt.ComputeReferences = true;
 
@@ -1371,7 +1387,7 @@ namespace TaldeNix
                                 if (fc.Reference != null)
                                 {
 
-                                    Reference rr11 = fc.Reference.CreateLinkReference(r11);
+                                    Reference rr11 = r11 == null ? fc.Reference : fc.Reference.CreateLinkReference(r11);
                                     wEdges2.Add((fc, rr11));
                                 }
                             }
@@ -1386,9 +1402,9 @@ namespace TaldeNix
                     foreach ((Face, Reference) ws in wEdges2)
                     {
                         // Wall geometry is read from the link document in link coordinates, so the
-                        // point is shifted by the link origin before projecting. Only translation
-                        // is removed here, not rotation.
-                        IntersectionResult resb33 = ws.Item1.Project(pOrig - orgg);
+                        // point is taken into them by the inverse of the link's transform (its
+                        // offset and rotation) before projecting.
+                        IntersectionResult resb33 = ws.Item1.Project(linkTr.Inverse.OfPoint(pOrig));
                         if (resb33 != null)
                         {
                             if (Helper.Eqq(resb33.Distance,prox22,0.0001))
@@ -1454,14 +1470,18 @@ namespace TaldeNix
             List<Document> linkDocs = Tools.GetLinkedDocuments(doc);
             foreach (var central in linkDocs)
             {
+                // The link instance's transform takes the link's points and levels into host
+                // coordinates.
+                RevitLinkInstance li = new FilteredElementCollector(doc).OfClass(typeof(RevitLinkInstance)).Cast<RevitLinkInstance>().FirstOrDefault(x => x.GetLinkDocument()?.PathName == central.PathName);
+                Transform linkTr = li == null ? Transform.Identity : li.GetTotalTransform();
                 var collector = new FilteredElementCollector(central);
                 var items = collector.OfClass(typeof(SpatialElement)).Cast<SpatialElement>().ToList();
-                List<Room> roomsOnView = items.FindAll(x => x is Room).Cast<Room>().ToList().FindAll(x => x.Area > minArea && Math.Abs(x.Level.Elevation - height) < 0.1);
+                List<Room> roomsOnView = items.FindAll(x => x is Room).Cast<Room>().ToList().FindAll(x => x.Area > minArea && Math.Abs(x.Level.Elevation + linkTr.Origin.Z - height) < 0.1);
                 XYZ xx = XYZ.Zero;
                 foreach (Room room in roomsOnView)
                 {
                     int w = 0;
-                    XYZ ref1 = GetRoomInternalPoint(room);
+                    XYZ ref1 = linkTr.OfPoint(GetRoomInternalPoint(room));
                     aa.Add((ref1 + xx, room, w));
                 }
             }
@@ -1510,10 +1530,11 @@ namespace TaldeNix
             if (ref3 == null) return (0, null, null);
             Reference ref4 = ref3.GetReference();
             // This cast only yields a link instance when the nearest hit is an element inside a
-            // linked model. A floor or ceiling in the host model gives null here.
+            // linked model. A floor or ceiling in the host model gives null here and is read from
+            // the host itself by the reference's own element id.
             var r11 = doc.GetElement(ref4.ElementId) as RevitLinkInstance;
-            Document dc11 = r11.GetLinkDocument();
-            CeilingAndFloor cfLink = dc11.GetElement(ref4.LinkedElementId) as CeilingAndFloor;
+            Document dc11 = r11 == null ? doc : r11.GetLinkDocument();
+            CeilingAndFloor cfLink = dc11.GetElement(r11 == null ? ref4.ElementId : ref4.LinkedElementId) as CeilingAndFloor;
             Options opt = new Options();
             opt.ComputeReferences = true;
 
@@ -1530,7 +1551,7 @@ namespace TaldeNix
                         if (fc.Reference != null)
                         {
 
-                            Reference rr11 = fc.Reference.CreateLinkReference(r11);
+                            Reference rr11 = r11 == null ? fc.Reference : fc.Reference.CreateLinkReference(r11);
                             wEdges2.Add((fc, rr11));
                         }
                     }

@@ -368,7 +368,8 @@ namespace Autodesk.Revit.DB
             if (Math.Abs(n.Z) > 0.9) return new List<SpatialElementBoundarySubface> { new SpatialElementBoundarySubface { SubfaceType = n.Z > 0 ? SubfaceType.Top : SubfaceType.Bottom } };
             var pf = (PlanarFace)f; XYZ a = pf.Origin, b = pf.Evaluate(new UV(pf.w, pf.h)) + n;
             var zone = new Outline(new XYZ(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Min(a.Z, b.Z)), new XYZ(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z)));
-            var res = doc.elements.Values.OfType<Wall>().Where(w => w.box != null && zone.Intersects(w.box, -1e-6))
+            // стены модели и её элементы с параметром "Граница помещения" = 1 (колонны)
+            var res = doc.elements.Values.Where(w => (w is Wall || w.LookupParameter("Граница помещения")?.AsInteger() == 1) && w.box != null && zone.Intersects(w.box, -1e-6))
                 .Select(w => new SpatialElementBoundarySubface { SubfaceType = SubfaceType.Side, SpatialBoundaryElement = new LinkElementId { HostElementId = w.Id } }).ToList();
             foreach (var li in doc.elements.Values.OfType<RevitLinkInstance>())
                 res.AddRange(li.GetLinkDocument().elements.Values.OfType<Wall>().Where(w => w.box != null && zone.Intersects(w.box.Moved(li.GetTotalTransform()), -1e-6))

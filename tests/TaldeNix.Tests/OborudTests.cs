@@ -72,6 +72,63 @@ namespace TaldeNix.Tests
             Assert.All(doc.Changes.Added.Select(doc.GetElement).OfType<FamilyInstance>(), x => Assert.Equal(21, x.Host.Id.IntegerValue));
         }
 
+        /// <summary>oborud_host.json: the office of oborud.json with its own walls (31..34), a room-bounding column in the
+        /// bottom wall and the ceiling at 9 ft, all in the host model.</summary>
+        [Fact]
+        public void LightsUnderTheHostModelsOwnCeiling()
+        {
+            Document host = fx.Open("oborud_host.json");
+            Dialogs.Answer<Oborud>(f => Dialogs.Click(f, "buttonSvet"));
+            Dialogs.Answer<LayoutSvet>(f => Dialogs.Click(f, "buttonOK"));
+            Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbOborud", out _));
+            Assert.Equal(8, host.Changes.Added.Select(host.GetElement).OfType<FamilyInstance>().Count(x => x.Name == "Светильник 2х1"));
+        }
+
+        [Fact]
+        public void SocketsOnTheHostModelsOwnWallsAtTheDefaultIntervalWhenItIsCleared()
+        {
+            Document host = fx.Open("oborud_host.json");
+            Dialogs.Answer<Oborud>(f => Dialogs.Click(f, "buttonRoz"));
+            Dialogs.Answer<LayoutRoz>(f => { f.dataGridMain.Rows[0].Cells["interval"].Value = ""; Dialogs.Click(f, "buttonOK"); });
+            Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbOborud", out _));
+
+            // Every 3000 mm clockwise from the top-left corner of the 20 x 12 ft office, on the faces of its own walls.
+            var sockets = host.Changes.Added.Select(host.GetElement).OfType<FamilyInstance>().ToList();
+            double step = 3000 / 304.8, z = 200 / 304.8;
+            Assert.Equal(6, sockets.Count);
+            Near(step, 12, z, ((LocationPoint)sockets[0].Location).Point);
+            Near(20 - (4 * step - 32), 0, z, ((LocationPoint)sockets[3].Location).Point);
+            Assert.Equal(new[] { 33, 33, 32, 31, 31, 34 }, sockets.Select(x => x.Host.Id.IntegerValue));
+        }
+
+        /// <summary>
+        /// oborud_turned.json links oborud_link.json turned by 90° about (100, 0, 10) on its level at 10 ft: the linked
+        /// corridor (20.5..30.5 x 0..12) lies at 88..100 x 20.5..30.5 and has a space there, its door (25..28 in the linked
+        /// bottom wall) is at 25..28 in the right wall; the linked office has no space.
+        /// </summary>
+        [Fact]
+        public void SocketsAndSpacesOfALinkPlacedWithAnOffsetAndATurn()
+        {
+            Document turned = fx.Open("oborud_turned.json");
+            var texts = new List<string>();
+            Dialogs.Answer<Oborud>(f => Dialogs.Click(f, "buttonRoz"));
+            Dialogs.Answer<LayoutRoz>(f => { f.dataGridMain.Rows[0].Cells["interval"].Value = "5000"; Dialogs.Click(f, "buttonOK"); });
+            using (Dialogs.Messages(texts, "Yes"))
+                Assert.Equal(Result.Succeeded, Host.Run("TaldeNix.rbOborud", out _));
+
+            // Only the linked office lacks a space; it is made at the office's point taken into the host: (10, 6) -> (94, 10).
+            Assert.Equal(new[] { "Создать автоматически на текущем плане все возможные пространства?" }, texts);
+            var space = turned.Changes.Added.Select(turned.GetElement).OfType<Autodesk.Revit.DB.Mechanical.Space>().Single();
+            Near(94, 10, 10, ((LocationPoint)space.Location).Point);
+            // Every 5000 mm clockwise from (88, 30.5): the first falls in the door and moves to its far edge (100 mm clear),
+            // the next is on the left wall.
+            var sockets = turned.Changes.Added.Select(turned.GetElement).OfType<FamilyInstance>().ToList();
+            double step = 5000 / 304.8, z = 10 + 200 / 304.8, doorEdge = 25 - 100 / 304.8;
+            Assert.Equal(2, sockets.Count);
+            Near(100, doorEdge, z, ((LocationPoint)sockets[0].Location).Point);
+            Near(88, 20.5 + (30.5 - doorEdge + 12) + step - 34, z, ((LocationPoint)sockets[1].Location).Point);
+        }
+
         [Theory]
         [InlineData(300, 6000, 4000, 1.0, 2000, 8)]    // 300 * 24 m2 / (0.5 * 2000) = 7.2
         [InlineData(200, 5000, 2000, 1.0, 4000, 1)]    // 200 * 10 / 2000 = 1
