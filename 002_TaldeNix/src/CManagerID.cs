@@ -133,14 +133,14 @@ namespace TaldeNix
         /// <summary>
         /// Replaces the level part of each existing ID while keeping its base and trailing number.
         /// For example, "R.2.5" with level "4" becomes "R.4.5", and "2.5" becomes "4.5". IDs with
-        /// no dot are left untouched.
+        /// no dot, or with no value, are left untouched.
         /// </summary>
         public void SetIDsForCopies(List<(Element Element, string bIDbase, string nameFk)> ee_ids, string levelNumber) {
             {
                 foreach ((Element elem, string idbase, string nameFk) in ee_ids) {
                     Element e = elem;
                     if (Helper.CSetGetParams.GetParam(e, FSKParams.LookupParams.fskID, out Helper.parr)) {
-                        string idCur = Helper.parr.AsString();
+                        string idCur = Helper.parr.AsString() ?? "";
                         int lastIndexOfDot = idCur.LastIndexOf('.');
                         if (lastIndexOfDot == -1) continue;
                         string numb = idCur.Substring(lastIndexOfDot + 1);

@@ -134,7 +134,8 @@ namespace TaldeNix
 			Autodesk.Revit.DB.FilteredElementCollector filteredElementCollector = new Autodesk.Revit.DB.FilteredElementCollector(doc);
 			Autodesk.Revit.DB.FamilySymbol familySymbol = filteredElementCollector.OfClass(typeof(Autodesk.Revit.DB.FamilySymbol)).Cast<Autodesk.Revit.DB.FamilySymbol>().FirstOrDefault((Autodesk.Revit.DB.FamilySymbol x) => x.Name == "GS_Register");
 			// When the type is missing, the user is asked first; families, the load
-			// classification, schedules and the parameter mapping are loaded only after OK.
+			// classification, schedules and the parameter mapping are loaded only after OK, and
+			// the type is then looked up again.
 			if (familySymbol == null)
 			{
 				DialogResult dialogResult = MessageBox.Show("Загрузить семейства, параметры и спецификации, необходимые для работы плагина?", "", MessageBoxButtons.OKCancel);
@@ -146,6 +147,7 @@ namespace TaldeNix
 				SettingProject.CheckCreate_ClassifNagr(doc);
 				SettingProject.CheckLoad_Specifs_GSParams(doc, 0);
 				CParamsMap.parmap.ReadMapping(doc);
+				familySymbol = new Autodesk.Revit.DB.FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.FamilySymbol)).Cast<Autodesk.Revit.DB.FamilySymbol>().FirstOrDefault((Autodesk.Revit.DB.FamilySymbol x) => x.Name == "GS_Register");
 			}
 			if (Helper.CSetGetParams.GetParam(familySymbol, "Register Сonfiguration", out var pp))
 			{
@@ -274,12 +276,12 @@ namespace TaldeNix
 			tFSKData.fskParams.Add(("tkvart", ParamsForCalc.cabTipKvart));
 			tFSKData.fskParams.Add(("smop", ParamsForCalc.cabSechMOPs));
 			tFSKData.fskParams.Add(("un", FSKParams.defUnit));
-			// "0.##" keeps at most two decimals, so 0.955 is stored as "0.96" and 1.0 as "1". The
-			// sign is not added here; on load a negative value is read as the SP flag being "1".
-			tFSKData.fskParams.Add(("cf", FSKParams.defCosFI_kvSchit.ToString("0.##")));
+			// "0.##" keeps at most two decimals, so 0.955 is stored as "0.96" and 1.0 as "1". An SP
+			// flag of "1" is stored as the sign: the value is negated, as the loader reads it.
+			tFSKData.fskParams.Add(("cf", ((FSKParams.defCosFI_kvSchitSP == "1" ? -1 : 1) * FSKParams.defCosFI_kvSchit).ToString("0.##")));
 			tFSKData.fskParams.Add(("cf1", FSKParams.defCosFI_kvSchitCB.ToString()));
-			tFSKData.fskParams.Add(("cfmop", FSKParams.defCosFI_osvMOP.ToString("0.##")));
-			tFSKData.fskParams.Add(("cflift", FSKParams.defCosFI_lift.ToString("0.##")));
+			tFSKData.fskParams.Add(("cfmop", ((FSKParams.defCosFI_osvMOPSP == "1" ? -1 : 1) * FSKParams.defCosFI_osvMOP).ToString("0.##")));
+			tFSKData.fskParams.Add(("cflift", ((FSKParams.defCosFI_liftSP == "1" ? -1 : 1) * FSKParams.defCosFI_lift).ToString("0.##")));
 			tFSKData.fskParams.Add(("prZU", FSKParams.proizvZaschUstrRP_AB));
 			tFSKData.fskParams.Add(("prZU2", FSKParams.proizvZaschUstrRP_BH));
 			tFSKData.fskParams.Add(("prZU3", FSKParams.proizvZaschUstrRP_DIF));

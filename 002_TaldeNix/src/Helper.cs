@@ -331,9 +331,8 @@ namespace TaldeNix
                 conset = ((Duct)fi).ConnectorManager.Connectors;
             else if (fi is FamilyInstance)
             {
-                // MEPModel can be null for a family instance with no MEP part, and this line would
-                // then throw.
-                ConnectorManager conmen = ((FamilyInstance)fi).MEPModel.ConnectorManager;
+                // MEPModel is null for a family instance with no MEP part: no connectors then.
+                ConnectorManager conmen = ((FamilyInstance)fi).MEPModel?.ConnectorManager;
                 if (conmen != null) conset = conmen.Connectors;
             }
 
@@ -679,8 +678,8 @@ namespace TaldeNix
             /// </summary>
             public static void Grid2Excel(System.Windows.Forms.DataGridView dataGridView, int nRPqty)
             {
-                // Any failure here is swallowed, including one after Excel has started; Close and
-                // Quit are then skipped, so the Excel process can stay open in the background.
+                // Any failure here is shown to the user, including one after Excel has started; Close
+                // and Quit are then skipped, so the Excel process can stay open in the background.
                 try
                 { 
                 // Creating Excel Application
@@ -717,7 +716,7 @@ namespace TaldeNix
                         // Walks down the grid column dci+1 until the first empty cell; that empty
                         // row marks the end of a block, and the three cells in columns
                         // dci+6..dci+8 two rows below it get the orange fill.
-                        while (Helper.GetGridValues.GetStringFromGrid(dataGridView, rii, dci + 1) != "")
+                        while (rii < dataGridView.Rows.Count && Helper.GetGridValues.GetStringFromGrid(dataGridView, rii, dci + 1) != "")
                         {
                             rii++;
                         }
@@ -733,9 +732,8 @@ namespace TaldeNix
                         rii++;
                         // After a block ends, an empty cell in the block's first column on the
                         // next grid row ends this column block; otherwise the scan continues into
-                        // the next block of rows. Reading past the last grid row throws, and the
-                        // outer catch then ends the whole export silently.
-                        string sss = Helper.GetGridValues.GetStringFromGrid(dataGridView, rii, dci);
+                        // the next block of rows. Past the last grid row the block ends too.
+                        string sss = rii < dataGridView.Rows.Count ? Helper.GetGridValues.GetStringFromGrid(dataGridView, rii, dci) : "";
                         if( sss == "")
                         {
                             break;
@@ -782,9 +780,9 @@ namespace TaldeNix
                     workbook.Close(0, Type.Missing, Type.Missing);
                     excel.Quit();
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    MessageBox.Show(ex.Message);
                 }
             }
 
@@ -816,11 +814,11 @@ namespace TaldeNix
             var levid = ee.LevelId;
             
             // Elements with no level of their own fall back to the "Уровень" parameter. If that
-            // parameter is missing, pr0 is null and this throws.
+            // parameter is missing too, the nearest level by height is taken.
             if(levid == ElementId.InvalidElementId)
             {
                 var pr0 = ee.LookupParameter("Уровень");
-                levid = pr0.AsElementId();
+                levid = pr0?.AsElementId();
             }
 
             if (levid == null || levid == ElementId.InvalidElementId) name = GetNearestLevel(doc, ee);
@@ -1142,8 +1140,8 @@ namespace TaldeNix
 
             public static double GetDoubleFromCell(System.Windows.Forms.DataGridViewCell cc)
             {
-                // A null cell value throws here before My_St2D is reached.
-                return My_St2D(cc.Value.ToString());
+                // A null cell value gives 0, as empty text does.
+                return My_St2D(cc.Value?.ToString());
             }
         }
         public class tttemplates

@@ -123,8 +123,8 @@ namespace TaldeNix {
         }
 
         /// <summary>
-        /// Opens the template on every call. Returns null when the template has no schedule named
-        /// sKey; otherwise returns the ids of the copies in docc.
+        /// Opens the template on every call and closes it again. Returns null when the template has
+        /// no schedule named sKey; otherwise returns the ids of the copies in docc.
         /// </summary>
         internal static ICollection<ElementId>? qt(Document docc, string sKey) {
             ICollection<ElementId> ICollectionElementId = null;
@@ -144,6 +144,7 @@ namespace TaldeNix {
                     trans.Commit();
                 } finally { trans?.Dispose(); }
             }
+            doctemp.Close(false);
             return ICollectionElementId;
         }
     }

@@ -58,21 +58,30 @@ namespace TaldeNix
         {
             string folder = "S:\\Projects\\_BIM2_\\Setup\\RENSALOR\\Setup_RENSALOR\\Families2019\\1";
             Autodesk.Revit.DB.Document doc = null;
-            foreach (var file in Directory.GetFiles(folder))
+            try
             {
-                // Each family is opened through the application, not the UI, so no view is shown.
-                // Saving it from this session writes it in the current version.
-                doc = app.OpenDocumentFile(file);
+                foreach (var file in Directory.GetFiles(folder))
+                {
+                    // Each family is opened through the application, not the UI, so no view is shown.
+                    // Saving it from this session writes it in the current version.
+                    doc = app.OpenDocumentFile(file);
 
-                string filnamme = Path.GetFileName(file);
-                // The target keeps the source file name, so each source file maps to exactly one
-                // file in the target folder.
-                doc.SaveAs("S:\\zz\\" + filnamme);
+                    string filnamme = Path.GetFileName(file);
+                    // The target keeps the source file name, so each source file maps to exactly one
+                    // file in the target folder.
+                    doc.SaveAs("S:\\zz\\" + filnamme);
+                    // Each family is closed once saved, so only one is open at a time.
+                    doc.Close(false);
+                    doc = null;
+                }
             }
-            // doc stays null when the folder has no files, and then nothing is closed.
-            // Close(false) discards any unsaved changes.
-            if (doc != null)
-                doc.Close(false);
+            finally
+            {
+                // doc is null here unless a family failed to save; that one is closed too.
+                // Close(false) discards any unsaved changes.
+                if (doc != null)
+                    doc.Close(false);
+            }
         }
 
         #region http post

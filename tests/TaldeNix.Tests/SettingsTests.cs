@@ -96,10 +96,12 @@ namespace TaldeNix.Tests
                 FSKRegister.LoadDataAll_FromRegister(doc);
             ParamsForCalc.liftsQty = 4; ParamsForCalc.padenNaprStojakProc = 1.5; ParamsForCalc.sechLight = "3х1,5";
             FSKParams.proizvZaschUstr_DIF = "IEK"; FSKParams.defCosFI_osvMOP = 0.92; CPSForma.CRPorderAndReserv.savedOrder = "1#0";
+            FSKParams.defCosFI_kvSchit = 0.9; FSKParams.defCosFI_kvSchitSP = "1"; FSKParams.defCosFI_osvMOPSP = "0";
             FSKRegister.SaveDataParams_IntoFamily(doc);
 
             ParamsForCalc.liftsQty = 0; ParamsForCalc.padenNaprStojakProc = 0; ParamsForCalc.sechLight = "";
             FSKParams.proizvZaschUstr_DIF = ""; FSKParams.defCosFI_osvMOP = 1; CPSForma.CRPorderAndReserv.savedOrder = "";
+            FSKParams.defCosFI_kvSchit = 1; FSKParams.defCosFI_kvSchitSP = "0";
             Assert.NotNull(FSKRegister.LoadDataAll_FromRegister(doc).item);
             Assert.Equal(4, ParamsForCalc.liftsQty);
             Assert.Equal(1.5, ParamsForCalc.padenNaprStojakProc);
@@ -107,7 +109,20 @@ namespace TaldeNix.Tests
             Assert.Equal("IEK", FSKParams.proizvZaschUstr_DIF);
             Assert.Equal(0.92, FSKParams.defCosFI_osvMOP);
             Assert.Equal("0", FSKParams.defCosFI_osvMOPSP);
+            // The SP flag travels as the sign of the stored power factor.
+            Assert.Equal(0.9, FSKParams.defCosFI_kvSchit);
+            Assert.Equal("1", FSKParams.defCosFI_kvSchitSP);
             Assert.Equal("1#0", CPSForma.CRPorderAndReserv.savedOrder);
+        }
+
+        [Fact]
+        public void SavingWithoutTheRegisterTypeLoadsItAndSaves()
+        {
+            var doc = fx.Open("settings.json");
+            ParamsForCalc.floorsQty = 7;
+            using (Dialogs.Messages(new List<string>()))
+                FSKRegister.SaveDataAll_IntoFamily(doc, null);
+            Assert.Contains(" fq=\"7\" ", Register(doc));
         }
     }
 }

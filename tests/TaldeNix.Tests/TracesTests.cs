@@ -269,6 +269,14 @@ namespace TaldeNix.Tests
             }
         }
 
+        [Fact]
+        public void SchedulesCopiedFromTheTemplateLeaveItClosed()
+        {
+            Run((ft, d) => ft.Close());
+            string template = Path.GetFullPath(FSKPaths.path_FSK_Template);
+            Assert.DoesNotContain(Host.App.Documents.Cast<Document>(), x => x.PathName == template);
+        }
+
         static string[] Row(IXLWorksheet ws, int row, int cols) => Enumerable.Range(1, cols).Select(c => ws.Cell(row, c).GetString()).ToArray();
     }
 }

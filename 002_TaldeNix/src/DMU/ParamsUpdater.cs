@@ -44,9 +44,9 @@ namespace DMU
             IList<ElementId> ids = data.GetModifiedElementIds();
             foreach (ElementId el_id in ids)
             {
-                // Assumes every modified element is a FamilyInstance; anything else gives null and
-                // throws in the loop below.
+                // Only family instances are handled; any other element (e.g. a type) is skipped.
                 fInst = doc.GetElement(el_id) as FamilyInstance;
+                if (fInst == null) continue;
                 foreach (Parameter par in fInst.Parameters)
                 {
                     if (data.IsChangeTriggered(el_id, Element.GetChangeTypeParameter(par))) { modParam = par; break; }
@@ -54,7 +54,8 @@ namespace DMU
                 if (modParam != null) break;
             }
             string val = null;
-            // If no triggered parameter was found, modParam is null and this line throws.
+            // No family instance with a triggered parameter: nothing to copy.
+            if (modParam == null) return;
             TaldeNix.Helper.CSetGetParams.GetParamValue(fInst, modParam.Definition.Name, out val);
             // Setting the note parameter modifies the element again inside the updater. If
             // "ADSK_Примечание" has a trigger, it can match as the changed parameter on a later
