@@ -420,12 +420,12 @@ namespace TaldeNix
                     var bas1 = trans.Origin;
                     var bas2 = isVert? trans.BasisZ: trans.BasisX;
                     var bas2a = bas1 + bas2 * len;
-                    if (lxlx.Contains((bas1, bas2a)))
+                    if (lxlx.Contains((bas1, bas2a), new ComparePP()))
                     {
                         proc.p1 = bas1;
                         proc.p2 = bas2a;
                     }
-                    else if (lxlx.Contains((bas2a, bas1)))
+                    else if (lxlx.Contains((bas2a, bas1), new ComparePP()))
                     {
                         proc.p1 = bas2a;
                         proc.p2 = bas1;

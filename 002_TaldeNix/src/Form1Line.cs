@@ -179,7 +179,7 @@ namespace TaldeNix
             if (f == null) f = facesOther[2].Item1;
 
             //Y - вглубь, дле размещения X - слево-направо если смотеть на щит
-            BoundingBoxXYZ bbox = panel.get_BoundingBox(doc.ActiveView);
+            BoundingBoxXYZ bbox = panel.get_BoundingBox(doc.ActiveView) ?? panel.get_BoundingBox(null); // скрытый на виде щит - по габариту модели
             //определяем высоту в bbox - почему-то ниже реальной
             var zz1 = bbox.Max.Z;
             // The bounding-box top is used when it is higher than the origin, so rows are measured

@@ -1152,7 +1152,7 @@ namespace TaldeNix
             public static void BoundingBox(Document doc, Element ee)
             {
                 // bounding box
-                BoundingBoxXYZ bb = ee.get_BoundingBox(doc.ActiveView);
+                BoundingBoxXYZ bb = ee.get_BoundingBox(doc.ActiveView) ?? ee.get_BoundingBox(null); // скрытый на виде - габарит модели
                 // Create an Outline
                 double off1 = 1.0;
                 var off = new XYZ(off1, off1, off1);

@@ -1091,7 +1091,7 @@ namespace TaldeNix
                 double tempIntervalM = spaceData.rozInterval_mm / 304.8;
                 // A cleared, zero or negative interval takes the default of 3000 mm, as
                 // FormRasstRoz does for an unset one, so the steps below always advance.
-                if (tempIntervalM < FSKParams.min_double) tempIntervalM = 9.84251968503937;
+                if (tempIntervalM < FSKParams.min_double) tempIntervalM = 3000 / 304.8;
                 double RozHeight = spaceData.rozSmeschenie_mm/304.8 + spaceData.levelHeight;
 
 

@@ -15,7 +15,7 @@ namespace TaldeNix.Tests
     /// </summary>
     public class HostFixture : IDisposable
     {
-        public readonly RefusingServer Server;
+        public RefusingServer Server;
         public readonly string Repo, ConfigHome;
         public readonly List<FentavioLicenseStatusEnum> Events = new List<FentavioLicenseStatusEnum>();
         public FentavioAuthController Controller => FentavioAuthController.GetInstance();

@@ -74,6 +74,14 @@ namespace TaldeNix.Tests
         }
 
         [Fact]
+        public void CalculationPlacesProtectiveDevicesInAPanelHiddenInTheView()
+        {
+            using (var t = new Transaction(doc, "hide")) { t.Start(); doc.ActiveView.HideElements(new List<ElementId> { new ElementId(200) }); t.Commit(); }
+            Run(f => Dialogs.Click(f, "buttonRaschet"));
+            Assert.Equal(5, Instances("GS_Защитное устройство 3D").Count(x => x.Host.Id.IntegerValue == 200));
+        }
+
+        [Fact]
         public void SchemasAreDrawnOnSheetsOfTenLines()
         {
             Dialogs.Answer<ShemaName>(f => Dialogs.Click(f, "buttonOK"));

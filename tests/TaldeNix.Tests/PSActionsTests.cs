@@ -132,6 +132,20 @@ namespace TaldeNix.Tests
         }
 
         [Fact]
+        public void CalculationGivesOnePEWireOnASegmentWithWiresDrawnBothWays()
+        {
+            RunForm(f =>
+            {
+                f.dataGridViewGilnost[1, 0].Value = "одножильная";
+                Dialogs.Answer<PowerAndSech>(d => Dialogs.Click(d, "buttonOK"));
+                Dialogs.Click(f, "buttonRaschet");
+            }, "pswires.json");
+            // Both segments of line 1 (501 and its reverse 511, 502 and 512, with their copies): the first wire of each is PE.
+            var pe = ModelProvod.GetAllProvodaInModelIds(doc).Where(x => x.provod2 == 103 && x.provod.LookupParameter("GS_Сечение PE").AsString() != "");
+            Assert.Equal(new[] { 501, 502 }, pe.Select(x => x.provod.Id.IntegerValue).OrderBy(x => x));
+        }
+
+        [Fact]
         public void PanelOrderListsThePanelsAndKeepsAReserveGivenAsText()
         {
             var rows = new List<object>();

@@ -64,7 +64,7 @@ namespace TaldeNix.Tests
                 fx.Controller.Logout();
                 for (int i = 0; i < 100 && fx.Controller.GetRefreshToken() != null; i++) await Task.Delay(50);
             }
-            finally { new LicenceServer.RefusingServer(port); } // the stand-in is back for the other tests
+            finally { fx.Server = new LicenceServer.RefusingServer(port); } // the stand-in is back for the other tests
             Assert.Null(fx.Controller.GetRefreshToken());
             Assert.Contains(FentavioLicenseStatusEnum.AccessDeclined, fx.Events);
             Assert.DoesNotContain(FentavioLicenseStatusEnum.Success, fx.Events);
