@@ -27,7 +27,7 @@ namespace TaldeNix.Tests
             ConfigHome = Path.Combine(Path.GetTempPath(), "telraro-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(ConfigHome);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
-            Environment.SetEnvironmentVariable("TELRARO_DATA", Path.Combine(Repo, "002_TaldeNix", "G-SMART") + Path.DirectorySeparatorChar);
+            Environment.SetEnvironmentVariable("TELRARO_DATA", Path.Combine(Repo, "TaldeNix", "G-SMART") + Path.DirectorySeparatorChar);
             Server = new RefusingServer(18000 + new Random().Next(1000));
             Environment.SetEnvironmentVariable("TELRARO_AUTH_HOST", Server.Address);
             // Recorded first, before the add-in's own callback is attached at the start.

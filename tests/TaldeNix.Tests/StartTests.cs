@@ -25,7 +25,7 @@ namespace TaldeNix.Tests
             Assert.False(panels["Дополнительно"].Enabled);
             Assert.False(panels["Удаление трассы"].Visible);
             Assert.DoesNotContain(FentavioLicenseStatusEnum.Success, fx.Events);
-            Assert.Equal(Path.Combine(fx.Repo, "002_TaldeNix", "G-SMART") + Path.DirectorySeparatorChar, FSKPaths.path_FSK_Data);
+            Assert.Equal(Path.Combine(fx.Repo, "TaldeNix", "G-SMART") + Path.DirectorySeparatorChar, FSKPaths.path_FSK_Data);
         }
 
         [Fact]
