@@ -1278,7 +1278,7 @@ namespace TaldeNix
                     // The length parameter is read unrounded in Revit internal feet, and
                     // 304.8 converts it to millimetres. A 20 ft wire gives 6096 mm and
                     // qualifies; a 16 ft wire gives 4876.8 mm and is skipped.
-                    if (lenBeg * 304.8 > 5000) return true;
+                    if (lenBeg * GSmartConsts.ft2mm > 5000) return true;
                 }
                 return false;
             });

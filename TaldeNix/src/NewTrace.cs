@@ -65,7 +65,7 @@ namespace TaldeNix
                 BoundingBoxXYZ eleBox = element.get_BoundingBox(doc2.ActiveView) ?? element.get_BoundingBox(null);
                 // Revit internal units are feet; 304.8 mm is one foot, so for example 500 mm
                 // becomes about 1.64 ft of expansion on every side.
-                double dist_feet = dist_mm / 304.8;
+                double dist_feet = dist_mm / GSmartConsts.ft2mm;
                 XYZ expan = new XYZ(dist_feet, dist_feet, dist_feet);
                 Outline p = new Outline(eleBox.Min - expan, eleBox.Max + expan);
                 BoundingBoxIntersectsFilter room_filter = new BoundingBoxIntersectsFilter(p);
@@ -427,7 +427,7 @@ namespace TaldeNix
             Element element = elsysPanel.ModelFamInst;
             BoundingBoxXYZ eleBox = element.get_BoundingBox(doc2.ActiveView) ?? element.get_BoundingBox(null);
 
-            double dist_feet = dist / 304.8;
+            double dist_feet = dist / GSmartConsts.ft2mm;
             XYZ expan = new XYZ(dist_feet, dist_feet, dist_feet);
             Outline p = new Outline(eleBox.Min - expan, eleBox.Max + expan);
             BoundingBoxIntersectsFilter room_filter = new BoundingBoxIntersectsFilter(p);
