@@ -80,7 +80,7 @@ namespace TaldeNix
         {
             var dt_start = DateTime.Now;
             this.cabt = ct;
-            this.cabtId = ( ct).Id;
+            this.cabtId = ct.Id;
             var lc = ct.Location as LocationCurve;
             this.cabLine = lc.Curve as Line;
             this.cabP1 = cabLine.GetEndPoint(0);
@@ -91,7 +91,7 @@ namespace TaldeNix
         public FSKCableTray(Element ct)
         {
             this.cabt = ct;
-            this.cabtId = ( ct).Id;
+            this.cabtId = ct.Id;
             var lc = ct.Location as LocationCurve;
             this.cabLine = lc.Curve as Line;
             this.cabP1 = cabLine.GetEndPoint(0);

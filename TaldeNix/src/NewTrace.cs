@@ -1249,7 +1249,7 @@ namespace TaldeNix
                                     var fiw = doc.GetElement(itl) as FamilyInstance;
                                     if (nWork == -1) Tools.SetObozn(fiw, cabLinParams.tipCab);
                                     else Tools.SetOboznNaim(fiw, cabLinParams.tipCab, cabLinParams.sechCab);
-                                    Helper.CSetGetParams.SetParam(fiw as Element, FSKParams.LookupParams.fskLineName, cabLinParams.linName);
+                                    Helper.CSetGetParams.SetParam(fiw, FSKParams.LookupParams.fskLineName, cabLinParams.linName);
                                 }
                                 tr.Commit();
                             }
