@@ -193,9 +193,8 @@ namespace TaldeNix
                         // of their lengths. For lengths 10 and 6, the midpoints must be more than
                         // 8 apart, which drops overlapping or end-on neighbours.
                         var qqq = (cabP2 - cabP1).CrossProduct(n2 - n1);
-                        var keep = !Helper.Eqq(qqq, XYZ.Zero, 0.001)
+                        return !Helper.Eqq(qqq, XYZ.Zero, 0.001)
                             || pp.DistanceTo((n1 + n2) / 2) > (cabP1.DistanceTo(cabP2) + n1.DistanceTo(n2)) / 2;
-                        return keep;
                     }
                     )
                     .Select(x => new FSKCableTray(x)).ToList();

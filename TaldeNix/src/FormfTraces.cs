@@ -641,8 +641,7 @@ namespace TaldeNix
                 }
             }
             // With nothing checked, the total row count is returned instead of zero.
-            int iret = iChecked > 0 ? iChecked : iTotal;
-            return iret;
+            return iChecked > 0 ? iChecked : iTotal;
         }
         #endregion
 

@@ -708,8 +708,7 @@ namespace TaldeNix
             AdnRme.ProgressForm.nMin4ElemElem += AdnRme.ProgressForm.nLen4ElemElem;
             // A neighbour search distance of 500 mm is used here and the search starts with 4
             // candidates per step.
-            var trout = BuildTraceAuto(doc, begElem, endElem, 4, RevitModel.low_dist200, 500d, null);
-            (List<FSKCableTray> acrs, MyELSE bme, MyELSE eme, int nError) = trout;
+            (List<FSKCableTray> acrs, MyELSE bme, MyELSE eme, int nError) = BuildTraceAuto(doc, begElem, endElem, 4, RevitModel.low_dist200, 500d, null);
 
             if (nError == 3)
             {

@@ -30,13 +30,12 @@ namespace TaldeNix
                         // The new wires are excluded from deletion, so only the pre-existing wires
                         // between the two devices are removed, and with them the old reserve
                         // elements, because new ones are inserted below.
-                        var nPr = newProvoda;
                         using (var t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                         {
                             t.Start();
                             provods.ForEach(x =>
                             {
-                                if (x.IsValidObject && !nPr.Contains(x.Id))
+                                if (x.IsValidObject && !newProvoda.Contains(x.Id))
                                     doc.Delete(x.Id);
                             });
                             udlins.ForEach(x =>
@@ -72,13 +71,12 @@ namespace TaldeNix
             {
                 if (provods.Count > 0)
                 {
-                    var nPr = newProvoda;
                     using (var t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                     {
                         t.Start();
                         provods.ForEach(x =>
                         {
-                            if (x.IsValidObject && !nPr.Contains(x.Id))
+                            if (x.IsValidObject && !newProvoda.Contains(x.Id))
                                 doc.Delete(x.Id);
                         });
                         // Without the dialog, old reserve elements between the two devices are
