@@ -275,20 +275,20 @@ namespace TaldeNix
             if (CAuthKeycloak.NoLic()) return Result.Failed;
             if (2 == SettingProject.CheckPluginReady(doc)) return Result.Failed;
             bool backMode = false;
-            List<ElementId> idKabinPans = null;
+            List<ElementId> provIds = null;
             // Repeat the prompt only when the selection is empty and backMode is set; an empty
             // selection without backMode ends the command.
             while (true)
             {
-                idKabinPans = Helper.Prompt4Select_Many(uidoc, "Укажите провода", out backMode);
-                if (idKabinPans == null || idKabinPans.Count == 0)
+                provIds = Helper.Prompt4Select_Many(uidoc, "Укажите провода", out backMode);
+                if (provIds == null || provIds.Count == 0)
                 {
                     if (!backMode) return Result.Failed;
                 }
                 else { break; }
             }
             List<(int line, int end)> provs = new List<(int, int)>();
-            foreach (var e in idKabinPans)
+            foreach (var e in provIds)
             {
                 Element element = doc.GetElement(e);
                 if (Helper.CSetGetParams.GetParamValue(element, "IdBegin", out int id))
