@@ -192,8 +192,8 @@ namespace TaldeNix
                         // are kept only when their midpoints are farther apart than half the sum
                         // of their lengths. For lengths 10 and 6, the midpoints must be more than
                         // 8 apart, which drops overlapping or end-on neighbours.
-                        var qqq = (cabP2 - cabP1).CrossProduct(n2 - n1);
-                        return !Helper.Eqq(qqq, XYZ.Zero, 0.001)
+                        var cross = (cabP2 - cabP1).CrossProduct(n2 - n1);
+                        return !Helper.Eqq(cross, XYZ.Zero, 0.001)
                             || pp.DistanceTo((n1 + n2) / 2) > (cabP1.DistanceTo(cabP2) + n1.DistanceTo(n2)) / 2;
                     }
                     )

@@ -422,7 +422,7 @@ namespace TaldeNix
                 {
                     var rec = CListTraces.allKorobLines.Find(x => x.Item1 == idd1 && x.Item2 == trace.lineName); ;
                     int idMain = rec.Item1;
-                    string línName = rec.Item2;
+                    string linName = rec.Item2;
                     List<FamilyInstance> allKorobs = rec.Item3;
                     List<int> intIds = allKorobs.Select(x => x.Id.IntegerValue).ToList();
                     intIds.Add(idMain);

@@ -42,9 +42,9 @@ namespace TaldeNix
         /// <summary>
         /// Returns up to nOutQty trays or conduits whose bounding boxes fall within dist
         /// millimetres of the last element of curPath, excluding the path itself and anything
-        /// already reached by any path in www, so the search never steps back.
+        /// already reached by any path in allWays, so the search never steps back.
         /// </summary>
-        internal static List<FSKCableTray> FilterNexts(Document doc2, List<FSKCableTray> curPath, List<List<FSKCableTray>> www, int nOutQty, double dist)
+        internal static List<FSKCableTray> FilterNexts(Document doc2, List<FSKCableTray> curPath, List<List<FSKCableTray>> allWays, int nOutQty, double dist)
         {
             var resic = new List<FSKCableTray>();
             var cab_tray_ids = curPath.Select(x => x.cabtId).ToList();
@@ -130,7 +130,7 @@ namespace TaldeNix
             foreach (FSKCableTray ct in eventualy_trays)
             {
                 bool canCont = true;
-                foreach (List<FSKCableTray> wayz in www)
+                foreach (List<FSKCableTray> wayz in allWays)
                     if (wayz.Find(x => x.cabtId == ct.cabtId) != null)
                     {
                         canCont = false;
@@ -391,14 +391,14 @@ namespace TaldeNix
                         {
                             Helper.SetColor(doc, new List<ElementId> { begElem.ModelFamInstId, endElem.ModelFamInstId },
                                 new Color(255, 200, 0), null);
-                            List<ElementId> idszz = new List<ElementId>();
+                            List<ElementId> waitingIds = new List<ElementId>();
                             foreach (var ctBeg in wayToLotokBeg)
                                 foreach (var ct in ctBeg)
-                                    idszz.Add(ct.cabtId);
+                                    waitingIds.Add(ct.cabtId);
                             foreach (var ctEnd in wayToLotokEnd)
                                 foreach (var ct in ctEnd)
-                                    idszz.Add(ct.cabtId);
-                            Helper.SetColor(doc, idszz, new Color(255, 0, 255), null);
+                                    waitingIds.Add(ct.cabtId);
+                            Helper.SetColor(doc, waitingIds, new Color(255, 0, 255), null);
 
                             return (null, begElem, endElem, nFsRes);
                         }
@@ -742,7 +742,7 @@ namespace TaldeNix
                 MyELSE curPanel = prov.bme;
                 MyELSE endPanel = prov.eme;
 
-                var uuu = Trace.Trays2ProvPoints(trays, curPanel, endPanel);
+                var segments = Trace.Trays2ProvPoints(trays, curPanel, endPanel);
 
                 // Old cables and the old length markings between the same pair are removed before
                 // new ones are drawn so repeated runs do not stack up.
@@ -756,7 +756,7 @@ namespace TaldeNix
                 }
 
                 double prLen = 0;
-                foreach (var it2 in uuu)
+                foreach (var it2 in segments)
                 {
                     XYZ p1 = it2.Item1;
                     XYZ p2 = it2.Item2;
@@ -767,12 +767,12 @@ namespace TaldeNix
                     // elements.
                     while (nIdCur < nProvs)
                     {
-                        var xray = ModelProvod.CreateProvods(doc, 1, p1, p2, curPanel.ModelId_int, endPanel.ModelId_int, idLotok);
-                        if (xray != null)
-                            if (xray.Count > 0)
+                        var newProvs = ModelProvod.CreateProvods(doc, 1, p1, p2, curPanel.ModelId_int, endPanel.ModelId_int, idLotok);
+                        if (newProvs != null)
+                            if (newProvs.Count > 0)
                             {
-                                resFIs.Add(xray[0].provFamInst);
-                                prLen += xray[0].length_m / GSmartConsts.ft2m; // в футах, как у InsProvUdlinOnElem
+                                resFIs.Add(newProvs[0].provFamInst);
+                                prLen += newProvs[0].length_m / GSmartConsts.ft2m; // в футах, как у InsProvUdlinOnElem
                             }
                         nIdCur++;
                     }
