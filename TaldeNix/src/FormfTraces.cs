@@ -138,7 +138,6 @@ namespace TaldeNix
                     string categName1 = fi1 == null? "": fi1.Category.Name;
                     string categName2 = fi2 == null ? "" : fi2.Category.Name;
 
-                    // Task5_f
                     string etageName1 = "";
                     if (fi1 != null)
                     {
@@ -252,7 +251,6 @@ namespace TaldeNix
                     string categName1 = fi1 == null ? "" : fi1.Category.Name;
                     string categName2 = fi2 == null ? "" : fi2.Category.Name;
 
-                    // Task5_f
                     string etageName1 = "";
                     if (fi1 != null)
                     {
@@ -993,7 +991,6 @@ namespace TaldeNix
                 pictureBox1.Tag = "u";
                 foreach (DataGridViewRow row in dataGridView1.Rows)
                 {
-                    // Task4_f
                     if (!row.Visible) continue;
 
 
@@ -1012,7 +1009,6 @@ namespace TaldeNix
                 pictureBox1.Tag = "c";
                 foreach (DataGridViewRow row in dataGridView1.Rows)
                 {
-                    // Task4_f
                     if (!row.Visible) continue;
 
                     if (row.Cells[0].IsInEditMode)
@@ -1124,7 +1120,7 @@ namespace TaldeNix
             }
             else
             {
-                #region Task4_f - Списки семейств РП и этажных панелей
+                #region Списки семейств РП и этажных панелей
                 List<int> ids_ram = CPSForma.formData.rps.Select(x => x.myELSE.ModelId_int).ToList();
                 #endregion
 
@@ -1147,7 +1143,7 @@ namespace TaldeNix
                 }
                 rowsForDel.ForEach(x => dataGridView1.Rows.Remove(x));
 
-                #region обработка соедиения - перенос выбранного в 3D окне кабеля. Task4_f
+                #region обработка соедиения - перенос выбранного в 3D окне кабеля
 
                 string clickedLinName = dataGridView1.CurrentRow.Cells["razv_line_name"].Value.ToString();
                 string sId2 = dataGridView1.CurrentRow.Cells["razv_id2"].Value.ToString();
