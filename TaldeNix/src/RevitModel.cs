@@ -394,12 +394,12 @@ namespace TaldeNix
             List<ElementId> meIds = new List<ElementId>() { RootPanel.Id };
             while (alreadyCircuitsMe.Count > 0)
             {
-                MyELSE zzz = alreadyCircuitsMe[0];
+                MyELSE curMe = alreadyCircuitsMe[0];
                 alreadyCircuitsMe.RemoveAt(0);
                 // ElectricalSystems of a node includes the circuit that feeds it as well as the
                 // circuits it supplies; the visited-id check stops the walk from climbing back up
                 // to the parent.
-                IEnumerator em = zzz.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
+                IEnumerator em = curMe.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
                 while (em.MoveNext())
                 {
                     if (em.Current is Autodesk.Revit.DB.Electrical.ElectricalSystem es)
@@ -423,8 +423,8 @@ namespace TaldeNix
                                         tmye.nFazQty = 1;
                                     } 
                                     tmye.CircuitNumber = es.CircuitNumber;
-                                    zzz.nexts.Add(tmye);
-                                    tmye.prev = zzz;
+                                    curMe.nexts.Add(tmye);
+                                    tmye.prev = curMe;
                                     alreadyCircuitsMe.Add(tmye);
                                 }
                         }
@@ -445,9 +445,9 @@ namespace TaldeNix
             List<ElementId> meIds = new List<ElementId>() { RootPanel.Id };
             while (alreadyCircuitsMe.Count > 0)
             {
-                MyELSE zzz = alreadyCircuitsMe[0];
+                MyELSE curMe = alreadyCircuitsMe[0];
                 alreadyCircuitsMe.RemoveAt(0);
-                IEnumerator em = zzz.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
+                IEnumerator em = curMe.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
                 while (em.MoveNext())
                 {
                     if (em.Current is Autodesk.Revit.DB.Electrical.ElectricalSystem es)
@@ -470,15 +470,15 @@ namespace TaldeNix
                                         new_tree_elem.CircuitNumber = es.CircuitNumber;
                                         // One group node per circuit number under each panel. Two
                                         // circuits that share a number share a group.
-                                        var group_elem = zzz.nexts.Find(x => x.tip == MyELSE.ELE_TYPE.GroupGS && x.CircuitNumber == new_tree_elem.CircuitNumber);
+                                        var group_elem = curMe.nexts.Find(x => x.tip == MyELSE.ELE_TYPE.GroupGS && x.CircuitNumber == new_tree_elem.CircuitNumber);
                                         if (group_elem == null)
                                         {
                                             group_elem = new MyELSE();
                                             group_elem.tip = MyELSE.ELE_TYPE.GroupGS;
                                             group_elem.CircuitNumber= new_tree_elem.CircuitNumber;
                                             group_elem.Name = $"Группа {group_elem.CircuitNumber}";
-                                            zzz.nexts.Add(group_elem);
-                                            group_elem.prev = zzz;
+                                            curMe.nexts.Add(group_elem);
+                                            group_elem.prev = curMe;
                                         }
                                         group_elem.nexts.Add(new_tree_elem);
                                         new_tree_elem.group4Elem = group_elem;
@@ -506,12 +506,12 @@ namespace TaldeNix
             List<ElementId> meIds = new List<ElementId>() { RootPanel.Id };
             while (alreadyCircuitsMe.Count > 0)
             {
-                MyELSE zzz = alreadyCircuitsMe[0];
+                MyELSE curMe = alreadyCircuitsMe[0];
                 alreadyCircuitsMe.RemoveAt(0);
                 // nexts_с is reset at every node visited, so a previous build's circuit nodes are
                 // dropped.
-                zzz.nexts_с = new List<MyELSE>();
-                IEnumerator em = zzz.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
+                curMe.nexts_с = new List<MyELSE>();
+                IEnumerator em = curMe.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
                 while (em.MoveNext())
                 {
                     if (em.Current is Autodesk.Revit.DB.Electrical.ElectricalSystem es)
@@ -521,8 +521,8 @@ namespace TaldeNix
                         // circuits.
                         if (meIds.Contains(es.Id)) continue;
                         meIds.Add(es.Id);
-                        MyELSE new_tree_elem = new MyELSE(es, zzz);
-                        zzz.nexts_с.Add(new_tree_elem);
+                        MyELSE new_tree_elem = new MyELSE(es, curMe);
+                        curMe.nexts_с.Add(new_tree_elem);
                         var elset = es.Elements;
                         IEnumerator em2 = elset.GetEnumerator();
                         int nfaz_counter = 0;
@@ -568,18 +568,18 @@ namespace TaldeNix
             List<ElementId> meIds = new List<ElementId>() { RootPanel.Id };
             while (elemsInTree.Count > 0)
             {
-                MyELSE zzz = elemsInTree[0];
+                MyELSE curMe = elemsInTree[0];
                 elemsInTree.RemoveAt(0);
-                zzz.nexts_с = new List<MyELSE>();
-                IEnumerator em = zzz.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
+                curMe.nexts_с = new List<MyELSE>();
+                IEnumerator em = curMe.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
                 while (em.MoveNext())
                 {
                     if (em.Current is Autodesk.Revit.DB.Electrical.ElectricalSystem es)
                     {
                         if (meIds.Contains(es.Id)) continue;
                         meIds.Add(es.Id);
-                        MyELSE new_tree_elem = new MyELSE(es, zzz);
-                        zzz.nexts_с.Add(new_tree_elem);
+                        MyELSE new_tree_elem = new MyELSE(es, curMe);
+                        curMe.nexts_с.Add(new_tree_elem);
                         var elset = es.Elements;
                         IEnumerator em2 = elset.GetEnumerator();
                         int nfaz_counter = 0;
@@ -631,9 +631,9 @@ namespace TaldeNix
             List<ElementId> meIds = new List<ElementId>() { RootPanel.Id };
             while (alreadyCircuitsMe.Count > 0)
             {
-                MyELSE zzz = alreadyCircuitsMe[0];
+                MyELSE curMe = alreadyCircuitsMe[0];
                 alreadyCircuitsMe.RemoveAt(0);
-                IEnumerator em = zzz.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
+                IEnumerator em = curMe.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
                 while (em.MoveNext())
                 {
                     if (em.Current is Autodesk.Revit.DB.Electrical.ElectricalSystem es)
@@ -649,8 +649,8 @@ namespace TaldeNix
                                     meIds.Add(tfi.Id);
                                     MyELSE tmye = new MyELSE(tfi);
                                     tmye.CircuitNumber = es.CircuitNumber;
-                                    zzz.nexts.Add(tmye);
-                                    tmye.prev = zzz;
+                                    curMe.nexts.Add(tmye);
+                                    tmye.prev = curMe;
                                     out_elem_prev2.Add((tmye, es));
                                     alreadyCircuitsMe.Add(tmye);
                                 }
@@ -683,9 +683,9 @@ namespace TaldeNix
             List<ElementId> meIds = new List<ElementId>() { RootPanel.Id };
             while (alreadyCircuitsMe.Count > 0)
             {
-                MyELSE zzz = alreadyCircuitsMe[0];
+                MyELSE curMe = alreadyCircuitsMe[0];
                 alreadyCircuitsMe.RemoveAt(0);
-                IEnumerator em = zzz.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
+                IEnumerator em = curMe.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
                 while (em.MoveNext())
                 {
                     if (em.Current is Autodesk.Revit.DB.Electrical.ElectricalSystem es)
@@ -701,8 +701,8 @@ namespace TaldeNix
                                     meIds.Add(tfi.Id);
                                     MyELSE tmye = new MyELSE(tfi);
                                     tmye.CircuitNumber = es.CircuitNumber;
-                                    zzz.nexts.Add(tmye);
-                                    tmye.prev = zzz;
+                                    curMe.nexts.Add(tmye);
+                                    tmye.prev = curMe;
                                     elems.Add(tmye);
                                     alreadyCircuitsMe.Add(tmye);
                                 }
@@ -725,9 +725,9 @@ namespace TaldeNix
             List<ElementId> meIds = new List<ElementId>() { RootPanel.Id };
             while (elemsInTree.Count > 0)
             {
-                MyELSE zzz = elemsInTree[0];
+                MyELSE curMe = elemsInTree[0];
                 elemsInTree.RemoveAt(0);
-                IEnumerator em = zzz.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
+                IEnumerator em = curMe.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
                 while (em.MoveNext())
                 {
                     if (em.Current is Autodesk.Revit.DB.Electrical.ElectricalSystem es)
@@ -748,8 +748,8 @@ namespace TaldeNix
                                         tmye.nFazQty = 1;
                                     }
                                     tmye.CircuitNumber = es.CircuitNumber;
-                                    zzz.nexts.Add(tmye);
-                                    tmye.prev = zzz;
+                                    curMe.nexts.Add(tmye);
+                                    tmye.prev = curMe;
                                     elemsInTree.Add(tmye);
                                     alreadyCircuitsMe.Add(tmye);
                                 }
