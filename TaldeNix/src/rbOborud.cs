@@ -400,7 +400,7 @@ namespace TaldeNix
             return lroz;
         }
                 
-        internal static double qz(int reg, double A, double B, double H, double svetSvesHeight, double hplane)
+        internal static double GetIndexPomesch(int reg, double A, double B, double H, double svetSvesHeight, double hplane)
         {
             // Room index i = A·B / (h·(A+B)). h is the fixture height above the work plane, taken
             // from the ceiling height (reg 0) or from the fixture height directly (any other reg).
@@ -412,7 +412,7 @@ namespace TaldeNix
         /// <summary>
         /// The utilisation factor is fixed at 0.5 regardless of the reflectances or the room index.
         /// </summary>
-        internal static double ra(double otragPol, double otragStena, double otragPotolok, double indexPomesch)
+        internal static double GetKoefOtrag(double otragPol, double otragStena, double otragPotolok, double indexPomesch)
         {
             return 0.5;
         }
@@ -423,7 +423,7 @@ namespace TaldeNix
         /// mm, so a rectangle yields its X and Y side lengths. It also returns the top-left of the
         /// loop's extent.
         /// </summary>
-        internal static (double, double, XYZ) rb(Space sp)
+        internal static (double, double, XYZ) GetSpaceSides(Space sp)
         {
             (double, double, XYZ) res = (0, 0, XYZ.Zero);
 
@@ -463,8 +463,8 @@ namespace TaldeNix
         /// </summary>
         internal static int rc(int reg, double A, double B, double H, double otragPol, double otragSteny, double otragPotolok, double svetSvesHeight, double hPlane, double kZap, double E_normativnOsvesch, double intensLampy)
         {
-            double indexPomesch = qz(reg, A, B, H, svetSvesHeight, hPlane);
-            double koefOtrag = ra(otragPol, otragSteny, otragPotolok, indexPomesch);
+            double indexPomesch = GetIndexPomesch(reg, A, B, H, svetSvesHeight, hPlane);
+            double koefOtrag = GetKoefOtrag(otragPol, otragSteny, otragPotolok, indexPomesch);
             double ss = A / 1000.0 * B / 1000.0;
             int gg = 1;
             int res = (int)Math.Ceiling(E_normativnOsvesch * ss * kZap / (koefOtrag * gg * intensLampy));
@@ -915,14 +915,14 @@ namespace TaldeNix
             {
                 Space sp = spaceData.space;
 
-                var xx = rb(sp);
+                var xx = GetSpaceSides(sp);
                 var shirinaProem = xx.Item1;
                 var dlinaProem = xx.Item2;
                 var leftTop = xx.Item3;
                 
                 var ceiling = GetSpaceCeilingFaceAndRef(doc, sp);
 
-                // Passes the rb side lengths in mm and the ceiling height converted to mm. Mode 1
+                // Passes the GetSpaceSides lengths in mm and the ceiling height converted to mm. Mode 1
                 // takes the height above the work plane from the fixture height alone, so the
                 // ceiling height is not used in the count.
                 int countSvetilnikov = rc(1, shirinaProem, dlinaProem, ceiling.Item1 * 304.8, spaceData.otragPol, spaceData.otragSteny, spaceData.otragPotolok, spaceData.svetheight_mm, spaceData.rabPlane_mm, spaceData.koefZap, spaceData.normatOsvesch, spaceData.svetData.oneLampLumen);
