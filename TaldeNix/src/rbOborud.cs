@@ -520,12 +520,12 @@ namespace TaldeNix
 
             if (nn <= 15)
             {
-                int aaa = grid.nx, bbb = grid.ny;
+                int nLong = grid.nx, nShort = grid.ny;
                 if (grid.nx < grid.ny)
                 {
-                    aaa = grid.ny; bbb = grid.nx;
+                    nLong = grid.ny; nShort = grid.nx;
                 }
-                double ratio0 = aaa * 1.0 / bbb;
+                double ratio0 = nLong * 1.0 / nShort;
                 var res2 = cells.Select(x => (Math.Abs(ratio0 - x.Item1 * 1.0 / x.Item2), x.Item1, x.Item2)).ToList().OrderBy(x => x.Item1);
                 if (grid.nx < grid.ny) return (res2.First().Item3, res2.First().Item2); else return (res2.First().Item2, res2.First().Item3);
             }
@@ -987,7 +987,7 @@ namespace TaldeNix
                 return rezult;
             }
 
-            public static bool AddWinDoorIntoWallLine(List<WallLine> aaa, XYZ p01, XYZ p02)
+            public static bool AddWinDoorIntoWallLine(List<WallLine> wallLines, XYZ p01, XYZ p02)
             {
                 bool hasCreate = false;
                 {
@@ -995,7 +995,7 @@ namespace TaldeNix
                     // product). The one whose midpoint is nearer the opening's midpoint (both sums
                     // are twice the midpoint) gets the opening. It is added only when both ends
                     // fall strictly between the side's ends.
-                    List<WallLine> iswList = aaa.FindAll(x => !Helper.Eqq((x.p2 - x.p1).DotProduct(p02-p01), 0.0, 0.0001));
+                    List<WallLine> iswList = wallLines.FindAll(x => !Helper.Eqq((x.p2 - x.p1).DotProduct(p02-p01), 0.0, 0.0001));
                     if ((iswList[0].p1 + ( iswList[0].p2)).DistanceTo(p01 + p02) < (iswList[1].p1 + iswList[1].p2).DistanceTo(p01 + p02))
                     {
                         if (iswList[0].dir == 1)
