@@ -699,9 +699,9 @@ namespace TaldeNix
 
             var topFaces = HostObjectUtils.GetTopFaces(floor);
             var reference = topFaces.First();
-            var bottomFace = floor.GetGeometryObjectFromReference(reference) as Face;
+            var topFace = floor.GetGeometryObjectFromReference(reference) as Face;
 
-            return bottomFace as PlanarFace;
+            return topFace as PlanarFace;
         }
         public static bool EpsMore(double a, double b)
         {
