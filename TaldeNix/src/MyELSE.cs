@@ -731,7 +731,7 @@ namespace TaldeNix
             int tipFam = prm.AsInteger();
             return tipFam;
         }
-        private FSKCableTray qi(CableTray x)
+        private FSKCableTray ToFSKCableTray(CableTray x)
         {
             FSKCableTray x2 = new FSKCableTray(x);
             x2.finishPanels.Add(this);
