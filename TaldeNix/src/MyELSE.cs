@@ -265,7 +265,7 @@ namespace TaldeNix
                     LevelNameInRevit = level.Name;
                     LevelElev_f = level.Elevation;//в футах!
                     // Feet to metres: 1 ft = 0.3048 m, so a 10 ft level gives 3.048 m.
-                    Zpos_m = LevelElev_f * 0.3048;
+                    Zpos_m = LevelElev_f * GSmartConsts.ft2m;
                 }
             }
             LocationPoint location = (fin.Location as LocationPoint);
@@ -277,7 +277,7 @@ namespace TaldeNix
                 if (level == null)
                 {
                     LevelElev_f = locationXYZ.Z;//в футах!
-                    Zpos_m = LevelElev_f * 0.3048;
+                    Zpos_m = LevelElev_f * GSmartConsts.ft2m;
                 }
                 //важно до построения
             }
@@ -462,7 +462,7 @@ namespace TaldeNix
             List<FSKCableTray> lout = new List<FSKCableTray>();
             BoundingBoxXYZ localbb = ModelFamInst.get_BoundingBox(doc.ActiveView) ?? ModelFamInst.get_BoundingBox(null); //загрузим в перемнную ешьклатру
             // The margin is 5000 mm converted to feet, about 16.4 ft.
-            double distlow = 5000 / 304.8;
+            double distlow = 5000 / GSmartConsts.ft2mm;
             XYZ dd = new XYZ(distlow, distlow, distlow); //от элемента отступ в футах 
             Outline outline = new Outline(localbb.Min - dd, localbb.Max + dd); //новый аутлайн - куда входит наш  
             //сам элемент и могут быть окружающие элементы, что подходят и для обязательной проверки на вхождение

@@ -360,7 +360,7 @@ namespace TaldeNix
                 
                 // Reflectances are shown as percentages. The work plane is converted from feet to
                 // mm. Defaults are a fixture height of 2700 mm and 1380 in the next cell.
-                lsvet.dataGridMain.Rows.Add(new object[] { sps.Item1, sps.Item2, sps.Item3, sps.Item4, valClass, pol * 100.0, wall * 100.0, pot * 100.0, hplane * 304.8, 2700, nameSvet, 1380, k2, sps.Item5 });
+                lsvet.dataGridMain.Rows.Add(new object[] { sps.Item1, sps.Item2, sps.Item3, sps.Item4, valClass, pol * 100.0, wall * 100.0, pot * 100.0, hplane * GSmartConsts.ft2mm, 2700, nameSvet, 1380, k2, sps.Item5 });
             }
             lsvet.canreact = true;
             return lsvet;
@@ -394,7 +394,7 @@ namespace TaldeNix
                     nameRozt = tmp;
                 }
 
-                lroz.dataGridMain.Rows.Add(new object[] { selsp.Item1, selsp.Item2, selsp.Item3, selsp.Item4, "200", (interval * 304.8).ToString(), nameRozt, selsp.Item5 });
+                lroz.dataGridMain.Rows.Add(new object[] { selsp.Item1, selsp.Item2, selsp.Item3, selsp.Item4, "200", (interval * GSmartConsts.ft2mm).ToString(), nameRozt, selsp.Item5 });
             }
             lroz.canreact = true;
             return lroz;
@@ -452,7 +452,7 @@ namespace TaldeNix
                 
                 leftTop = new XYZ(leftX, rightY, 0);
             }
-            res = (betweenUpper * 304.8 / 2.0, betweenLower * 304.8 / 2.0, leftTop);
+            res = (betweenUpper * GSmartConsts.ft2mm / 2.0, betweenLower * GSmartConsts.ft2mm / 2.0, leftTop);
             return res;
         }
 
@@ -748,8 +748,8 @@ namespace TaldeNix
                         newWin2 = wds.Item2;
                     }
                     XYZ tmp3 = (wline.p2 - wline.p1).Normalize();
-                    newWin1 = newWin1 - tmp3 * 100 / 304.8;
-                    newWin2 = newWin2 + tmp3 * 100 / 304.8;
+                    newWin1 = newWin1 - tmp3 * 100 / GSmartConsts.ft2mm;
+                    newWin2 = newWin2 + tmp3 * 100 / GSmartConsts.ft2mm;
                     wins_doors2.Add((newWin1, newWin2));
                 }
                 wline.windows_doors = new List<(XYZ, XYZ)>(wins_doors2);
@@ -838,9 +838,9 @@ namespace TaldeNix
                     int qq = svetParams.FindIndex(z => z.Item1 == res.famSymbName);
                     if (qq == -1) qq = 0;
 
-                    if (!Helper.Eqq(Lenght,0.0,0.0001)) res.len_mm = Lenght * 304.8; else if (qq != -1) res.len_mm = svetParams[qq].Item2;
-                    if (!Helper.Eqq(Width,0.0,0.0001)) res.width_mm = Width * 304.8; else if (qq != -1) res.width_mm = svetParams[qq].Item3;
-                    if (!Helper.Eqq(Height,0.0,0.0001)) res.tolschina_mm = Height * 304.8; else if (qq != -1) res.tolschina_mm = svetParams[qq].Item4;
+                    if (!Helper.Eqq(Lenght,0.0,0.0001)) res.len_mm = Lenght * GSmartConsts.ft2mm; else if (qq != -1) res.len_mm = svetParams[qq].Item2;
+                    if (!Helper.Eqq(Width,0.0,0.0001)) res.width_mm = Width * GSmartConsts.ft2mm; else if (qq != -1) res.width_mm = svetParams[qq].Item3;
+                    if (!Helper.Eqq(Height,0.0,0.0001)) res.tolschina_mm = Height * GSmartConsts.ft2mm; else if (qq != -1) res.tolschina_mm = svetParams[qq].Item4;
 
                     res.oneLampLumen = 2000.0;
                     res.nKolichLamp = 1;
@@ -896,9 +896,9 @@ namespace TaldeNix
                     RozData res = new RozData();
                     res.fsRoz = x;
                     res.famSymbName = x.Name;
-                    res.len_glub_mm = Depth * 304.8;
-                    res.hhRoz_mm = Height * 304.8;
-                    res.width_mm = Width * 304.8;
+                    res.len_glub_mm = Depth * GSmartConsts.ft2mm;
+                    res.hhRoz_mm = Height * GSmartConsts.ft2mm;
+                    res.width_mm = Width * GSmartConsts.ft2mm;
 
                     return res;
 
@@ -925,12 +925,12 @@ namespace TaldeNix
                 // Passes the GetSpaceSides lengths in mm and the ceiling height converted to mm. Mode 1
                 // takes the height above the work plane from the fixture height alone, so the
                 // ceiling height is not used in the count.
-                int countSvetilnikov = rc(1, shirinaProem, dlinaProem, ceiling.Item1 * 304.8, spaceData.otragPol, spaceData.otragSteny, spaceData.otragPotolok, spaceData.svetheight_mm, spaceData.rabPlane_mm, spaceData.koefZap, spaceData.normatOsvesch, spaceData.svetData.oneLampLumen);
+                int countSvetilnikov = rc(1, shirinaProem, dlinaProem, ceiling.Item1 * GSmartConsts.ft2mm, spaceData.otragPol, spaceData.otragSteny, spaceData.otragPotolok, spaceData.svetheight_mm, spaceData.rabPlane_mm, spaceData.koefZap, spaceData.normatOsvesch, spaceData.svetData.oneLampLumen);
 
                 
                 // Sizes are converted from mm back to feet, the internal unit of the Revit API.
-                List<XYZ> pnts = PrepPoints4Svet(countSvetilnikov, shirinaProem / 304.8, dlinaProem / 304.8, leftTop, spaceData.svetData.len_mm / 304.8, spaceData.svetData.width_mm / 304.8);
-                double vysotaNadZemlej = spaceData.levelElev + (spaceData.svetheight_mm / 304.8);
+                List<XYZ> pnts = PrepPoints4Svet(countSvetilnikov, shirinaProem / GSmartConsts.ft2mm, dlinaProem / GSmartConsts.ft2mm, leftTop, spaceData.svetData.len_mm / GSmartConsts.ft2mm, spaceData.svetData.width_mm / GSmartConsts.ft2mm);
+                double vysotaNadZemlej = spaceData.levelElev + (spaceData.svetheight_mm / GSmartConsts.ft2mm);
                 var origShifts = pnts.ConvertAll(x=> new XYZ(x.X,x.Y,vysotaNadZemlej));
 
                 FamilySymbol fs = Helper.GetFamilySymbol(doc, spaceData.svetData.fsSvet.FamilyName, spaceData.svetData.famSymbName, "");
@@ -1088,11 +1088,11 @@ namespace TaldeNix
                 var profil = GetWallProfile(spaceData.space, ref context);
 
                 List<WallLine> windows = profil.Item1;
-                double tempIntervalM = spaceData.rozInterval_mm / 304.8;
+                double tempIntervalM = spaceData.rozInterval_mm / GSmartConsts.ft2mm;
                 // A cleared, zero or negative interval takes the default of 3000 mm, as
                 // FormRasstRoz does for an unset one, so the steps below always advance.
-                if (tempIntervalM < FSKParams.min_double) tempIntervalM = 3000 / 304.8;
-                double RozHeight = spaceData.rozSmeschenie_mm/304.8 + spaceData.levelHeight;
+                if (tempIntervalM < FSKParams.min_double) tempIntervalM = 3000 / GSmartConsts.ft2mm;
+                double RozHeight = spaceData.rozSmeschenie_mm/GSmartConsts.ft2mm + spaceData.levelHeight;
 
 
                 List<(double, double)> zapret = new List<(double, double)>();
@@ -1179,7 +1179,7 @@ namespace TaldeNix
                 {
                     // Wall faces are searched from a point inside the space at the socket mounting
                     // height, so the rays hit the walls at that height.
-                    backFaces2 = GetWallFaceRef(context.doc, GetInternalPoint(spaceData.space, spaceData.rozSmeschenie_mm / 304.8));
+                    backFaces2 = GetWallFaceRef(context.doc, GetInternalPoint(spaceData.space, spaceData.rozSmeschenie_mm / GSmartConsts.ft2mm));
 
                     if(backFaces2.Count==0)
                     {

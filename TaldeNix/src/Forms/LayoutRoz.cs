@@ -31,7 +31,7 @@ namespace TaldeNix.Forms
             DataGridViewRow row = dataGridMain.Rows[e.RowIndex];
             string colName = dataGridMain.Columns[e.ColumnIndex].Name;
             if (colName == "interval")
-                LayoutSvet.SetSpaceParam(doc, row, "TaldeNix.Интервал", null, Helper.My_St2D(row.Cells["interval"].Value as string) / 304.8);
+                LayoutSvet.SetSpaceParam(doc, row, "TaldeNix.Интервал", null, Helper.My_St2D(row.Cells["interval"].Value as string) / GSmartConsts.ft2mm);
             else if (colName == "tip_roz")
                 LayoutSvet.SetSpaceParam(doc, row, "TaldeNix.Тип розетки", allRozData.Find(x => x.famSymbName == row.Cells["tip_roz"].Value as string).fsRoz.Id, 0);
         }
