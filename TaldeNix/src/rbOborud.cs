@@ -116,7 +116,7 @@ namespace TaldeNix
                                     if (Helper.CSetGetParams.GetParam(space, "TaldeNix.Коэффициент запаса", out Parameter p0)) p0.Set(1);
                                     // Sets the limit offset only when it is non-zero.
                                     // GetLinkRoomsDatas always passes zero.
-                                    if (!Helper.Eqq(central.Item3 ,0.0,0.0001)) if (Helper.CSetGetParams.GetParam(space, "Смещение предела", out Parameter p1)) p1.Set((double)central.Item3);
+                                    if (!Helper.Eqq(central.Item3 ,0.0,0.0001)) if (Helper.CSetGetParams.GetParam(space, "Смещение предела", out Parameter p1)) p1.Set(central.Item3);
                                     if (Helper.CSetGetParams.GetParam(space, "Имя", out Parameter p8)) p8.Set(central.Item2.Name.ToString());
                                 }
                                 tt.Commit();
