@@ -728,8 +728,7 @@ namespace TaldeNix
             // This reads a family parameter and assumes it exists; a missing parameter would throw
             // on the null.
             var prm = fam.get_Parameter(FSKParams.LookupParams.tipFamily);
-            int tipFam = prm.AsInteger();
-            return tipFam;
+            return prm.AsInteger();
         }
         private FSKCableTray ToFSKCableTray(CableTray x)
         {

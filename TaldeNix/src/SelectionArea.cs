@@ -31,8 +31,7 @@ namespace TaldeNix
                 // direction, given that lengthP1P2 is the true p1–p2 distance. A lengthP1P2 of
                 // zero gives a non-finite result.
                 double k = lengthP2P3 / lengthP1P2;
-                var newPoint = p1 + (p2 - p1) * k;
-                return newPoint;
+                return p1 + (p2 - p1) * k;
             }
 
             public static Curve MoveLineByZ(Curve curve, double Z)

@@ -467,9 +467,7 @@ namespace TaldeNix
             double koefOtrag = GetKoefOtrag(otragPol, otragSteny, otragPotolok, indexPomesch);
             double ss = A / 1000.0 * B / 1000.0;
             int gg = 1;
-            int res = (int)Math.Ceiling(E_normativnOsvesch * ss * kZap / (koefOtrag * gg * intensLampy));
-
-            return res;
+            return (int)Math.Ceiling(E_normativnOsvesch * ss * kZap / (koefOtrag * gg * intensLampy));
         }
 
         struct GridCounts
@@ -755,8 +753,7 @@ namespace TaldeNix
                 wline.windows_doors = new List<(XYZ, XYZ)>(wins_doors2);
             }
 
-            (List<WallLine>, XYZ, List<(Face, Reference)>) res = (windowsStenaArea, baseLeftOrigin, backFaces);
-            return res;
+            return (windowsStenaArea, baseLeftOrigin, backFaces);
         }
 
         public class SpaceData
@@ -983,8 +980,7 @@ namespace TaldeNix
                 XYZ vecB = new XYZ(p0.X, p0.Y, 0.0) - p1;
                 Autodesk.Revit.DB.XYZ linearVector = vecA.CrossProduct(vecB);
 
-                bool rezult = Helper.Eqq(linearVector, XYZ.Zero, 0.001);
-                return rezult;
+                return Helper.Eqq(linearVector, XYZ.Zero, 0.001);
             }
 
             public static bool AddWinDoorIntoWallLine(List<WallLine> wallLines, XYZ p01, XYZ p02)
