@@ -31,8 +31,7 @@ namespace TaldeNix
                 // direction, given that lengthP1P2 is the true p1–p2 distance. A lengthP1P2 of
                 // zero gives a non-finite result.
                 double k = lengthP2P3 / lengthP1P2;
-                var newPoint = p1 + (p2 - p1) * k;
-                return newPoint;
+                return p1 + (p2 - p1) * k;
             }
 
             public static Curve MoveLineByZ(Curve curve, double Z)
@@ -699,9 +698,9 @@ namespace TaldeNix
 
             var topFaces = HostObjectUtils.GetTopFaces(floor);
             var reference = topFaces.First();
-            var bottomFace = floor.GetGeometryObjectFromReference(reference) as Face;
+            var topFace = floor.GetGeometryObjectFromReference(reference) as Face;
 
-            return bottomFace as PlanarFace;
+            return topFace as PlanarFace;
         }
         public static bool EpsMore(double a, double b)
         {

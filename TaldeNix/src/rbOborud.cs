@@ -116,7 +116,7 @@ namespace TaldeNix
                                     if (Helper.CSetGetParams.GetParam(space, "TaldeNix.Коэффициент запаса", out Parameter p0)) p0.Set(1);
                                     // Sets the limit offset only when it is non-zero.
                                     // GetLinkRoomsDatas always passes zero.
-                                    if (!Helper.Eqq(central.Item3 ,0.0,0.0001)) if (Helper.CSetGetParams.GetParam(space, "Смещение предела", out Parameter p1)) p1.Set((double)central.Item3);
+                                    if (!Helper.Eqq(central.Item3 ,0.0,0.0001)) if (Helper.CSetGetParams.GetParam(space, "Смещение предела", out Parameter p1)) p1.Set(central.Item3);
                                     if (Helper.CSetGetParams.GetParam(space, "Имя", out Parameter p8)) p8.Set(central.Item2.Name.ToString());
                                 }
                                 tt.Commit();
@@ -360,7 +360,7 @@ namespace TaldeNix
                 
                 // Reflectances are shown as percentages. The work plane is converted from feet to
                 // mm. Defaults are a fixture height of 2700 mm and 1380 in the next cell.
-                lsvet.dataGridMain.Rows.Add(new object[] { sps.Item1, sps.Item2, sps.Item3, sps.Item4, valClass, pol * 100.0, wall * 100.0, pot * 100.0, hplane * 304.8, 2700, nameSvet, 1380, k2, sps.Item5 });
+                lsvet.dataGridMain.Rows.Add(new object[] { sps.Item1, sps.Item2, sps.Item3, sps.Item4, valClass, pol * 100.0, wall * 100.0, pot * 100.0, hplane * GSmartConsts.ft2mm, 2700, nameSvet, 1380, k2, sps.Item5 });
             }
             lsvet.canreact = true;
             return lsvet;
@@ -394,13 +394,13 @@ namespace TaldeNix
                     nameRozt = tmp;
                 }
 
-                lroz.dataGridMain.Rows.Add(new object[] { selsp.Item1, selsp.Item2, selsp.Item3, selsp.Item4, "200", (interval * 304.8).ToString(), nameRozt, selsp.Item5 });
+                lroz.dataGridMain.Rows.Add(new object[] { selsp.Item1, selsp.Item2, selsp.Item3, selsp.Item4, "200", (interval * GSmartConsts.ft2mm).ToString(), nameRozt, selsp.Item5 });
             }
             lroz.canreact = true;
             return lroz;
         }
                 
-        internal static double qz(int reg, double A, double B, double H, double svetSvesHeight, double hplane)
+        internal static double GetIndexPomesch(int reg, double A, double B, double H, double svetSvesHeight, double hplane)
         {
             // Room index i = A·B / (h·(A+B)). h is the fixture height above the work plane, taken
             // from the ceiling height (reg 0) or from the fixture height directly (any other reg).
@@ -412,7 +412,7 @@ namespace TaldeNix
         /// <summary>
         /// The utilisation factor is fixed at 0.5 regardless of the reflectances or the room index.
         /// </summary>
-        internal static double ra(double otragPol, double otragStena, double otragPotolok, double indexPomesch)
+        internal static double GetKoefOtrag(double otragPol, double otragStena, double otragPotolok, double indexPomesch)
         {
             return 0.5;
         }
@@ -423,7 +423,7 @@ namespace TaldeNix
         /// mm, so a rectangle yields its X and Y side lengths. It also returns the top-left of the
         /// loop's extent.
         /// </summary>
-        internal static (double, double, XYZ) rb(Space sp)
+        internal static (double, double, XYZ) GetSpaceSides(Space sp)
         {
             (double, double, XYZ) res = (0, 0, XYZ.Zero);
 
@@ -452,7 +452,7 @@ namespace TaldeNix
                 
                 leftTop = new XYZ(leftX, rightY, 0);
             }
-            res = (betweenUpper * 304.8 / 2.0, betweenLower * 304.8 / 2.0, leftTop);
+            res = (betweenUpper * GSmartConsts.ft2mm / 2.0, betweenLower * GSmartConsts.ft2mm / 2.0, leftTop);
             return res;
         }
 
@@ -463,13 +463,11 @@ namespace TaldeNix
         /// </summary>
         internal static int rc(int reg, double A, double B, double H, double otragPol, double otragSteny, double otragPotolok, double svetSvesHeight, double hPlane, double kZap, double E_normativnOsvesch, double intensLampy)
         {
-            double indexPomesch = qz(reg, A, B, H, svetSvesHeight, hPlane);
-            double koefOtrag = ra(otragPol, otragSteny, otragPotolok, indexPomesch);
+            double indexPomesch = GetIndexPomesch(reg, A, B, H, svetSvesHeight, hPlane);
+            double koefOtrag = GetKoefOtrag(otragPol, otragSteny, otragPotolok, indexPomesch);
             double ss = A / 1000.0 * B / 1000.0;
             int gg = 1;
-            int res = (int)Math.Ceiling(E_normativnOsvesch * ss * kZap / (koefOtrag * gg * intensLampy));
-
-            return res;
+            return (int)Math.Ceiling(E_normativnOsvesch * ss * kZap / (koefOtrag * gg * intensLampy));
         }
 
         struct GridCounts
@@ -520,12 +518,12 @@ namespace TaldeNix
 
             if (nn <= 15)
             {
-                int aaa = grid.nx, bbb = grid.ny;
+                int nLong = grid.nx, nShort = grid.ny;
                 if (grid.nx < grid.ny)
                 {
-                    aaa = grid.ny; bbb = grid.nx;
+                    nLong = grid.ny; nShort = grid.nx;
                 }
-                double ratio0 = aaa * 1.0 / bbb;
+                double ratio0 = nLong * 1.0 / nShort;
                 var res2 = cells.Select(x => (Math.Abs(ratio0 - x.Item1 * 1.0 / x.Item2), x.Item1, x.Item2)).ToList().OrderBy(x => x.Item1);
                 if (grid.nx < grid.ny) return (res2.First().Item3, res2.First().Item2); else return (res2.First().Item2, res2.First().Item3);
             }
@@ -748,15 +746,14 @@ namespace TaldeNix
                         newWin2 = wds.Item2;
                     }
                     XYZ tmp3 = (wline.p2 - wline.p1).Normalize();
-                    newWin1 = newWin1 - tmp3 * 100 / 304.8;
-                    newWin2 = newWin2 + tmp3 * 100 / 304.8;
+                    newWin1 = newWin1 - tmp3 * 100 / GSmartConsts.ft2mm;
+                    newWin2 = newWin2 + tmp3 * 100 / GSmartConsts.ft2mm;
                     wins_doors2.Add((newWin1, newWin2));
                 }
                 wline.windows_doors = new List<(XYZ, XYZ)>(wins_doors2);
             }
 
-            (List<WallLine>, XYZ, List<(Face, Reference)>) res = (windowsStenaArea, baseLeftOrigin, backFaces);
-            return res;
+            return (windowsStenaArea, baseLeftOrigin, backFaces);
         }
 
         public class SpaceData
@@ -838,9 +835,9 @@ namespace TaldeNix
                     int qq = svetParams.FindIndex(z => z.Item1 == res.famSymbName);
                     if (qq == -1) qq = 0;
 
-                    if (!Helper.Eqq(Lenght,0.0,0.0001)) res.len_mm = Lenght * 304.8; else if (qq != -1) res.len_mm = svetParams[qq].Item2;
-                    if (!Helper.Eqq(Width,0.0,0.0001)) res.width_mm = Width * 304.8; else if (qq != -1) res.width_mm = svetParams[qq].Item3;
-                    if (!Helper.Eqq(Height,0.0,0.0001)) res.tolschina_mm = Height * 304.8; else if (qq != -1) res.tolschina_mm = svetParams[qq].Item4;
+                    if (!Helper.Eqq(Lenght,0.0,0.0001)) res.len_mm = Lenght * GSmartConsts.ft2mm; else if (qq != -1) res.len_mm = svetParams[qq].Item2;
+                    if (!Helper.Eqq(Width,0.0,0.0001)) res.width_mm = Width * GSmartConsts.ft2mm; else if (qq != -1) res.width_mm = svetParams[qq].Item3;
+                    if (!Helper.Eqq(Height,0.0,0.0001)) res.tolschina_mm = Height * GSmartConsts.ft2mm; else if (qq != -1) res.tolschina_mm = svetParams[qq].Item4;
 
                     res.oneLampLumen = 2000.0;
                     res.nKolichLamp = 1;
@@ -896,9 +893,9 @@ namespace TaldeNix
                     RozData res = new RozData();
                     res.fsRoz = x;
                     res.famSymbName = x.Name;
-                    res.len_glub_mm = Depth * 304.8;
-                    res.hhRoz_mm = Height * 304.8;
-                    res.width_mm = Width * 304.8;
+                    res.len_glub_mm = Depth * GSmartConsts.ft2mm;
+                    res.hhRoz_mm = Height * GSmartConsts.ft2mm;
+                    res.width_mm = Width * GSmartConsts.ft2mm;
 
                     return res;
 
@@ -915,22 +912,22 @@ namespace TaldeNix
             {
                 Space sp = spaceData.space;
 
-                var xx = rb(sp);
+                var xx = GetSpaceSides(sp);
                 var shirinaProem = xx.Item1;
                 var dlinaProem = xx.Item2;
                 var leftTop = xx.Item3;
                 
                 var ceiling = GetSpaceCeilingFaceAndRef(doc, sp);
 
-                // Passes the rb side lengths in mm and the ceiling height converted to mm. Mode 1
+                // Passes the GetSpaceSides lengths in mm and the ceiling height converted to mm. Mode 1
                 // takes the height above the work plane from the fixture height alone, so the
                 // ceiling height is not used in the count.
-                int countSvetilnikov = rc(1, shirinaProem, dlinaProem, ceiling.Item1 * 304.8, spaceData.otragPol, spaceData.otragSteny, spaceData.otragPotolok, spaceData.svetheight_mm, spaceData.rabPlane_mm, spaceData.koefZap, spaceData.normatOsvesch, spaceData.svetData.oneLampLumen);
+                int countSvetilnikov = rc(1, shirinaProem, dlinaProem, ceiling.Item1 * GSmartConsts.ft2mm, spaceData.otragPol, spaceData.otragSteny, spaceData.otragPotolok, spaceData.svetheight_mm, spaceData.rabPlane_mm, spaceData.koefZap, spaceData.normatOsvesch, spaceData.svetData.oneLampLumen);
 
                 
                 // Sizes are converted from mm back to feet, the internal unit of the Revit API.
-                List<XYZ> pnts = PrepPoints4Svet(countSvetilnikov, shirinaProem / 304.8, dlinaProem / 304.8, leftTop, spaceData.svetData.len_mm / 304.8, spaceData.svetData.width_mm / 304.8);
-                double vysotaNadZemlej = spaceData.levelElev + (spaceData.svetheight_mm / 304.8);
+                List<XYZ> pnts = PrepPoints4Svet(countSvetilnikov, shirinaProem / GSmartConsts.ft2mm, dlinaProem / GSmartConsts.ft2mm, leftTop, spaceData.svetData.len_mm / GSmartConsts.ft2mm, spaceData.svetData.width_mm / GSmartConsts.ft2mm);
+                double vysotaNadZemlej = spaceData.levelElev + (spaceData.svetheight_mm / GSmartConsts.ft2mm);
                 var origShifts = pnts.ConvertAll(x=> new XYZ(x.X,x.Y,vysotaNadZemlej));
 
                 FamilySymbol fs = Helper.GetFamilySymbol(doc, spaceData.svetData.fsSvet.FamilyName, spaceData.svetData.famSymbName, "");
@@ -983,11 +980,10 @@ namespace TaldeNix
                 XYZ vecB = new XYZ(p0.X, p0.Y, 0.0) - p1;
                 Autodesk.Revit.DB.XYZ linearVector = vecA.CrossProduct(vecB);
 
-                bool rezult = Helper.Eqq(linearVector, XYZ.Zero, 0.001);
-                return rezult;
+                return Helper.Eqq(linearVector, XYZ.Zero, 0.001);
             }
 
-            public static bool AddWinDoorIntoWallLine(List<WallLine> aaa, XYZ p01, XYZ p02)
+            public static bool AddWinDoorIntoWallLine(List<WallLine> wallLines, XYZ p01, XYZ p02)
             {
                 bool hasCreate = false;
                 {
@@ -995,7 +991,7 @@ namespace TaldeNix
                     // product). The one whose midpoint is nearer the opening's midpoint (both sums
                     // are twice the midpoint) gets the opening. It is added only when both ends
                     // fall strictly between the side's ends.
-                    List<WallLine> iswList = aaa.FindAll(x => !Helper.Eqq((x.p2 - x.p1).DotProduct(p02-p01), 0.0, 0.0001));
+                    List<WallLine> iswList = wallLines.FindAll(x => !Helper.Eqq((x.p2 - x.p1).DotProduct(p02-p01), 0.0, 0.0001));
                     if ((iswList[0].p1 + ( iswList[0].p2)).DistanceTo(p01 + p02) < (iswList[1].p1 + iswList[1].p2).DistanceTo(p01 + p02))
                     {
                         if (iswList[0].dir == 1)
@@ -1088,11 +1084,11 @@ namespace TaldeNix
                 var profil = GetWallProfile(spaceData.space, ref context);
 
                 List<WallLine> windows = profil.Item1;
-                double tempIntervalM = spaceData.rozInterval_mm / 304.8;
+                double tempIntervalM = spaceData.rozInterval_mm / GSmartConsts.ft2mm;
                 // A cleared, zero or negative interval takes the default of 3000 mm, as
                 // FormRasstRoz does for an unset one, so the steps below always advance.
-                if (tempIntervalM < FSKParams.min_double) tempIntervalM = 3000 / 304.8;
-                double RozHeight = spaceData.rozSmeschenie_mm/304.8 + spaceData.levelHeight;
+                if (tempIntervalM < FSKParams.min_double) tempIntervalM = 3000 / GSmartConsts.ft2mm;
+                double RozHeight = spaceData.rozSmeschenie_mm/GSmartConsts.ft2mm + spaceData.levelHeight;
 
 
                 List<(double, double)> zapret = new List<(double, double)>();
@@ -1179,7 +1175,7 @@ namespace TaldeNix
                 {
                     // Wall faces are searched from a point inside the space at the socket mounting
                     // height, so the rays hit the walls at that height.
-                    backFaces2 = GetWallFaceRef(context.doc, GetInternalPoint(spaceData.space, spaceData.rozSmeschenie_mm / 304.8));
+                    backFaces2 = GetWallFaceRef(context.doc, GetInternalPoint(spaceData.space, spaceData.rozSmeschenie_mm / GSmartConsts.ft2mm));
 
                     if(backFaces2.Count==0)
                     {
