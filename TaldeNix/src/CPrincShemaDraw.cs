@@ -109,8 +109,8 @@ namespace TaldeNix
             // Read before drawing so that DrawFloorPanel can measure wire lengths.
             allWires = ModelProvod.GetAllProvodaInModelIds(doc);
 
-            FilteredElementCollector quu = new FilteredElementCollector(doc);
-            ViewDrafting viewDrafting = quu.OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().
+            FilteredElementCollector collector = new FilteredElementCollector(doc);
+            ViewDrafting viewDrafting = collector.OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().
             FirstOrDefault(x => x.Name == draftingViewName);
             // A newly created view is empty, so only a view that already existed is cleared below.
             bool exists = true;
@@ -552,8 +552,8 @@ namespace TaldeNix
                             p.Set(iiPWF1);
                         if (oneCurStoyak.calcIsOK)
                         {
-                            double wqwq = Math.Sqrt(3);
-                            double iiPWF3 = iiPWF1 * wqwq * Ractiv * oneCurStoyak.cosFi;
+                            double sqrt3 = Math.Sqrt(3);
+                            double iiPWF3 = iiPWF1 * sqrt3 * Ractiv * oneCurStoyak.cosFi;
                             if (Helper.CSetGetParams.GetParam(fpr, "Потеря напряжения, фаза 1", out p))
                                 p.Set(iiPWF3);
                             if (Helper.CSetGetParams.GetParam(fpr, "Потеря напряжения, фаза 2", out p))
@@ -866,7 +866,7 @@ namespace TaldeNix
 
                 // Runs that have model wires. After the commit they are colored green with new
                 // Color(0, 255, 0).
-                List<ElementId> deletion = [];
+                List<ElementId> wiredRuns = [];
 
                 List<MyELSE> nexts = floorP.nexts;
                 int id = floorP.ModelId_int;
@@ -882,9 +882,9 @@ namespace TaldeNix
                                  , ybottom + PSParams.yMiddleCell, 0);                
                 // One transaction covers the panel and all its apartments. A failure inside leaves
                 // none of them.
-                using var gamore = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString());
+                using var tran = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString());
                 {
-                    gamore.Start();
+                    tran.Start();
                     FamilyInstance annotInstFloorPanel = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolFloorPanel, viewDrafting);
                     fi = annotInstFloorPanel;
 
@@ -935,18 +935,18 @@ namespace TaldeNix
                         }
                         // A wire counts whether it is stored room-to-floor or floor-to-room. All
                         // matching wires are summed into one run length.
-                        var rirko = CPrincShemaDraw.allWires.FindAll(x => (x.roomid == roomId && x.floorId == floorP.ModelId_int)
+                        var runWires = CPrincShemaDraw.allWires.FindAll(x => (x.roomid == roomId && x.floorId == floorP.ModelId_int)
                                                                             || (x.floorId == roomId && x.roomid == floorP.ModelId_int));
-                        if (rirko.Count > 0)
+                        if (runWires.Count > 0)
                         {
                             // Runs found here are added to the coloring list.
-                            deletion.Add(fis.FIRoomLine.Id);
+                            wiredRuns.Add(fis.FIRoomLine.Id);
 
                             double rasstojanie_rl = 0;
-                            foreach (var zhr in rirko)
+                            foreach (var wire in runWires)
                             {
                                 // The wire length comes in the host's internal units, feet.
-                                Helper.CSetGetParams.GetParamValue(zhr.fi, FSKParams.FamilyParams.famRazmerDlina, out double l_ft, true);
+                                Helper.CSetGetParams.GetParamValue(wire.fi, FSKParams.FamilyParams.famRazmerDlina, out double l_ft, true);
                                 rasstojanie_rl += l_ft;
                             }
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Длина расчетного участка", out Parameter par3))
@@ -986,11 +986,11 @@ namespace TaldeNix
                     }
 
 
-                    gamore.Commit();
+                    tran.Commit();
                 }
                 // Coloring happens after the commit. It uses the ids collected above and relies on
                 // Helper.SetColor to open whatever transaction it needs.
-                Helper.SetColor(doc, deletion, new Color(0, 255, 0));
+                Helper.SetColor(doc, wiredRuns, new Color(0, 255, 0));
                 return fi;
             }
 
@@ -1240,13 +1240,13 @@ namespace TaldeNix
             {
                 // Apartments fill columns of three, from right to left: nn/3 is the column and
                 // nn%3 the row. Rows sit 10 mm above, on, or 10 mm below the feed.
-                int mod3 = (nn / 3);
+                int div3 = (nn / 3);
                 int rem3 = (nn % 3);
 
-                int j = mod3;
+                int j = div3;
 
                 // Only used when j >= 3, so it is always 3 there.
-                double secondmove_y = mod3 < 3 ? (mod3 + 1) * 1d : 3;
+                double secondmove_y = div3 < 3 ? (div3 + 1) * 1d : 3;
                 double move_top_y = rem3 switch { 0 => 10, 1 => 0, _ => -10 };
 
                 // Columns are 12 mm apart, starting 13 mm left of pp. Example: nn = 4 -> column 1,
