@@ -86,8 +86,7 @@ namespace TaldeNix
         public static FormBalans balansForm;
         public void Run(List<FormCurRP> rps) 
         {
-            var balansForm = PrepFormBalance(rps);
-            balansForm.ShowDialog();
+            PrepFormBalance(rps).ShowDialog();
         }
         /// <summary>
         /// Builds the balance grid, one block of ten columns per board, and keeps the element tree

@@ -808,8 +808,7 @@ namespace TaldeNix
             Logger.log($"провода для стояков = {(DateTime.Now - d1).TotalSeconds} сек", "");
 
             
-            FormPS loadForm = new FormPS(formInputData, uiDoc);
-            return loadForm;
+            return new FormPS(formInputData, uiDoc);
         }
 
         /// <summary>

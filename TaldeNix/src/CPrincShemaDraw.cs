@@ -377,8 +377,7 @@ namespace TaldeNix
                         {
                             continue;
                         }
-                        int etagQW = etagi;
-                        double y_top = 129 + etagQW * 30;
+                        double y_top = 129 + etagi * 30;
                         bool wasPanel = true;
                         if (PSHelper.Iss.isClassifEtagPanel(classif))
                         { 
@@ -1197,11 +1196,10 @@ namespace TaldeNix
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
                 Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
-                FamilySymbol testTypeSymb = annotSymbol_RPPanel;
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, testTypeSymb, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_RPPanel, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);

@@ -196,8 +196,7 @@ namespace TaldeNix
         public static FormData.RP.PSStoyak ReservStojak(MyELSE rp)
         {
             var CZaschUstr_i = new CPSForma.CZaschUstr() { kolichPolus = "3P", Charakter_ka = "C", tip = "АВ", nominTok = 50 };
-            var rps_i = new FormData.RP.PSStoyak() { rpMyELSE = rp, avtomatUstr = CZaschUstr_i, classifNagr = "Резерв" };
-            return rps_i;
+            return new FormData.RP.PSStoyak() { rpMyELSE = rp, avtomatUstr = CZaschUstr_i, classifNagr = "Резерв" };
         }
 
         /// <summary>
