@@ -587,7 +587,7 @@ namespace TaldeNix
             }
             finally
             {
-                if (t4 != null) ((IDisposable)t4).Dispose();
+                if (t4 != null) t4.Dispose();
             }
 
         }
