@@ -346,13 +346,13 @@ namespace TaldeNix
             /// </summary>
             public static void CoefsprosaChange(DataGridViewCell cell)
             {
-                string sCoSfi = cell.Value?.ToString() ?? "";
-                bool isCorrect = Develop.CheckStringIsDouble(sCoSfi);
-                double dCoSfi = 1;
+                string sCoef = cell.Value?.ToString() ?? "";
+                bool isCorrect = Develop.CheckStringIsDouble(sCoef);
+                double dCoef = 1;
                 if (isCorrect)
                 {
-                    dCoSfi = Helper.My_St2D(sCoSfi);
-                    isCorrect = dCoSfi <= 1d && dCoSfi > 0;
+                    dCoef = Helper.My_St2D(sCoef);
+                    isCorrect = dCoef <= 1d && dCoef > 0;
                 }
                 if (!isCorrect)
                 {
@@ -361,8 +361,8 @@ namespace TaldeNix
                     return;
                 }
                 FormData.RP.PSStoyak st = rbPSForma.formData.allInputStojaks[cell.ColumnIndex - 1];
-                st.coefSprosa = dCoSfi;
-                GetSetStParams.SetStojak_dParam(RevitModel.doc, "GS_Коэффициент спроса", dCoSfi, st);
+                st.coefSprosa = dCoef;
+                GetSetStParams.SetStojak_dParam(RevitModel.doc, "GS_Коэффициент спроса", dCoef, st);
             } 
             /// <summary>
             /// A click toggles the neutral and keeps the pole count: 1P ↔ 1P+N and 3P ↔ 3P+N. An
@@ -387,11 +387,11 @@ namespace TaldeNix
 		    public static void BCD_Change(DataGridViewCell cell)
 			{
 			    //B C D
-				string newPolusn = NextBCD(cell.Value.ToString());
+				string newBCD = NextBCD(cell.Value.ToString());
 
-				cell.Value = newPolusn;
+				cell.Value = newBCD;
 				FormData.RP.PSStoyak st = rbPSForma.formData.allInputStojaks[cell.ColumnIndex - 1];
-				st.characteristika = newPolusn;
+				st.characteristika = newBCD;
 			}
 
             /// <summary>
@@ -414,15 +414,15 @@ namespace TaldeNix
             /// <summary>
             /// Следующая характеристика по щелчку (B → C → D → B, пусто - C).
             /// </summary>
-            public static string NextBCD(string newPolusn)
+            public static string NextBCD(string newBCD)
             {
-				if (newPolusn == "B" || newPolusn == "")
-					newPolusn = "C";
-				else if (newPolusn == "C")
-					newPolusn = "D";
-				else if (newPolusn == "D")
-					newPolusn = "B";
-                return newPolusn;
+				if (newBCD == "B" || newBCD == "")
+					newBCD = "C";
+				else if (newBCD == "C")
+					newBCD = "D";
+				else if (newBCD == "D")
+					newBCD = "B";
+                return newBCD;
             }
 
             /// <summary>
@@ -673,16 +673,16 @@ namespace TaldeNix
             /// </summary>
             public static void CorrectChange(DataGridViewCell cell)
             {
-                string vvv = cell.Value.ToString();
+                string newItem = cell.Value.ToString();
                 // IndexOf returns -1 for text not in correctItems. That would lower the packed
                 // value by one, for example 20 - 1 = 19.
-                int newVal = correctItems.IndexOf(vvv);
+                int newVal = correctItems.IndexOf(newItem);
                 FormData.RP.PSStoyak st = rbPSForma.formData.allInputStojaks[cell.ColumnIndex - 1];
                 int prev_stat = GetSetStParams.GetStojak_nParam("GS_Тип корректировки результатов", st);
                 int pp = prev_stat / 10;
-                int zxc = pp * 10 + newVal;
+                int packed = pp * 10 + newVal;
                 st.n_correct = newVal;
-                GetSetStParams.SetStojak_nParam(RevitModel.doc, "GS_Тип корректировки результатов", zxc, st);
+                GetSetStParams.SetStojak_nParam(RevitModel.doc, "GS_Тип корректировки результатов", packed, st);
             }
         }
 
@@ -1355,10 +1355,10 @@ namespace TaldeNix
             /// </summary>
             public static void TipZaschUstrChange(DataGridViewCell cell)
             {
-                string newPolusn = cell.Value.ToString();
-                int ZU_Nom = TipyZaschUstr.IndexOf(newPolusn);
+                string newTip = cell.Value.ToString();
+                int ZU_Nom = TipyZaschUstr.IndexOf(newTip);
                 FormData.RP.PSStoyak st = rbPSForma.formData.allInputStojaks[cell.ColumnIndex - 1];
-                st.tipZaschUstr = newPolusn;
+                st.tipZaschUstr = newTip;
                 // A riser with no elements, such as a reserve, only changes in memory.
                 if (st.myELSEs.Count > 0)
                 {
