@@ -500,14 +500,14 @@ namespace TaldeNix
 
             double max = (new List<double>() { x1x2, x1x3, x2x3 }).Max(x => x);
 
-            double razbalans = (xx1 + xx2 + xx3) / 3;
+            double avgTok = (xx1 + xx2 + xx3) / 3;
 
             var result = "не опред.";
             // If the mean is near zero, for example when all three currents are 0, the result is
             // the text "не опред." instead of a percentage.
-            if (!Helper.Eq0(razbalans, 0.0001))
+            if (!Helper.Eq0(avgTok, 0.0001))
             {
-                result = (Math.Round(max / razbalans * 100, 1)).ToString() + "%";
+                result = (Math.Round(max / avgTok * 100, 1)).ToString() + "%";
             }
             return result;
 
