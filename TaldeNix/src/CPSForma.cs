@@ -694,13 +694,13 @@ namespace TaldeNix
         public static FormPS PrepFormPS(UIDocument uiDoc, FormData formInputData)
         {
             //заполняем классификацию для DataGridViewKlasifN для первой колонки в форме
-            formInputData.aaa = new List<List<string>>();
+            formInputData.levelRows = new List<List<string>>();
             // Levels are listed highest first, and this order gives the rows of the first grid
             // column.
             foreach (D_Level lev in PSHelper.levelsHighToLow)
             {
                 List<string> s = new List<string>() { lev.LevNameInForm };
-                formInputData.aaa.Add(s);
+                formInputData.levelRows.Add(s);
             }
 
             //let's continue form filling

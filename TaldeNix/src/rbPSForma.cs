@@ -18,7 +18,7 @@ namespace TaldeNix
         public List<(double, ElementId, string)> levels;
         public List<(string, int)> rp_name_len;
         public List<(string, int)> cl_name_len;
-        public List<List<String>> aaa;
+        public List<List<String>> levelRows;
         public FormData()
         {
             rps = new List<RP>();

@@ -77,7 +77,7 @@ namespace TaldeNix.Forms
 
             AddRows(dataGridViewRP, "Щит");
             AddRows(dataGridView1, "Линия", "Классификация нагрузки");
-            AddRows(dataGridViewKlasifN, fd.aaa.Select((x, i) => x[0] ?? PSHelper.levelsHighToLow[i].LevName).ToArray());
+            AddRows(dataGridViewKlasifN, fd.levelRows.Select((x, i) => x[0] ?? PSHelper.levelsHighToLow[i].LevName).ToArray());
             AddRows(dataGridViewShina, "Номер шины");
             AddRows(dataGridViewKolKabLin, "Количество кабельных линий");
             AddRows(dataGridViewGilnost, "Жильность");
