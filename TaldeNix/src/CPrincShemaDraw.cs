@@ -288,8 +288,8 @@ namespace TaldeNix
             double bottomLineDist = bottom.data.RPs[bottom.data.RPs.Count - 1].rightEnd_mm - 30; //есть всегда не меньше 1 РП, у него 'шины' есть
             // Floor rows start at y = 129 mm and are 30 mm apart. The y_top computed for consumers
             // uses the same 129 + index*30 grid, so both must change together.
-            XYZ pstart = new XYZ(30, 129, 0) / 304.8;
-            XYZ step = new XYZ(0, 30, 0) / 304.8;
+            XYZ pstart = new XYZ(30, 129, 0) / GSmartConsts.ft2mm;
+            XYZ step = new XYZ(0, 30, 0) / GSmartConsts.ft2mm;
 
 
             int levelQtyWithPowPutTo = 0;
@@ -350,7 +350,7 @@ namespace TaldeNix
                     // The result of GetParam is not checked here. If the family lacks "Длина
                     // схемы", p is not a usable parameter.
                     Helper.CSetGetParams.GetParam(fi, "Длина схемы", out p);
-                    p.Set(bottomLineDist / 304.8);
+                    p.Set(bottomLineDist / GSmartConsts.ft2mm);
                     pstart += step;
                 }
                 t.Commit();
@@ -468,9 +468,9 @@ namespace TaldeNix
                     // Vertical riser line from the top symbol down to the floor-row baseline at
                     // 129 mm.
                     DrawShemaProvod(doc, oneCurStoyak.xright - 3, oneCurStoyak.Y_top, oneCurStoyak.xright - 3, 129, viewDrafting);
-                    FamilyInstance fpr = doc.Create.NewFamilyInstance(new XYZ(oneCurStoyak.xright - 3, 129, 0) / 304.8, annotSymbolPipeLine, viewDrafting);
+                    FamilyInstance fpr = doc.Create.NewFamilyInstance(new XYZ(oneCurStoyak.xright - 3, 129, 0) / GSmartConsts.ft2mm, annotSymbolPipeLine, viewDrafting);
                     if (Helper.CSetGetParams.GetParam(fpr, "Длина линии", out Helper.parr))
-                        Helper.parr.Set(60 / 304.8);
+                        Helper.parr.Set(60 / GSmartConsts.ft2mm);
                     if (Helper.CSetGetParams.GetParam(fpr, "Iк.з.", out Helper.parr))
                         Helper.parr.Set(oneCurStoyak.TokKZ);
                     if (Helper.CSetGetParams.GetParam(fpr, "Lф-о", out Helper.parr))
@@ -581,7 +581,7 @@ namespace TaldeNix
 
             // Scale divided by 304.8 turns 1 drawing mm into model feet at the view scale, so the
             // total sits 7 paper mm below the origin.
-            double sizeForGore = viewDrafting.Scale / 304.8;
+            double sizeForGore = viewDrafting.Scale / GSmartConsts.ft2mm;
             DrawShemaText(viewDrafting, new XYZ(0, -7 * sizeForGore, 0), $"Нагрузка по зданию Pрасч={RaschNagrUzla.ToString("0.##")}кВт", 3.5);
             tr.Commit();
         }
@@ -622,14 +622,14 @@ namespace TaldeNix
             annSymb.Activate();
             FamilyInstance fiRP = null;
 
-            double len = p1X.DistanceTo(p2X) / 304.8;
-            fiRP = doc.Create.NewFamilyInstance(p1X / 304.8, annSymb, draftingView);
+            double len = p1X.DistanceTo(p2X) / GSmartConsts.ft2mm;
+            fiRP = doc.Create.NewFamilyInstance(p1X / GSmartConsts.ft2mm, annSymb, draftingView);
             Helper.CSetGetParams.GetParam(fiRP, vert ? "Высота вертикального участка" : "Длина горизонатльного участка", out Parameter par);
             par.Set(len);
             if (vert)
-                Helper.RotateElementDir2Dir(doc, fiRP, p1X / 304.8, XYZ.BasisY, p2X - p1X);
+                Helper.RotateElementDir2Dir(doc, fiRP, p1X / GSmartConsts.ft2mm, XYZ.BasisY, p2X - p1X);
             else
-                Helper.RotateElementDir2Dir(doc, fiRP, p1X / 304.8, -XYZ.BasisX, p2X - p1X);
+                Helper.RotateElementDir2Dir(doc, fiRP, p1X / GSmartConsts.ft2mm, -XYZ.BasisX, p2X - p1X);
             return fiRP;
 
         }
@@ -691,7 +691,7 @@ namespace TaldeNix
                 Parameter par = null;
                 List<CZaschUstr> fiZaschUstr = new List<CZaschUstr>(); //чтобы потом указать режим под обоснованием
 
-                XYZ offsetXYZ = new XYZ(18, 14, 0) / 304.8;
+                XYZ offsetXYZ = new XYZ(18, 14, 0) / GSmartConsts.ft2mm;
                 using (Transaction t1 = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t1.Start();
@@ -701,19 +701,19 @@ namespace TaldeNix
                         // either.
                         if (Helper.Eqq(rp.length,0,0.0001))
                             continue;
-                        XYZ offset = new XYZ(rp.leftEnd_mm / 304.8, 0, 0) + offsetXYZ;
+                        XYZ offset = new XYZ(rp.leftEnd_mm / GSmartConsts.ft2mm, 0, 0) + offsetXYZ;
                         FamilyInstance fi = doc.Create.NewFamilyInstance(offset, annotSymbolRP, viewDrafting);
 
                         if (Helper.CSetGetParams.GetParam(fi, "Имя панели", out par))
                             par.Set(rp.Name);
 
                         if (Helper.CSetGetParams.GetParam(fi, "Длина", out par))
-                            par.Set(rp.length / 304.8);
+                            par.Set(rp.length / GSmartConsts.ft2mm);
 
                         foreach (Bottom.RP.Shina sh in rp.shinas)
                         {
                             // Bus height is RP.Y plus Shina.Y. RP.Y is always 0 here.
-                            XYZ shp = new XYZ(sh.shLeftEnd_mm / 304.8, rp.Y + Bottom.RP.Shina.Y, 0);
+                            XYZ shp = new XYZ(sh.shLeftEnd_mm / GSmartConsts.ft2mm, rp.Y + Bottom.RP.Shina.Y, 0);
                             FamilyInstance fiSh = doc.Create.NewFamilyInstance(shp, annotSymbolShina, viewDrafting);
                             if (sh.is1st == 0)
                             { 
@@ -722,13 +722,13 @@ namespace TaldeNix
                             }
 
                             if (Helper.CSetGetParams.GetParam(fiSh, "Длина шины", out par))
-                                par.Set((sh.shRightEnd_mm - sh.shLeftEnd_mm) / 304.8);
+                                par.Set((sh.shRightEnd_mm - sh.shLeftEnd_mm) / GSmartConsts.ft2mm);
 
                             foreach (CZaschUstr zu in sh.ZUstrojstva)
                             {
                                 // Breakers use Shina.Y alone, without rp.Y. Both are equal only
                                 // while RP.Y stays 0.
-                                XYZ zupXYZ = new XYZ(zu.X / 304.8, Bottom.RP.Shina.Y, 0);
+                                XYZ zupXYZ = new XYZ(zu.X / GSmartConsts.ft2mm, Bottom.RP.Shina.Y, 0);
  
                                 FamilyInstance zufi = doc.Create.NewFamilyInstance(zupXYZ, zu.annotSymbolUstr, viewDrafting);
                                 zu.famInstance = zufi;
@@ -766,10 +766,10 @@ namespace TaldeNix
 
                     // Uses the first RP's X, which is always 0 because the constructor receives 0.
                     // Assumes DrawShemaBottom has set data.lineNPE.
-                    XYZ p1 = new XYZ((data.RPs[0].X + data.lineNPE.X) / 304.8, (data.RPs[0].Y + Bottom.LineNPE.Y), 0);
+                    XYZ p1 = new XYZ((data.RPs[0].X + data.lineNPE.X) / GSmartConsts.ft2mm, (data.RPs[0].Y + Bottom.LineNPE.Y), 0);
                             FamilyInstance ff = doc.Create.NewFamilyInstance(p1, annotSymbolNPE, viewDrafting);
                     if (Helper.CSetGetParams.GetParam(ff, Bottom.LineNPE.lengthPar, out par))
-                        par.Set(data.lineNPE.length / 304.8);
+                        par.Set(data.lineNPE.length / GSmartConsts.ft2mm);
                     t1.Commit();
                 }
                 return fiZaschUstr;
@@ -791,7 +791,7 @@ namespace TaldeNix
                 /// Fixed offsets in mm converted to feet. They must match the annotation families'
                 /// geometry.
                 /// </summary>
-                public static double Y = 17 / 304.8;
+                public static double Y = 17 / GSmartConsts.ft2mm;
             } //класс для линии нулевого провода на щите          
             public class RP
             {
@@ -834,13 +834,13 @@ namespace TaldeNix
                         tip = tip0;
                         ZUstrojstva = new List<CZaschUstr>();
 
-                        X = is1st0 == 1 ? 20 / 304.8 : X0;
+                        X = is1st0 == 1 ? 20 / GSmartConsts.ft2mm : X0;
                     }
                     /// <summary>
                     /// Bus height within the RP symbol, 23.559 mm in feet. Breakers are placed on
                     /// this line.
                     /// </summary>
-                    public static double Y = 23.559 / 304.8;
+                    public static double Y = 23.559 / GSmartConsts.ft2mm;
                 }
             }
             public class BottomData
@@ -884,7 +884,7 @@ namespace TaldeNix
                 using var tran = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString());
                 {
                     tran.Start();
-                    FamilyInstance annotInstFloorPanel = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolFloorPanel, viewDrafting);
+                    FamilyInstance annotInstFloorPanel = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolFloorPanel, viewDrafting);
                     fi = annotInstFloorPanel;
 
                     floorP.ShemaRoomId = annotInstFloorPanel.Id;
@@ -949,7 +949,7 @@ namespace TaldeNix
                                 rasstojanie_rl += l_ft;
                             }
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Длина расчетного участка", out Parameter par3))
-                                par3.Set(rasstojanie_rl * 0.3048);
+                                par3.Set(rasstojanie_rl * GSmartConsts.ft2m);
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Количество фаз на участке", out Helper.parr))
                                 Helper.parr.Set(nFaz);
 
@@ -962,7 +962,7 @@ namespace TaldeNix
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Расчетная мощность участка", out Helper.parr))
                                 Helper.parr.Set(10);
                             double l_m = 0;
-                            l_m = rasstojanie_rl * 0.3048;
+                            l_m = rasstojanie_rl * GSmartConsts.ft2m;
                             double M_nagr = 0;
                             M_nagr = P_rasch_kW * l_m;
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Момент нагрузки участка", out Helper.parr))
@@ -1007,11 +1007,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 2.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolLampa, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolLampa, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1027,11 +1027,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 2.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolRozetka, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolRozetka, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1048,11 +1048,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 7.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_NagrElem, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_NagrElem, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1072,11 +1072,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolFloorPanel, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolFloorPanel, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1095,11 +1095,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolFloorPanel, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolFloorPanel, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1115,11 +1115,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 7.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_Akumul, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_Akumul, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1135,11 +1135,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_PGrAvOsv, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_PGrAvOsv, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1155,11 +1155,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_PGrRabOsv, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_PGrRabOsv, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1175,11 +1175,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_JATP, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_JATP, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1195,11 +1195,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 2.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_RPPanel, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_RPPanel, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1216,11 +1216,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 2.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_JAUpr, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_JAUpr, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1250,7 +1250,7 @@ namespace TaldeNix
                 // Columns are 12 mm apart, starting 13 mm left of pp. Example: nn = 4 -> column 1,
                 // row 1 -> x = pp.X - 25, y = pp.Y.
                 XYZ qu1 = new XYZ(pp.X - (13 + j * 12), pp.Y + move_top_y, 0);
-                qu1 /= 304.8;
+                qu1 /= GSmartConsts.ft2mm;
 
                 FamilyInstance fiRoom =
                 doc2.Create.NewFamilyInstance(qu1, annotSymbolRoomPanel, viewDrafting2);
@@ -1281,12 +1281,12 @@ namespace TaldeNix
                 if (j < 3)
                 {
                     var annotSymbolRectangle = Helper.GetFamilySymbol(doc2, "GS_Расчетный участок", (nn + 1).ToString(), "");
-                    fiRoomLine = doc2.Create.NewFamilyInstance(pp / 304.8, annotSymbolRectangle, viewDrafting2);
+                    fiRoomLine = doc2.Create.NewFamilyInstance(pp / GSmartConsts.ft2mm, annotSymbolRectangle, viewDrafting2);
                 } else
                 {
                     XYZ qu3 = new XYZ(pp.X - (13 + j * 12) + 12, pp.Y + move_top_y + 2.5 + secondmove_y, 0);
                     var annotSymbolRectangle = Helper.GetFamilySymbol(doc2, "GS_Расчетный участок", "9+n", "");
-                    fiRoomLine = doc2.Create.NewFamilyInstance(qu3 / 304.8, annotSymbolRectangle, viewDrafting2);
+                    fiRoomLine = doc2.Create.NewFamilyInstance(qu3 / GSmartConsts.ft2mm, annotSymbolRectangle, viewDrafting2);
                 }
                 return (fiRoom,  fiRoomLine );
             }

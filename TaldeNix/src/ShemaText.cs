@@ -35,7 +35,7 @@ namespace TaldeNix
                 Parameter parSize = textType.get_Parameter(parSizeId);
                 // Revit stores lengths in feet; 304.8 mm per foot, so 2.5 mm becomes about 0.0082
                 // ft.
-                parSize.Set(dSize / 304.8); // в футы
+                parSize.Set(dSize / GSmartConsts.ft2mm); // в футы
 
                 BuiltInParameter parBoldId = BuiltInParameter.TEXT_STYLE_BOLD;
                 Parameter parBold = textType.get_Parameter(parBoldId);
