@@ -86,8 +86,7 @@ namespace TaldeNix
         public static FormBalans balansForm;
         public void Run(List<FormCurRP> rps) 
         {
-            var balansForm = PrepFormBalance(rps);
-            balansForm.ShowDialog();
+            PrepFormBalance(rps).ShowDialog();
         }
         /// <summary>
         /// Builds the balance grid, one block of ten columns per board, and keeps the element tree
@@ -501,14 +500,14 @@ namespace TaldeNix
 
             double max = (new List<double>() { x1x2, x1x3, x2x3 }).Max(x => x);
 
-            double razbalans = (xx1 + xx2 + xx3) / 3;
+            double avgTok = (xx1 + xx2 + xx3) / 3;
 
             var result = "не опред.";
             // If the mean is near zero, for example when all three currents are 0, the result is
             // the text "не опред." instead of a percentage.
-            if (!Helper.Eq0(razbalans, 0.0001))
+            if (!Helper.Eq0(avgTok, 0.0001))
             {
-                result = (Math.Round(max / razbalans * 100, 1)).ToString() + "%";
+                result = (Math.Round(max / avgTok * 100, 1)).ToString() + "%";
             }
             return result;
 
@@ -588,7 +587,7 @@ namespace TaldeNix
             }
             finally
             {
-                if (t4 != null) ((IDisposable)t4).Dispose();
+                if (t4 != null) t4.Dispose();
             }
 
         }

@@ -109,8 +109,8 @@ namespace TaldeNix
             // Read before drawing so that DrawFloorPanel can measure wire lengths.
             allWires = ModelProvod.GetAllProvodaInModelIds(doc);
 
-            FilteredElementCollector quu = new FilteredElementCollector(doc);
-            ViewDrafting viewDrafting = quu.OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().
+            FilteredElementCollector collector = new FilteredElementCollector(doc);
+            ViewDrafting viewDrafting = collector.OfClass(typeof(ViewDrafting)).Cast<ViewDrafting>().
             FirstOrDefault(x => x.Name == draftingViewName);
             // A newly created view is empty, so only a view that already existed is cleared below.
             bool exists = true;
@@ -288,8 +288,8 @@ namespace TaldeNix
             double bottomLineDist = bottom.data.RPs[bottom.data.RPs.Count - 1].rightEnd_mm - 30; //есть всегда не меньше 1 РП, у него 'шины' есть
             // Floor rows start at y = 129 mm and are 30 mm apart. The y_top computed for consumers
             // uses the same 129 + index*30 grid, so both must change together.
-            XYZ pstart = new XYZ(30, 129, 0) / 304.8;
-            XYZ step = new XYZ(0, 30, 0) / 304.8;
+            XYZ pstart = new XYZ(30, 129, 0) / GSmartConsts.ft2mm;
+            XYZ step = new XYZ(0, 30, 0) / GSmartConsts.ft2mm;
 
 
             int levelQtyWithPowPutTo = 0;
@@ -350,7 +350,7 @@ namespace TaldeNix
                     // The result of GetParam is not checked here. If the family lacks "Длина
                     // схемы", p is not a usable parameter.
                     Helper.CSetGetParams.GetParam(fi, "Длина схемы", out p);
-                    p.Set(bottomLineDist / 304.8);
+                    p.Set(bottomLineDist / GSmartConsts.ft2mm);
                     pstart += step;
                 }
                 t.Commit();
@@ -377,8 +377,7 @@ namespace TaldeNix
                         {
                             continue;
                         }
-                        int etagQW = etagi;
-                        double y_top = 129 + etagQW * 30;
+                        double y_top = 129 + etagi * 30;
                         bool wasPanel = true;
                         if (PSHelper.Iss.isClassifEtagPanel(classif))
                         { 
@@ -469,9 +468,9 @@ namespace TaldeNix
                     // Vertical riser line from the top symbol down to the floor-row baseline at
                     // 129 mm.
                     DrawShemaProvod(doc, oneCurStoyak.xright - 3, oneCurStoyak.Y_top, oneCurStoyak.xright - 3, 129, viewDrafting);
-                    FamilyInstance fpr = doc.Create.NewFamilyInstance(new XYZ(oneCurStoyak.xright - 3, 129, 0) / 304.8, annotSymbolPipeLine, viewDrafting);
+                    FamilyInstance fpr = doc.Create.NewFamilyInstance(new XYZ(oneCurStoyak.xright - 3, 129, 0) / GSmartConsts.ft2mm, annotSymbolPipeLine, viewDrafting);
                     if (Helper.CSetGetParams.GetParam(fpr, "Длина линии", out Helper.parr))
-                        Helper.parr.Set(60 / 304.8);
+                        Helper.parr.Set(60 / GSmartConsts.ft2mm);
                     if (Helper.CSetGetParams.GetParam(fpr, "Iк.з.", out Helper.parr))
                         Helper.parr.Set(oneCurStoyak.TokKZ);
                     if (Helper.CSetGetParams.GetParam(fpr, "Lф-о", out Helper.parr))
@@ -552,8 +551,8 @@ namespace TaldeNix
                             p.Set(iiPWF1);
                         if (oneCurStoyak.calcIsOK)
                         {
-                            double wqwq = Math.Sqrt(3);
-                            double iiPWF3 = iiPWF1 * wqwq * Ractiv * oneCurStoyak.cosFi;
+                            double sqrt3 = Math.Sqrt(3);
+                            double iiPWF3 = iiPWF1 * sqrt3 * Ractiv * oneCurStoyak.cosFi;
                             if (Helper.CSetGetParams.GetParam(fpr, "Потеря напряжения, фаза 1", out p))
                                 p.Set(iiPWF3);
                             if (Helper.CSetGetParams.GetParam(fpr, "Потеря напряжения, фаза 2", out p))
@@ -582,7 +581,7 @@ namespace TaldeNix
 
             // Scale divided by 304.8 turns 1 drawing mm into model feet at the view scale, so the
             // total sits 7 paper mm below the origin.
-            double sizeForGore = viewDrafting.Scale / 304.8;
+            double sizeForGore = viewDrafting.Scale / GSmartConsts.ft2mm;
             DrawShemaText(viewDrafting, new XYZ(0, -7 * sizeForGore, 0), $"Нагрузка по зданию Pрасч={RaschNagrUzla.ToString("0.##")}кВт", 3.5);
             tr.Commit();
         }
@@ -623,14 +622,14 @@ namespace TaldeNix
             annSymb.Activate();
             FamilyInstance fiRP = null;
 
-            double len = p1X.DistanceTo(p2X) / 304.8;
-            fiRP = doc.Create.NewFamilyInstance(p1X / 304.8, annSymb, draftingView);
+            double len = p1X.DistanceTo(p2X) / GSmartConsts.ft2mm;
+            fiRP = doc.Create.NewFamilyInstance(p1X / GSmartConsts.ft2mm, annSymb, draftingView);
             Helper.CSetGetParams.GetParam(fiRP, vert ? "Высота вертикального участка" : "Длина горизонатльного участка", out Parameter par);
             par.Set(len);
             if (vert)
-                Helper.RotateElementDir2Dir(doc, fiRP, p1X / 304.8, XYZ.BasisY, p2X - p1X);
+                Helper.RotateElementDir2Dir(doc, fiRP, p1X / GSmartConsts.ft2mm, XYZ.BasisY, p2X - p1X);
             else
-                Helper.RotateElementDir2Dir(doc, fiRP, p1X / 304.8, -XYZ.BasisX, p2X - p1X);
+                Helper.RotateElementDir2Dir(doc, fiRP, p1X / GSmartConsts.ft2mm, -XYZ.BasisX, p2X - p1X);
             return fiRP;
 
         }
@@ -692,7 +691,7 @@ namespace TaldeNix
                 Parameter par = null;
                 List<CZaschUstr> fiZaschUstr = new List<CZaschUstr>(); //чтобы потом указать режим под обоснованием
 
-                XYZ offsetXYZ = new XYZ(18, 14, 0) / 304.8;
+                XYZ offsetXYZ = new XYZ(18, 14, 0) / GSmartConsts.ft2mm;
                 using (Transaction t1 = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t1.Start();
@@ -702,19 +701,19 @@ namespace TaldeNix
                         // either.
                         if (Helper.Eqq(rp.length,0,0.0001))
                             continue;
-                        XYZ offset = new XYZ(rp.leftEnd_mm / 304.8, 0, 0) + offsetXYZ;
+                        XYZ offset = new XYZ(rp.leftEnd_mm / GSmartConsts.ft2mm, 0, 0) + offsetXYZ;
                         FamilyInstance fi = doc.Create.NewFamilyInstance(offset, annotSymbolRP, viewDrafting);
 
                         if (Helper.CSetGetParams.GetParam(fi, "Имя панели", out par))
                             par.Set(rp.Name);
 
                         if (Helper.CSetGetParams.GetParam(fi, "Длина", out par))
-                            par.Set(rp.length / 304.8);
+                            par.Set(rp.length / GSmartConsts.ft2mm);
 
                         foreach (Bottom.RP.Shina sh in rp.shinas)
                         {
                             // Bus height is RP.Y plus Shina.Y. RP.Y is always 0 here.
-                            XYZ shp = new XYZ(sh.shLeftEnd_mm / 304.8, rp.Y + Bottom.RP.Shina.Y, 0);
+                            XYZ shp = new XYZ(sh.shLeftEnd_mm / GSmartConsts.ft2mm, rp.Y + Bottom.RP.Shina.Y, 0);
                             FamilyInstance fiSh = doc.Create.NewFamilyInstance(shp, annotSymbolShina, viewDrafting);
                             if (sh.is1st == 0)
                             { 
@@ -723,13 +722,13 @@ namespace TaldeNix
                             }
 
                             if (Helper.CSetGetParams.GetParam(fiSh, "Длина шины", out par))
-                                par.Set((sh.shRightEnd_mm - sh.shLeftEnd_mm) / 304.8);
+                                par.Set((sh.shRightEnd_mm - sh.shLeftEnd_mm) / GSmartConsts.ft2mm);
 
                             foreach (CZaschUstr zu in sh.ZUstrojstva)
                             {
                                 // Breakers use Shina.Y alone, without rp.Y. Both are equal only
                                 // while RP.Y stays 0.
-                                XYZ zupXYZ = new XYZ(zu.X / 304.8, Bottom.RP.Shina.Y, 0);
+                                XYZ zupXYZ = new XYZ(zu.X / GSmartConsts.ft2mm, Bottom.RP.Shina.Y, 0);
  
                                 FamilyInstance zufi = doc.Create.NewFamilyInstance(zupXYZ, zu.annotSymbolUstr, viewDrafting);
                                 zu.famInstance = zufi;
@@ -767,10 +766,10 @@ namespace TaldeNix
 
                     // Uses the first RP's X, which is always 0 because the constructor receives 0.
                     // Assumes DrawShemaBottom has set data.lineNPE.
-                    XYZ p1 = new XYZ((data.RPs[0].X + data.lineNPE.X) / 304.8, (data.RPs[0].Y + Bottom.LineNPE.Y), 0);
+                    XYZ p1 = new XYZ((data.RPs[0].X + data.lineNPE.X) / GSmartConsts.ft2mm, (data.RPs[0].Y + Bottom.LineNPE.Y), 0);
                             FamilyInstance ff = doc.Create.NewFamilyInstance(p1, annotSymbolNPE, viewDrafting);
                     if (Helper.CSetGetParams.GetParam(ff, Bottom.LineNPE.lengthPar, out par))
-                        par.Set(data.lineNPE.length / 304.8);
+                        par.Set(data.lineNPE.length / GSmartConsts.ft2mm);
                     t1.Commit();
                 }
                 return fiZaschUstr;
@@ -792,7 +791,7 @@ namespace TaldeNix
                 /// Fixed offsets in mm converted to feet. They must match the annotation families'
                 /// geometry.
                 /// </summary>
-                public static double Y = 17 / 304.8;
+                public static double Y = 17 / GSmartConsts.ft2mm;
             } //класс для линии нулевого провода на щите          
             public class RP
             {
@@ -835,13 +834,13 @@ namespace TaldeNix
                         tip = tip0;
                         ZUstrojstva = new List<CZaschUstr>();
 
-                        X = is1st0 == 1 ? 20 / 304.8 : X0;
+                        X = is1st0 == 1 ? 20 / GSmartConsts.ft2mm : X0;
                     }
                     /// <summary>
                     /// Bus height within the RP symbol, 23.559 mm in feet. Breakers are placed on
                     /// this line.
                     /// </summary>
-                    public static double Y = 23.559 / 304.8;
+                    public static double Y = 23.559 / GSmartConsts.ft2mm;
                 }
             }
             public class BottomData
@@ -866,7 +865,7 @@ namespace TaldeNix
 
                 // Runs that have model wires. After the commit they are colored green with new
                 // Color(0, 255, 0).
-                List<ElementId> deletion = [];
+                List<ElementId> wiredRuns = [];
 
                 List<MyELSE> nexts = floorP.nexts;
                 int id = floorP.ModelId_int;
@@ -882,10 +881,10 @@ namespace TaldeNix
                                  , ybottom + PSParams.yMiddleCell, 0);                
                 // One transaction covers the panel and all its apartments. A failure inside leaves
                 // none of them.
-                using var gamore = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString());
+                using var tran = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString());
                 {
-                    gamore.Start();
-                    FamilyInstance annotInstFloorPanel = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolFloorPanel, viewDrafting);
+                    tran.Start();
+                    FamilyInstance annotInstFloorPanel = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolFloorPanel, viewDrafting);
                     fi = annotInstFloorPanel;
 
                     floorP.ShemaRoomId = annotInstFloorPanel.Id;
@@ -935,22 +934,22 @@ namespace TaldeNix
                         }
                         // A wire counts whether it is stored room-to-floor or floor-to-room. All
                         // matching wires are summed into one run length.
-                        var rirko = CPrincShemaDraw.allWires.FindAll(x => (x.roomid == roomId && x.floorId == floorP.ModelId_int)
+                        var runWires = CPrincShemaDraw.allWires.FindAll(x => (x.roomid == roomId && x.floorId == floorP.ModelId_int)
                                                                             || (x.floorId == roomId && x.roomid == floorP.ModelId_int));
-                        if (rirko.Count > 0)
+                        if (runWires.Count > 0)
                         {
                             // Runs found here are added to the coloring list.
-                            deletion.Add(fis.FIRoomLine.Id);
+                            wiredRuns.Add(fis.FIRoomLine.Id);
 
                             double rasstojanie_rl = 0;
-                            foreach (var zhr in rirko)
+                            foreach (var wire in runWires)
                             {
                                 // The wire length comes in the host's internal units, feet.
-                                Helper.CSetGetParams.GetParamValue(zhr.fi, FSKParams.FamilyParams.famRazmerDlina, out double l_ft, true);
+                                Helper.CSetGetParams.GetParamValue(wire.fi, FSKParams.FamilyParams.famRazmerDlina, out double l_ft, true);
                                 rasstojanie_rl += l_ft;
                             }
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Длина расчетного участка", out Parameter par3))
-                                par3.Set(rasstojanie_rl * 0.3048);
+                                par3.Set(rasstojanie_rl * GSmartConsts.ft2m);
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Количество фаз на участке", out Helper.parr))
                                 Helper.parr.Set(nFaz);
 
@@ -963,7 +962,7 @@ namespace TaldeNix
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Расчетная мощность участка", out Helper.parr))
                                 Helper.parr.Set(10);
                             double l_m = 0;
-                            l_m = rasstojanie_rl * 0.3048;
+                            l_m = rasstojanie_rl * GSmartConsts.ft2m;
                             double M_nagr = 0;
                             M_nagr = P_rasch_kW * l_m;
                             if (Helper.CSetGetParams.GetParam(fis.FIRoomLine, "Момент нагрузки участка", out Helper.parr))
@@ -986,11 +985,11 @@ namespace TaldeNix
                     }
 
 
-                    gamore.Commit();
+                    tran.Commit();
                 }
                 // Coloring happens after the commit. It uses the ids collected above and relies on
                 // Helper.SetColor to open whatever transaction it needs.
-                Helper.SetColor(doc, deletion, new Color(0, 255, 0));
+                Helper.SetColor(doc, wiredRuns, new Color(0, 255, 0));
                 return fi;
             }
 
@@ -1008,11 +1007,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 2.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolLampa, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolLampa, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1028,11 +1027,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 2.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolRozetka, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolRozetka, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1049,11 +1048,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 7.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_NagrElem, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_NagrElem, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1073,11 +1072,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolFloorPanel, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolFloorPanel, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1096,11 +1095,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbolFloorPanel, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbolFloorPanel, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1116,11 +1115,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 7.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_Akumul, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_Akumul, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1136,11 +1135,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_PGrAvOsv, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_PGrAvOsv, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1156,11 +1155,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_PGrRabOsv, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_PGrRabOsv, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1176,11 +1175,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_JATP, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_JATP, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1196,12 +1195,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 2.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
-                FamilySymbol testTypeSymb = annotSymbol_RPPanel;
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, testTypeSymb, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_RPPanel, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1218,11 +1216,11 @@ namespace TaldeNix
                 XYZ poz = new XYZ(xright - 6 - 2.5d, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp = new XYZ(xright - 3, ybottom + PSParams.yMiddleCell, 0);
                 XYZ pp2 = new XYZ(xright - 6, ybottom + PSParams.yMiddleCell, 0);
-                Line l = Line.CreateBound(pp / 304.8, pp2 / 304.8);
+                Line l = Line.CreateBound(pp / GSmartConsts.ft2mm, pp2 / GSmartConsts.ft2mm);
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     t.Start();
-                    fi = doc.Create.NewFamilyInstance((poz) / 304.8, annotSymbol_JAUpr, viewDrafting);
+                    fi = doc.Create.NewFamilyInstance((poz) / GSmartConsts.ft2mm, annotSymbol_JAUpr, viewDrafting);
                     DetailCurve curve = doc.Create.NewDetailCurve(viewDrafting, l);
                     if (Helper.CSetGetParams.GetParam(fi, "GS_Обозначение", out Parameter par))
                         par.Set(me.FSK_ID_obozn);
@@ -1240,19 +1238,19 @@ namespace TaldeNix
             {
                 // Apartments fill columns of three, from right to left: nn/3 is the column and
                 // nn%3 the row. Rows sit 10 mm above, on, or 10 mm below the feed.
-                int mod3 = (nn / 3);
+                int div3 = (nn / 3);
                 int rem3 = (nn % 3);
 
-                int j = mod3;
+                int j = div3;
 
                 // Only used when j >= 3, so it is always 3 there.
-                double secondmove_y = mod3 < 3 ? (mod3 + 1) * 1d : 3;
+                double secondmove_y = div3 < 3 ? (div3 + 1) * 1d : 3;
                 double move_top_y = rem3 switch { 0 => 10, 1 => 0, _ => -10 };
 
                 // Columns are 12 mm apart, starting 13 mm left of pp. Example: nn = 4 -> column 1,
                 // row 1 -> x = pp.X - 25, y = pp.Y.
                 XYZ qu1 = new XYZ(pp.X - (13 + j * 12), pp.Y + move_top_y, 0);
-                qu1 /= 304.8;
+                qu1 /= GSmartConsts.ft2mm;
 
                 FamilyInstance fiRoom =
                 doc2.Create.NewFamilyInstance(qu1, annotSymbolRoomPanel, viewDrafting2);
@@ -1283,12 +1281,12 @@ namespace TaldeNix
                 if (j < 3)
                 {
                     var annotSymbolRectangle = Helper.GetFamilySymbol(doc2, "GS_Расчетный участок", (nn + 1).ToString(), "");
-                    fiRoomLine = doc2.Create.NewFamilyInstance(pp / 304.8, annotSymbolRectangle, viewDrafting2);
+                    fiRoomLine = doc2.Create.NewFamilyInstance(pp / GSmartConsts.ft2mm, annotSymbolRectangle, viewDrafting2);
                 } else
                 {
                     XYZ qu3 = new XYZ(pp.X - (13 + j * 12) + 12, pp.Y + move_top_y + 2.5 + secondmove_y, 0);
                     var annotSymbolRectangle = Helper.GetFamilySymbol(doc2, "GS_Расчетный участок", "9+n", "");
-                    fiRoomLine = doc2.Create.NewFamilyInstance(qu3 / 304.8, annotSymbolRectangle, viewDrafting2);
+                    fiRoomLine = doc2.Create.NewFamilyInstance(qu3 / GSmartConsts.ft2mm, annotSymbolRectangle, viewDrafting2);
                 }
                 return (fiRoom,  fiRoomLine );
             }
