@@ -487,7 +487,7 @@ namespace TaldeNix
             }
             else
                 return -1;
-            return len > FSKParams.min_double ? (len * 0.3048) / nJilElectr : -1;
+            return len > FSKParams.min_double ? (len * GSmartConsts.ft2m) / nJilElectr : -1;
         }
 
         public static double Tok4LinNapr(double P_W, double ULin_V, int nFaz, double cosfi)

@@ -489,7 +489,7 @@ namespace TaldeNix
                             Helper.CSetGetParams.GetParamValue(x.prev2.Item2[0], FSKParams.LookupParams.gsTipCab, out string tipCab);
                             Helper.CSetGetParams.GetParamValue(x.prev2.Item2[0], FSKParams.LookupParams.gsSechCab, out string sechCab);
                             // Wire lengths come in feet; 0.3048 converts them to metres.
-                            double newval = PSHelper.CalcPadenNapr(x, tipCab, 0, sechCab, -1, len_m * 0.3048);
+                            double newval = PSHelper.CalcPadenNapr(x, tipCab, 0, sechCab, -1, len_m * GSmartConsts.ft2m);
                             foreach (FamilyInstance fi4 in x.prev2.Item2) {
                                 // The same loss value is written to every segment of the link so
                                 // each shows the drop for the whole run.
@@ -529,7 +529,7 @@ namespace TaldeNix
                         }
                     }
                     // Lengths are summed in feet and converted to metres with 0.3048.
-                    curr0lenprov.Add((compelem, len2 * 0.3048));
+                    curr0lenprov.Add((compelem, len2 * GSmartConsts.ft2m));
                 }
                 // Max throws on a line with no elements.
                 Lmax = curr0lenprov.Max(x => x.Item2);
@@ -999,7 +999,7 @@ namespace TaldeNix
                     Helper.CSetGetParams.GetParam(svodka, "Длина", out Helper.parr);
                     // Length in mm converted to feet by 304.8. Example: 10 lines give (8 + 300 + 3
                     // + 15) / 304.8 ≈ 1.07 ft.
-                    Helper.parr.Set(((8 + lensvodka + 3 + 15) / 304.8)); // +apparatura kontrolya i upravlenya
+                    Helper.parr.Set(((8 + lensvodka + 3 + 15) / GSmartConsts.ft2mm)); // +apparatura kontrolya i upravlenya
 
                     // Panel totals and the incoming device appear only on the first sheet; later
                     // sheets show just the panel name.
@@ -1039,7 +1039,7 @@ namespace TaldeNix
                     FamilyInstance npe = doc.Create.NewFamilyInstance(ParametersForDraw.basePointNPE, ParametersForDraw.fsNPE, viewSheet);
                     // Neutral and PE bar is 10 mm longer than the line width; its start and cap
                     // show on the first sheet and its end on the last.
-                    if (Helper.CSetGetParams.GetParam(npe, "Длина нейтрали", out Helper.parr)) Helper.parr.Set((10 + lensvodka) / 304.8);
+                    if (Helper.CSetGetParams.GetParam(npe, "Длина нейтрали", out Helper.parr)) Helper.parr.Set((10 + lensvodka) / GSmartConsts.ft2mm);
                     if (Helper.CSetGetParams.GetParam(npe, "Начало", out Helper.parr)) Helper.parr.Set(firtslist ? 1 : 0);
                     if (Helper.CSetGetParams.GetParam(npe, "Заглушка", out Helper.parr)) Helper.parr.Set(firtslist ? 1 : 0);
                     if (Helper.CSetGetParams.GetParam(npe, "Конец", out Helper.parr)) Helper.parr.Set(lastlist ? 1 : 0);
@@ -1180,10 +1180,10 @@ namespace TaldeNix
                         if (compdata.nFazQty == 3) {
                             // Three-phase labels start further left so "L1,L2,L3" fits;
                             // single-phase labels are offset to the line, defaulting to L1.
-                            b123 = new XYZ(0.02460629921259842519685039370079 * 1, ParametersForDraw.baseY_textL123 / 304.8, 0);
+                            b123 = new XYZ(0.02460629921259842519685039370079, ParametersForDraw.baseY_textL123 / GSmartConsts.ft2mm, 0);
                             bbb = "L1,L2,L3";
                         } else {
-                            b123 = new XYZ(0.0426509186351706, ParametersForDraw.baseY_textL123 / 304.8, 0);
+                            b123 = new XYZ(0.0426509186351706, ParametersForDraw.baseY_textL123 / GSmartConsts.ft2mm, 0);
                             if (compdata.nFazNomer == 1) bbb = "L1"; else if (compdata.nFazNomer == 2) bbb = "L2"; else if (compdata.nFazNomer == 3) bbb = "L3"; else bbb = "L1";
                         }
                         DrawTextOnShema(viewSheet, ParametersForDraw.basePointComps + pComp + b123, bbb, 2.5);

@@ -91,12 +91,12 @@ namespace TaldeNix
 
                 // Revit internal units are feet; multiplying by 304.8 gives millimetres, so the
                 // 340 threshold is in mm.
-                double panelW300 = panelW * 304.8;
+                double panelW300 = panelW * GSmartConsts.ft2mm;
                 if(panelW300 < 340) //в однорядном
                 {
-                    double panelH300 = panelH * 304.8;
-                    double zuW300 = zuW * 304.8;
-                    double zuH300 = zuH * 304.8;
+                    double panelH300 = panelH * GSmartConsts.ft2mm;
+                    double zuW300 = zuW * GSmartConsts.ft2mm;
+                    double zuH300 = zuH * GSmartConsts.ft2mm;
 
                     // Narrow single-row boards derive their capacity from size. Example: 300 mm
                     // width over a 17.25 mm module is 17.39, rounded to 17, minus 2 gives 15
