@@ -414,7 +414,7 @@ namespace TaldeNix
 
                     }
                     Helper.CSetGetParams.GetParamValue(proc.provFamInst, FSKParams.FamilyParams.famRazmerDlina, out double len,true);
-                    string typeName = (proc.provFamInst.Symbol as FamilySymbol).FamilyName;  
+                    string typeName = proc.provFamInst.Symbol.FamilyName;  
                     var isVert = typeName.Contains("Вертик");// нашел семейство "провод_Вертикальный_фрагмент" 
                     var trans = proc.provFamInst.GetTransform();
                     var bas1 = trans.Origin;
@@ -503,8 +503,7 @@ namespace TaldeNix
 
         public static double R_active(double L_m, double ro, double S, int nCabLinQty)
         {
-            double ret = L_m * ro / S / nCabLinQty;
-            return ret;
+            return L_m * ro / S / nCabLinQty;
         }
 
         public static double UdelnayaRaschNagruzka4Rooms(int roomQty, int tipPlity = 2)//Удельная расчетная нагрузка на одну квартиру
@@ -559,16 +558,14 @@ namespace TaldeNix
         {
             double nDelenie = stoyak.nFazQty == 1 ? 2 : Math.Sqrt(3);
             int nFledit = 1;
-            double k1 = nDelenie * stoyak.TokRasch * stoyak.cosFi * stoyak.Lmax2Floor_m / nFledit / stoyak.kolichKabLinij * ro / S;
-            return k1;
+            return nDelenie * stoyak.TokRasch * stoyak.cosFi * stoyak.Lmax2Floor_m / nFledit / stoyak.kolichKabLinij * ro / S;
         }
         /// <returns> в Вольтах</returns>
         public static double PadenieNapr(int nFaz, double ro, double S, double TokRasch, double lenn_m, double cosfi, int kolichKabLin)
         {
             double nDelenie = nFaz == 1 ? 2 : Math.Sqrt(3);
             int nFledit = 1;
-            double k1 = nDelenie * TokRasch * cosfi * lenn_m / nFledit / kolichKabLin * ro / S;
-            return k1;
+            return nDelenie * TokRasch * cosfi * lenn_m / nFledit / kolichKabLin * ro / S;
         }
         public static (int, int, double, string, int, string) CalcSech(FormData.RP.PSStoyak stojak, int nCurRowInTable)// Подбор сечения для магистрали
         {
@@ -698,8 +695,7 @@ namespace TaldeNix
                 string ss1 = ind > -1 ? x[7].Remove(ind) : "";// Номинальный ток отключения
                 ind = x[6].IndexOf("мA"); if (ind == -1) ind = x[6].IndexOf("мА");
                 string ss2 = ind > -1 ? x[6].Remove(ind - 1) : "";// Отключаемый дифференциальный ток
-                string sss = x[8];
-                return (Helper.My_St2Int(nomin), Helper.My_St2D(ss1), x[0], sss, x[9], Helper.My_St2D(ss2), ss2);
+                return (Helper.My_St2Int(nomin), Helper.My_St2D(ss1), x[0], x[8], x[9], Helper.My_St2D(ss2), ss2);
             }).ToList();
 
             List<(int, double, string, string, string, double, string)> riList = ri.OrderBy(x => x.Item1).ToList();
@@ -724,8 +720,7 @@ namespace TaldeNix
         {
             double ro = CuAl == 0 ? 0.017 : 0.028;
             double corrFactor = nFaz == 1 ? 2 : Math.Sqrt(3);
-            double res = P_kW * 1000 / Uvolt * ro * LenM / Smm2;
-            return res;
+            return P_kW * 1000 / Uvolt * ro * LenM / Smm2;
         }
     }
 }

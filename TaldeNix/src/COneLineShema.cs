@@ -180,8 +180,7 @@ namespace TaldeNix
                             List<COneLineShema.CalcOLShema.cur2next> listcur2next = CalcOLShema.CursNexts(doc, basePanel.basePanelRevitId);
                             List<(MyELSE, MyELSE, List<FamilyInstance>, int)> tmp = PSHelper.GetWiresPaths2(basePanel.baseME, comp.compElements, listcur2next);
                             foreach ((MyELSE curr_me, MyELSE compMe, List<FamilyInstance> path, int polesQty) in tmp) {
-                                List<FamilyInstance> fis = path;
-                                foreach (FamilyInstance fi in fis) {
+                                foreach (FamilyInstance fi in path) {
                                     if (!allProvs2Del.Contains(fi.Id)) {
                                         allProvs2Del.Add(fi.Id);
                                         // Ids at both ends of each deleted wire are gathered so
@@ -397,8 +396,7 @@ namespace TaldeNix
                 // current is zero.
                 double mm3 = (mm1 - mm2) / (basepanel.L1tok + basepanel.L2tok + basepanel.L3tok) * 3 * 100;
 
-                (string, bool) vv = (str_comp2hight_zu, haveLenZero);
-                return vv;
+                return (str_comp2hight_zu, haveLenZero);
             }
 
             /// <summary>
@@ -432,8 +430,7 @@ namespace TaldeNix
                 double f = 0.017 * comp.lenUchast / 1 / sechkab;
 
                 // Example: single-phase, 10 A, 0.136 Ohm, cos 1 gives 2 * 10 * 0.136 = 2.72 V.
-                double padenNapr = fazQty * comp.raschTok * f * comp.cosFi;
-                return padenNapr;
+                return fazQty * comp.raschTok * f * comp.cosFi;
             }
 
             public static void SetPadenNaprForProvs(Document doc, List<MyELSE> basePanels) {
@@ -504,12 +501,10 @@ namespace TaldeNix
             public static bool isRozetPlita(string cl_nagr) {
                 // "озетка" without the first letter matches the word in either case of its
                 // capital.
-                bool r = cl_nagr.Contains("озетка") && cl_nagr.Contains("для электроплиты");
-                return r;
+                return cl_nagr.Contains("озетка") && cl_nagr.Contains("для электроплиты");
             }
             public static bool isRozetNotPlita(string cl_nagr) {
-                bool r = cl_nagr.Contains("озетка") && cl_nagr.Contains("для электроплиты") == false;
-                return r;
+                return cl_nagr.Contains("озетка") && cl_nagr.Contains("для электроплиты") == false;
             }
 
             //расчет расчета длины
@@ -670,8 +665,7 @@ namespace TaldeNix
                     empty.RemoveAt(0);
                     allresults.Add(items);
                     //диквест все провода с этим курентом
-                    List<cur2next> tmp2 = adw(used2, items, provs);
-                    empty.AddRange(tmp2);
+                    empty.AddRange(adw(used2, items, provs));
                 }
                 return allresults;
             }

@@ -426,8 +426,7 @@ namespace TaldeNix
             {
                 // Each grid row is saved as a pair of its first two cells; an empty cell value
                 // would throw here.
-                var o = new List<string> { r.Cells[0].Value.ToString(), r.Cells[1].Value.ToString() };
-                p.Add(o);
+                p.Add(new List<string> { r.Cells[0].Value.ToString(), r.Cells[1].Value.ToString() });
             }
 
             // The pairs are written into the schedule keyed by GS_BaseID.

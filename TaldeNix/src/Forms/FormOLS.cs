@@ -205,9 +205,6 @@ namespace TaldeNix.Forms
             var rw = dataGridView1.Rows[e.RowIndex];
 
 
-            var basepanels2 = COneLineShema.basePanels;
-
-
             if (columnName == "tipprov" || columnName == "sechprov")
             {
                 string newTip = "";
@@ -288,8 +285,7 @@ namespace TaldeNix.Forms
                         var ss2 = new List<string>();
                         foreach (DataRow row in KeySpecif.dataTable0.Rows)
                         {
-                            var s = row.Field<string>("Tip");
-                            ss2.Add(s);
+                            ss2.Add(row.Field<string>("Tip"));
                         }
 
                         ccc2.DataSource = ss2;
@@ -308,8 +304,7 @@ namespace TaldeNix.Forms
                             var ss2 = new List<string>();
                             foreach (DataRow row in dt.Rows)
                             {
-                                var s = row.Field<string>("Tip");
-                                ss2.Add(s);
+                                ss2.Add(row.Field<string>("Tip"));
                             }
 
                             int qtyfaz = Helper.GetGridValues.GetIntFromGrid(
@@ -317,7 +312,7 @@ dataGridView1,
 "fazqty",
 rowIndex,
 "0"
-); ;
+);
 
                             // A single-phase line only offers sizes containing "3х", and a
                             // three-phase line only sizes containing "5х". Any other phase count
@@ -439,8 +434,6 @@ rowIndex,
                             }
                         }
                     }
-
-                    var allElementsIds = allelements.Select(x => x.Id).ToList();
 
                     foreach (var item in allelements)
                         if (Helper.CSetGetParams.GetParam(item, FSKParams.LookupParams.fskLineName, out Helper.parr))
