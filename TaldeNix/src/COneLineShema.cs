@@ -659,13 +659,13 @@ namespace TaldeNix
                 List<int> used2 = new List<int> { baseElemId };
                 List<cur2next> allresults = new List<cur2next>();
                 cur2next resbase = new cur2next() { prev = null, idcur = baseElemId, aa = new List<nextProvs>() };
-                var empty = new List<cur2next>() { resbase };
-                while (empty.Count > 0) {
-                    cur2next items = empty[0];
-                    empty.RemoveAt(0);
+                var queue = new List<cur2next>() { resbase };
+                while (queue.Count > 0) {
+                    cur2next items = queue[0];
+                    queue.RemoveAt(0);
                     allresults.Add(items);
                     //диквест все провода с этим курентом
-                    empty.AddRange(adw(used2, items, provs));
+                    queue.AddRange(ExpandNode(used2, items, provs));
                 }
                 return allresults;
             }
@@ -786,7 +786,7 @@ namespace TaldeNix
             /// Expands one node: finds wires leaving it in either direction to unvisited elements
             /// and records them by next-element id.
             /// </summary>
-            internal static List<cur2next> adw(List<int> used2, cur2next curr, List<(FamilyInstance, int, int, int)> provsWithBEIds) {
+            internal static List<cur2next> ExpandNode(List<int> used2, cur2next curr, List<(FamilyInstance, int, int, int)> provsWithBEIds) {
                 List<cur2next> res = new List<cur2next>();
                 List<(FamilyInstance, int, int, int)> tmp1 = provsWithBEIds.FindAll(x => (x.Item2 == curr.idcur && !used2.Contains(x.Item3)) );
                 List<(FamilyInstance, int, int, int)> istmp1 = new List<(FamilyInstance, int, int, int)>();
@@ -963,7 +963,7 @@ namespace TaldeNix
 
             void DrawCompsSvodNPE(Document doc, BasePanel data4OneShema, ViewSheet viewSheet, int startComp) {
 
-                bool firtslist = startComp == 0;
+                bool firstlist = startComp == 0;
 
                 int countofcomps = data4OneShema.comps.Count - startComp;
 
@@ -997,7 +997,7 @@ namespace TaldeNix
 
                     // Panel totals and the incoming device appear only on the first sheet; later
                     // sheets show just the panel name.
-                    if (firtslist) {
+                    if (firstlist) {
                         Helper.CSetGetParams.SetParam(svodka, "Имя панели", data4OneShema.basePanelOboznID);
                         Helper.CSetGetParams.SetParam(svodka, "Pp", Helper.RR2(data4OneShema.raschMoschTotal));
                         Helper.CSetGetParams.SetParam(svodka, "Py", Helper.RR2(data4OneShema.ustMoschnTotal));
@@ -1034,8 +1034,8 @@ namespace TaldeNix
                     // Neutral and PE bar is 10 mm longer than the line width; its start and cap
                     // show on the first sheet and its end on the last.
                     if (Helper.CSetGetParams.GetParam(npe, "Длина нейтрали", out Helper.parr)) Helper.parr.Set((10 + lensvodka) / GSmartConsts.ft2mm);
-                    if (Helper.CSetGetParams.GetParam(npe, "Начало", out Helper.parr)) Helper.parr.Set(firtslist ? 1 : 0);
-                    if (Helper.CSetGetParams.GetParam(npe, "Заглушка", out Helper.parr)) Helper.parr.Set(firtslist ? 1 : 0);
+                    if (Helper.CSetGetParams.GetParam(npe, "Начало", out Helper.parr)) Helper.parr.Set(firstlist ? 1 : 0);
+                    if (Helper.CSetGetParams.GetParam(npe, "Заглушка", out Helper.parr)) Helper.parr.Set(firstlist ? 1 : 0);
                     if (Helper.CSetGetParams.GetParam(npe, "Конец", out Helper.parr)) Helper.parr.Set(lastlist ? 1 : 0);
                     tr.Commit();
                 }
@@ -1168,19 +1168,19 @@ namespace TaldeNix
                         if (Helper.CSetGetParams.GetParam(fiMy, "Назначение линии", out Helper.parr)) Helper.parr.Set("Резерв");
                     }
 
-                    string bbb = "";
+                    string phaseText = "";
                     XYZ b123 = null;
                     if (compdata != null) {
                         if (compdata.nFazQty == 3) {
                             // Three-phase labels start further left so "L1,L2,L3" fits;
                             // single-phase labels are offset to the line, defaulting to L1.
                             b123 = new XYZ(0.02460629921259842519685039370079, ParametersForDraw.baseY_textL123 / GSmartConsts.ft2mm, 0);
-                            bbb = "L1,L2,L3";
+                            phaseText = "L1,L2,L3";
                         } else {
                             b123 = new XYZ(0.0426509186351706, ParametersForDraw.baseY_textL123 / GSmartConsts.ft2mm, 0);
-                            if (compdata.nFazNomer == 1) bbb = "L1"; else if (compdata.nFazNomer == 2) bbb = "L2"; else if (compdata.nFazNomer == 3) bbb = "L3"; else bbb = "L1";
+                            if (compdata.nFazNomer == 1) phaseText = "L1"; else if (compdata.nFazNomer == 2) phaseText = "L2"; else if (compdata.nFazNomer == 3) phaseText = "L3"; else phaseText = "L1";
                         }
-                        DrawTextOnShema(viewSheet, ParametersForDraw.basePointComps + pComp + b123, bbb, 2.5);
+                        DrawTextOnShema(viewSheet, ParametersForDraw.basePointComps + pComp + b123, phaseText, 2.5);
                     }
                     tr.Commit();
 
