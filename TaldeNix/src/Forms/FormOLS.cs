@@ -42,11 +42,11 @@ namespace TaldeNix.Forms
             if (e.RowIndex == -1) return;
             if (e.ColumnIndex == 0)
             {
-                var ddd5 = dataGridView1[0, e.RowIndex].Value as Bitmap;
+                var checkImage = dataGridView1[0, e.RowIndex].Value as Bitmap;
 
                 // Only cells whose image is at most 13 px wide toggle; rows with a wider image
                 // ignore the click.
-                if (ddd5.Width > 13) return;
+                if (checkImage.Width > 13) return;
 
 
                 // Hidden column 1 holds the "0"/"1" state and column 0 shows its image; both must
@@ -161,14 +161,14 @@ namespace TaldeNix.Forms
             else if (columnName == "markir")
             {
                 // Marking is editable only on rows whose "panel" cell is empty.
-                var cclled = Helper.GetGridValues.GetStringFromGrid_nR_sC(dataGridView1, rowIndex, "panel", "");
-                col.ReadOnly = (cclled != "") ? true : false;
+                var cellValue = Helper.GetGridValues.GetStringFromGrid_nR_sC(dataGridView1, rowIndex, "panel", "");
+                col.ReadOnly = cellValue != "";
             }
             else if (columnName == "reserv")
             {
                 // Reserve is editable only on rows that have an "id1" value.
-                var cclled = Helper.GetGridValues.GetStringFromGrid_nR_sC(dataGridView1, rowIndex, "id1", "");
-                col.ReadOnly = (cclled == "") ? true : false;
+                var cellValue = Helper.GetGridValues.GetStringFromGrid_nR_sC(dataGridView1, rowIndex, "id1", "");
+                col.ReadOnly = cellValue == "";
             }
 
 
@@ -264,8 +264,8 @@ namespace TaldeNix.Forms
                 comp.allProvSegmentsInComp2 = allProv1;
 
 
-                var ccc1 = rw.Cells["tipprov"] as DataGridViewComboBoxCell;
-                var ccc2 = rw.Cells["sechprov"] as DataGridViewComboBoxCell;
+                var tipCell = rw.Cells["tipprov"] as DataGridViewComboBoxCell;
+                var sechCell = rw.Cells["sechprov"] as DataGridViewComboBoxCell;
 
 
                 if (columnName == "tipprov")
@@ -275,7 +275,7 @@ namespace TaldeNix.Forms
                     // instead of running the "sechprov" branch and a second transaction before
                     // this one starts.
                     canreact = false;
-                    newTip = ccc1.Value.ToString();
+                    newTip = tipCell.Value.ToString();
 
                     // "не задано" clears the circuit's type and size to "", so the loop below
                     // writes empty strings to every segment. The size list falls back to
@@ -288,8 +288,8 @@ namespace TaldeNix.Forms
                             ss2.Add(row.Field<string>("Tip"));
                         }
 
-                        ccc2.DataSource = ss2;
-                        ccc2.Value = ss2[0];
+                        sechCell.DataSource = ss2;
+                        sechCell.Value = ss2[0];
 
                         comp.provtip = "";
                         comp.provsech = "";
@@ -322,11 +322,11 @@ rowIndex,
                             else if (qtyfaz == 3)
                                 ss2 = ss2.Where(x => x.Contains("5х")).ToList();
 
-                            ccc2.DataSource = ss2;
-                            ccc2.Value = ss2.FirstOrDefault();
+                            sechCell.DataSource = ss2;
+                            sechCell.Value = ss2.FirstOrDefault();
 
                             comp.provtip = newTip;
-                            comp.provsech = ccc2.Value?.ToString() ?? "";
+                            comp.provsech = sechCell.Value?.ToString() ?? "";
                         }
                     }
 
@@ -348,7 +348,7 @@ rowIndex,
                 else if (columnName == "sechprov")
                 {
                     // Unlike a type change, a size change writes only gsSechCab on the segments.
-                    comp.provsech = ccc2.Value.ToString();
+                    comp.provsech = sechCell.Value.ToString();
                     using (Transaction tr = new Transaction(RevitModel.doc, Guid.NewGuid().GetHashCode().ToString()))
                     {
                         tr.Start();
@@ -409,12 +409,12 @@ rowIndex,
                 using (Transaction tr = new Transaction(RevitModel.doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
                     tr.Start();
-                    var reserv = Helper.GetGridValues.GetStringFromGridRow_sC(rw, "markir");
+                    var markirovka = Helper.GetGridValues.GetStringFromGridRow_sC(rw, "markir");
                     foreach (var compElement in comp.compElements)
                         if (Helper.CSetGetParams.GetParam(compElement.ModelFamInst, FSKParams.LookupParams.fskLineName, out Helper.parr))
-                            Helper.parr.Set(reserv);
+                            Helper.parr.Set(markirovka);
 
-                    comp.markirovka = reserv;
+                    comp.markirovka = markirovka;
 
 
                     List<FamilyInstance> allelements = new List<FamilyInstance>();
@@ -437,7 +437,7 @@ rowIndex,
 
                     foreach (var item in allelements)
                         if (Helper.CSetGetParams.GetParam(item, FSKParams.LookupParams.fskLineName, out Helper.parr))
-                            Helper.parr.Set(reserv);
+                            Helper.parr.Set(markirovka);
 
                     tr.Commit();
                 }
