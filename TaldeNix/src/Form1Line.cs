@@ -20,7 +20,7 @@ namespace TaldeNix
         public static void Raschet(DataGridView dataGridView1)
         {
             string cheNeSwitched = "";
-            bool res1ph = false;
+            bool haveLenZero = false;
             foreach (COneLineShema.BasePanel tp in COneLineShema.basePanels)
             {
                 var temp = COneLineShema.CalcOLShema.CalcAllAndPut2Form(tp, dataGridView1);
@@ -29,7 +29,7 @@ namespace TaldeNix
 
                 // Once any panel reports this case, the flag stays true so the message is shown
                 // only once at the end.
-                if (!res1ph) res1ph = temp.Item2;
+                if (!haveLenZero) haveLenZero = temp.Item2;
 
                 // Voltage drop is set only for this panel's own base element, once per panel,
                 // after its circuits are calculated.
@@ -43,7 +43,7 @@ namespace TaldeNix
             if (cheNeSwitched != "") 
                 MessageBox.Show("Не удалось подобрать защитное устройство для следующих цепей:" + cheNeSwitched);
 
-            if (res1ph) MessageBox.Show("Расчет момента нагрузки и падения напряжения произведен только для построенных трасс");
+            if (haveLenZero) MessageBox.Show("Расчет момента нагрузки и падения напряжения произведен только для построенных трасс");
 
 
         }
