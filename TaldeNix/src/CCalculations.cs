@@ -372,8 +372,8 @@ namespace TaldeNix
             if (!st.provodSechInForm.Contains("+") && st.nJilnost == 2)
             {
                 st.udVes = "0";
-                var lll4 = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == st.provodSechInForm);
-                if (lll4 != null) st.udVes = lll4[5];
+                var cableRow = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == st.provodSechInForm);
+                if (cableRow != null) st.udVes = cableRow[5];
 
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
@@ -391,18 +391,18 @@ namespace TaldeNix
             {
                 var res = PSHelper.ConvertSechWithPE(st.provodSechInForm);
                 st.udVes = "0";
-                var lll4 = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == res.Item1);
-                if (lll4 != null) st.udVes = lll4[5];
+                var cableRow = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == res.Item1);
+                if (cableRow != null) st.udVes = cableRow[5];
                 st.udVesPE = "0";
-                lll4 = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == "1х" + res.Item2);
-                if (lll4 != null) st.udVesPE = lll4[5];
+                cableRow = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == "1х" + res.Item2);
+                if (cableRow != null) st.udVesPE = cableRow[5];
 
                 var allProvs = ModelProvod.GetAllProvodaInModelIds(RevitModel.doc);
                 var pr = ModelProvod.GetProvsWithBegEndIds2(doc, allModelProvs, st.myELSEs[0].ModelId_int, st.rpMyELSE.ModelId_int, st.lineName);
                 if (pr.Count == 0)
                     return;
                 st.provoda = pr.Select(x => new ModelProvod(x, st.rpMyELSE.ModelId_int, st.myELSEs[0].ModelId_int)).ToList();
-                var lxlx = new List<(XYZ, XYZ)>();
+                var knownEnds = new List<(XYZ, XYZ)>();
 
                 int col = 0;
                 foreach (var proc in st.provoda)
@@ -420,12 +420,12 @@ namespace TaldeNix
                     var bas1 = trans.Origin;
                     var bas2 = isVert? trans.BasisZ: trans.BasisX;
                     var bas2a = bas1 + bas2 * len;
-                    if (lxlx.Contains((bas1, bas2a), new ComparePP()))
+                    if (knownEnds.Contains((bas1, bas2a), new ComparePP()))
                     {
                         proc.p1 = bas1;
                         proc.p2 = bas2a;
                     }
-                    else if (lxlx.Contains((bas2a, bas1), new ComparePP()))
+                    else if (knownEnds.Contains((bas2a, bas1), new ComparePP()))
                     {
                         proc.p1 = bas2a;
                         proc.p2 = bas1;
@@ -434,7 +434,7 @@ namespace TaldeNix
                     {
                         proc.p1=bas1;
                         proc.p2=bas2a;
-                        lxlx.Add((bas1, bas2a));
+                        knownEnds.Add((bas1, bas2a));
                     }
                 }
                 st.provGroups = st.provoda.GroupBy(x => (x.p1, x.p2), (key, mprovs) => (key, mprovs.Select(y => y.provFamInst.Id).ToList()), new ComparePP()).ToList();
@@ -575,9 +575,9 @@ namespace TaldeNix
             int nJilnost = stojak.nJilnost;
             string PE = stojak.PE;
             string ssJilnost = nJilnost.ToString();
-            int iii = GetMaterialOfMarkaProv(ssMark);
+            int material = GetMaterialOfMarkaProv(ssMark);
             List<(double, double)> spr;
-            if (iii != 1)
+            if (material != 1)
             {
                 switch (nJilnost)
                 {
@@ -622,7 +622,7 @@ namespace TaldeNix
                 {
                     sss = nJilnost == 1 || nJilnost == 3 ? "2(1" + sechStr + ")+1х" + PE : "3" + sechStr;
                 }
-                return (iii, nJilnost, sech, sss, nn, sechStr);
+                return (material, nJilnost, sech, sss, nn, sechStr);
             }
             else
             {
@@ -641,7 +641,7 @@ namespace TaldeNix
                     sss = nJilnost == 1 || nJilnost == 3 ? "2(1" + sechStr + ")+1х" + PE : "3" + sechStr;
                 }
 
-                return (iii, nJilnost, sech, sss, nn, sechStr);
+                return (material, nJilnost, sech, sss, nn, sechStr);
             }
         }
         private static int GetMaterialOfMarkaProv(string markaProv)
