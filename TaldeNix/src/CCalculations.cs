@@ -372,8 +372,8 @@ namespace TaldeNix
             if (!st.provodSechInForm.Contains("+") && st.nJilnost == 2)
             {
                 st.udVes = "0";
-                var lll4 = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == st.provodSechInForm);
-                if (lll4 != null) st.udVes = lll4[5];
+                var cableRow = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == st.provodSechInForm);
+                if (cableRow != null) st.udVes = cableRow[5];
 
                 using (Transaction t = new Transaction(doc, Guid.NewGuid().GetHashCode().ToString()))
                 {
@@ -391,18 +391,18 @@ namespace TaldeNix
             {
                 var res = PSHelper.ConvertSechWithPE(st.provodSechInForm);
                 st.udVes = "0";
-                var lll4 = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == res.Item1);
-                if (lll4 != null) st.udVes = lll4[5];
+                var cableRow = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == res.Item1);
+                if (cableRow != null) st.udVes = cableRow[5];
                 st.udVesPE = "0";
-                lll4 = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == "1х" + res.Item2);
-                if (lll4 != null) st.udVesPE = lll4[5];
+                cableRow = CListTraces.cableData.Find(x => x[2] == st.markProv && x[3] == "1х" + res.Item2);
+                if (cableRow != null) st.udVesPE = cableRow[5];
 
                 var allProvs = ModelProvod.GetAllProvodaInModelIds(RevitModel.doc);
                 var pr = ModelProvod.GetProvsWithBegEndIds2(doc, allModelProvs, st.myELSEs[0].ModelId_int, st.rpMyELSE.ModelId_int, st.lineName);
                 if (pr.Count == 0)
                     return;
                 st.provoda = pr.Select(x => new ModelProvod(x, st.rpMyELSE.ModelId_int, st.myELSEs[0].ModelId_int)).ToList();
-                var lxlx = new List<(XYZ, XYZ)>();
+                var knownEnds = new List<(XYZ, XYZ)>();
 
                 int col = 0;
                 foreach (var proc in st.provoda)
@@ -414,18 +414,18 @@ namespace TaldeNix
 
                     }
                     Helper.CSetGetParams.GetParamValue(proc.provFamInst, FSKParams.FamilyParams.famRazmerDlina, out double len,true);
-                    string typeName = (proc.provFamInst.Symbol as FamilySymbol).FamilyName;  
+                    string typeName = proc.provFamInst.Symbol.FamilyName;  
                     var isVert = typeName.Contains("Вертик");// нашел семейство "провод_Вертикальный_фрагмент" 
                     var trans = proc.provFamInst.GetTransform();
                     var bas1 = trans.Origin;
                     var bas2 = isVert? trans.BasisZ: trans.BasisX;
                     var bas2a = bas1 + bas2 * len;
-                    if (lxlx.Contains((bas1, bas2a), new ComparePP()))
+                    if (knownEnds.Contains((bas1, bas2a), new ComparePP()))
                     {
                         proc.p1 = bas1;
                         proc.p2 = bas2a;
                     }
-                    else if (lxlx.Contains((bas2a, bas1), new ComparePP()))
+                    else if (knownEnds.Contains((bas2a, bas1), new ComparePP()))
                     {
                         proc.p1 = bas2a;
                         proc.p2 = bas1;
@@ -434,7 +434,7 @@ namespace TaldeNix
                     {
                         proc.p1=bas1;
                         proc.p2=bas2a;
-                        lxlx.Add((bas1, bas2a));
+                        knownEnds.Add((bas1, bas2a));
                     }
                 }
                 st.provGroups = st.provoda.GroupBy(x => (x.p1, x.p2), (key, mprovs) => (key, mprovs.Select(y => y.provFamInst.Id).ToList()), new ComparePP()).ToList();
@@ -487,7 +487,7 @@ namespace TaldeNix
             }
             else
                 return -1;
-            return len > FSKParams.min_double ? (len * 0.3048) / nJilElectr : -1;
+            return len > FSKParams.min_double ? (len * GSmartConsts.ft2m) / nJilElectr : -1;
         }
 
         public static double Tok4LinNapr(double P_W, double ULin_V, int nFaz, double cosfi)
@@ -503,8 +503,7 @@ namespace TaldeNix
 
         public static double R_active(double L_m, double ro, double S, int nCabLinQty)
         {
-            double ret = L_m * ro / S / nCabLinQty;
-            return ret;
+            return L_m * ro / S / nCabLinQty;
         }
 
         public static double UdelnayaRaschNagruzka4Rooms(int roomQty, int tipPlity = 2)//Удельная расчетная нагрузка на одну квартиру
@@ -559,16 +558,14 @@ namespace TaldeNix
         {
             double nDelenie = stoyak.nFazQty == 1 ? 2 : Math.Sqrt(3);
             int nFledit = 1;
-            double k1 = nDelenie * stoyak.TokRasch * stoyak.cosFi * stoyak.Lmax2Floor_m / nFledit / stoyak.kolichKabLinij * ro / S;
-            return k1;
+            return nDelenie * stoyak.TokRasch * stoyak.cosFi * stoyak.Lmax2Floor_m / nFledit / stoyak.kolichKabLinij * ro / S;
         }
         /// <returns> в Вольтах</returns>
         public static double PadenieNapr(int nFaz, double ro, double S, double TokRasch, double lenn_m, double cosfi, int kolichKabLin)
         {
             double nDelenie = nFaz == 1 ? 2 : Math.Sqrt(3);
             int nFledit = 1;
-            double k1 = nDelenie * TokRasch * cosfi * lenn_m / nFledit / kolichKabLin * ro / S;
-            return k1;
+            return nDelenie * TokRasch * cosfi * lenn_m / nFledit / kolichKabLin * ro / S;
         }
         public static (int, int, double, string, int, string) CalcSech(FormData.RP.PSStoyak stojak, int nCurRowInTable)// Подбор сечения для магистрали
         {
@@ -578,9 +575,9 @@ namespace TaldeNix
             int nJilnost = stojak.nJilnost;
             string PE = stojak.PE;
             string ssJilnost = nJilnost.ToString();
-            int iii = GetMaterialOfMarkaProv(ssMark);
+            int material = GetMaterialOfMarkaProv(ssMark);
             List<(double, double)> spr;
-            if (iii != 1)
+            if (material != 1)
             {
                 switch (nJilnost)
                 {
@@ -625,7 +622,7 @@ namespace TaldeNix
                 {
                     sss = nJilnost == 1 || nJilnost == 3 ? "2(1" + sechStr + ")+1х" + PE : "3" + sechStr;
                 }
-                return (iii, nJilnost, sech, sss, nn, sechStr);
+                return (material, nJilnost, sech, sss, nn, sechStr);
             }
             else
             {
@@ -644,7 +641,7 @@ namespace TaldeNix
                     sss = nJilnost == 1 || nJilnost == 3 ? "2(1" + sechStr + ")+1х" + PE : "3" + sechStr;
                 }
 
-                return (iii, nJilnost, sech, sss, nn, sechStr);
+                return (material, nJilnost, sech, sss, nn, sechStr);
             }
         }
         private static int GetMaterialOfMarkaProv(string markaProv)
@@ -698,8 +695,7 @@ namespace TaldeNix
                 string ss1 = ind > -1 ? x[7].Remove(ind) : "";// Номинальный ток отключения
                 ind = x[6].IndexOf("мA"); if (ind == -1) ind = x[6].IndexOf("мА");
                 string ss2 = ind > -1 ? x[6].Remove(ind - 1) : "";// Отключаемый дифференциальный ток
-                string sss = x[8];
-                return (Helper.My_St2Int(nomin), Helper.My_St2D(ss1), x[0], sss, x[9], Helper.My_St2D(ss2), ss2);
+                return (Helper.My_St2Int(nomin), Helper.My_St2D(ss1), x[0], x[8], x[9], Helper.My_St2D(ss2), ss2);
             }).ToList();
 
             List<(int, double, string, string, string, double, string)> riList = ri.OrderBy(x => x.Item1).ToList();
@@ -724,8 +720,7 @@ namespace TaldeNix
         {
             double ro = CuAl == 0 ? 0.017 : 0.028;
             double corrFactor = nFaz == 1 ? 2 : Math.Sqrt(3);
-            double res = P_kW * 1000 / Uvolt * ro * LenM / Smm2;
-            return res;
+            return P_kW * 1000 / Uvolt * ro * LenM / Smm2;
         }
     }
 }

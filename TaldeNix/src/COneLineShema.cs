@@ -180,8 +180,7 @@ namespace TaldeNix
                             List<COneLineShema.CalcOLShema.cur2next> listcur2next = CalcOLShema.CursNexts(doc, basePanel.basePanelRevitId);
                             List<(MyELSE, MyELSE, List<FamilyInstance>, int)> tmp = PSHelper.GetWiresPaths2(basePanel.baseME, comp.compElements, listcur2next);
                             foreach ((MyELSE curr_me, MyELSE compMe, List<FamilyInstance> path, int polesQty) in tmp) {
-                                List<FamilyInstance> fis = path;
-                                foreach (FamilyInstance fi in fis) {
+                                foreach (FamilyInstance fi in path) {
                                     if (!allProvs2Del.Contains(fi.Id)) {
                                         allProvs2Del.Add(fi.Id);
                                         // Ids at both ends of each deleted wire are gathered so
@@ -397,8 +396,7 @@ namespace TaldeNix
                 // current is zero.
                 double mm3 = (mm1 - mm2) / (basepanel.L1tok + basepanel.L2tok + basepanel.L3tok) * 3 * 100;
 
-                (string, bool) vv = (str_comp2hight_zu, haveLenZero);
-                return vv;
+                return (str_comp2hight_zu, haveLenZero);
             }
 
             /// <summary>
@@ -432,8 +430,7 @@ namespace TaldeNix
                 double f = 0.017 * comp.lenUchast / 1 / sechkab;
 
                 // Example: single-phase, 10 A, 0.136 Ohm, cos 1 gives 2 * 10 * 0.136 = 2.72 V.
-                double padenNapr = fazQty * comp.raschTok * f * comp.cosFi;
-                return padenNapr;
+                return fazQty * comp.raschTok * f * comp.cosFi;
             }
 
             public static void SetPadenNaprForProvs(Document doc, List<MyELSE> basePanels) {
@@ -489,7 +486,7 @@ namespace TaldeNix
                             Helper.CSetGetParams.GetParamValue(x.prev2.Item2[0], FSKParams.LookupParams.gsTipCab, out string tipCab);
                             Helper.CSetGetParams.GetParamValue(x.prev2.Item2[0], FSKParams.LookupParams.gsSechCab, out string sechCab);
                             // Wire lengths come in feet; 0.3048 converts them to metres.
-                            double newval = PSHelper.CalcPadenNapr(x, tipCab, 0, sechCab, -1, len_m * 0.3048);
+                            double newval = PSHelper.CalcPadenNapr(x, tipCab, 0, sechCab, -1, len_m * GSmartConsts.ft2m);
                             foreach (FamilyInstance fi4 in x.prev2.Item2) {
                                 // The same loss value is written to every segment of the link so
                                 // each shows the drop for the whole run.
@@ -504,12 +501,10 @@ namespace TaldeNix
             public static bool isRozetPlita(string cl_nagr) {
                 // "озетка" without the first letter matches the word in either case of its
                 // capital.
-                bool r = cl_nagr.Contains("озетка") && cl_nagr.Contains("для электроплиты");
-                return r;
+                return cl_nagr.Contains("озетка") && cl_nagr.Contains("для электроплиты");
             }
             public static bool isRozetNotPlita(string cl_nagr) {
-                bool r = cl_nagr.Contains("озетка") && cl_nagr.Contains("для электроплиты") == false;
-                return r;
+                return cl_nagr.Contains("озетка") && cl_nagr.Contains("для электроплиты") == false;
             }
 
             //расчет расчета длины
@@ -529,7 +524,7 @@ namespace TaldeNix
                         }
                     }
                     // Lengths are summed in feet and converted to metres with 0.3048.
-                    curr0lenprov.Add((compelem, len2 * 0.3048));
+                    curr0lenprov.Add((compelem, len2 * GSmartConsts.ft2m));
                 }
                 // Max throws on a line with no elements.
                 Lmax = curr0lenprov.Max(x => x.Item2);
@@ -664,14 +659,13 @@ namespace TaldeNix
                 List<int> used2 = new List<int> { baseElemId };
                 List<cur2next> allresults = new List<cur2next>();
                 cur2next resbase = new cur2next() { prev = null, idcur = baseElemId, aa = new List<nextProvs>() };
-                var empty = new List<cur2next>() { resbase };
-                while (empty.Count > 0) {
-                    cur2next items = empty[0];
-                    empty.RemoveAt(0);
+                var queue = new List<cur2next>() { resbase };
+                while (queue.Count > 0) {
+                    cur2next items = queue[0];
+                    queue.RemoveAt(0);
                     allresults.Add(items);
                     //диквест все провода с этим курентом
-                    List<cur2next> tmp2 = adw(used2, items, provs);
-                    empty.AddRange(tmp2);
+                    queue.AddRange(ExpandNode(used2, items, provs));
                 }
                 return allresults;
             }
@@ -792,7 +786,7 @@ namespace TaldeNix
             /// Expands one node: finds wires leaving it in either direction to unvisited elements
             /// and records them by next-element id.
             /// </summary>
-            internal static List<cur2next> adw(List<int> used2, cur2next curr, List<(FamilyInstance, int, int, int)> provsWithBEIds) {
+            internal static List<cur2next> ExpandNode(List<int> used2, cur2next curr, List<(FamilyInstance, int, int, int)> provsWithBEIds) {
                 List<cur2next> res = new List<cur2next>();
                 List<(FamilyInstance, int, int, int)> tmp1 = provsWithBEIds.FindAll(x => (x.Item2 == curr.idcur && !used2.Contains(x.Item3)) );
                 List<(FamilyInstance, int, int, int)> istmp1 = new List<(FamilyInstance, int, int, int)>();
@@ -969,7 +963,7 @@ namespace TaldeNix
 
             void DrawCompsSvodNPE(Document doc, BasePanel data4OneShema, ViewSheet viewSheet, int startComp) {
 
-                bool firtslist = startComp == 0;
+                bool firstlist = startComp == 0;
 
                 int countofcomps = data4OneShema.comps.Count - startComp;
 
@@ -999,11 +993,11 @@ namespace TaldeNix
                     Helper.CSetGetParams.GetParam(svodka, "Длина", out Helper.parr);
                     // Length in mm converted to feet by 304.8. Example: 10 lines give (8 + 300 + 3
                     // + 15) / 304.8 ≈ 1.07 ft.
-                    Helper.parr.Set(((8 + lensvodka + 3 + 15) / 304.8)); // +apparatura kontrolya i upravlenya
+                    Helper.parr.Set(((8 + lensvodka + 3 + 15) / GSmartConsts.ft2mm)); // +apparatura kontrolya i upravlenya
 
                     // Panel totals and the incoming device appear only on the first sheet; later
                     // sheets show just the panel name.
-                    if (firtslist) {
+                    if (firstlist) {
                         Helper.CSetGetParams.SetParam(svodka, "Имя панели", data4OneShema.basePanelOboznID);
                         Helper.CSetGetParams.SetParam(svodka, "Pp", Helper.RR2(data4OneShema.raschMoschTotal));
                         Helper.CSetGetParams.SetParam(svodka, "Py", Helper.RR2(data4OneShema.ustMoschnTotal));
@@ -1039,9 +1033,9 @@ namespace TaldeNix
                     FamilyInstance npe = doc.Create.NewFamilyInstance(ParametersForDraw.basePointNPE, ParametersForDraw.fsNPE, viewSheet);
                     // Neutral and PE bar is 10 mm longer than the line width; its start and cap
                     // show on the first sheet and its end on the last.
-                    if (Helper.CSetGetParams.GetParam(npe, "Длина нейтрали", out Helper.parr)) Helper.parr.Set((10 + lensvodka) / 304.8);
-                    if (Helper.CSetGetParams.GetParam(npe, "Начало", out Helper.parr)) Helper.parr.Set(firtslist ? 1 : 0);
-                    if (Helper.CSetGetParams.GetParam(npe, "Заглушка", out Helper.parr)) Helper.parr.Set(firtslist ? 1 : 0);
+                    if (Helper.CSetGetParams.GetParam(npe, "Длина нейтрали", out Helper.parr)) Helper.parr.Set((10 + lensvodka) / GSmartConsts.ft2mm);
+                    if (Helper.CSetGetParams.GetParam(npe, "Начало", out Helper.parr)) Helper.parr.Set(firstlist ? 1 : 0);
+                    if (Helper.CSetGetParams.GetParam(npe, "Заглушка", out Helper.parr)) Helper.parr.Set(firstlist ? 1 : 0);
                     if (Helper.CSetGetParams.GetParam(npe, "Конец", out Helper.parr)) Helper.parr.Set(lastlist ? 1 : 0);
                     tr.Commit();
                 }
@@ -1174,19 +1168,19 @@ namespace TaldeNix
                         if (Helper.CSetGetParams.GetParam(fiMy, "Назначение линии", out Helper.parr)) Helper.parr.Set("Резерв");
                     }
 
-                    string bbb = "";
+                    string phaseText = "";
                     XYZ b123 = null;
                     if (compdata != null) {
                         if (compdata.nFazQty == 3) {
                             // Three-phase labels start further left so "L1,L2,L3" fits;
                             // single-phase labels are offset to the line, defaulting to L1.
-                            b123 = new XYZ(0.02460629921259842519685039370079 * 1, ParametersForDraw.baseY_textL123 / 304.8, 0);
-                            bbb = "L1,L2,L3";
+                            b123 = new XYZ(0.02460629921259842519685039370079, ParametersForDraw.baseY_textL123 / GSmartConsts.ft2mm, 0);
+                            phaseText = "L1,L2,L3";
                         } else {
-                            b123 = new XYZ(0.0426509186351706, ParametersForDraw.baseY_textL123 / 304.8, 0);
-                            if (compdata.nFazNomer == 1) bbb = "L1"; else if (compdata.nFazNomer == 2) bbb = "L2"; else if (compdata.nFazNomer == 3) bbb = "L3"; else bbb = "L1";
+                            b123 = new XYZ(0.0426509186351706, ParametersForDraw.baseY_textL123 / GSmartConsts.ft2mm, 0);
+                            if (compdata.nFazNomer == 1) phaseText = "L1"; else if (compdata.nFazNomer == 2) phaseText = "L2"; else if (compdata.nFazNomer == 3) phaseText = "L3"; else phaseText = "L1";
                         }
-                        DrawTextOnShema(viewSheet, ParametersForDraw.basePointComps + pComp + b123, bbb, 2.5);
+                        DrawTextOnShema(viewSheet, ParametersForDraw.basePointComps + pComp + b123, phaseText, 2.5);
                     }
                     tr.Commit();
 

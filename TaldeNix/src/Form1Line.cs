@@ -20,7 +20,7 @@ namespace TaldeNix
         public static void Raschet(DataGridView dataGridView1)
         {
             string cheNeSwitched = "";
-            bool res1ph = false;
+            bool haveLenZero = false;
             foreach (COneLineShema.BasePanel tp in COneLineShema.basePanels)
             {
                 var temp = COneLineShema.CalcOLShema.CalcAllAndPut2Form(tp, dataGridView1);
@@ -29,7 +29,7 @@ namespace TaldeNix
 
                 // Once any panel reports this case, the flag stays true so the message is shown
                 // only once at the end.
-                if (!res1ph) res1ph = temp.Item2;
+                if (!haveLenZero) haveLenZero = temp.Item2;
 
                 // Voltage drop is set only for this panel's own base element, once per panel,
                 // after its circuits are calculated.
@@ -43,7 +43,7 @@ namespace TaldeNix
             if (cheNeSwitched != "") 
                 MessageBox.Show("Не удалось подобрать защитное устройство для следующих цепей:" + cheNeSwitched);
 
-            if (res1ph) MessageBox.Show("Расчет момента нагрузки и падения напряжения произведен только для построенных трасс");
+            if (haveLenZero) MessageBox.Show("Расчет момента нагрузки и падения напряжения произведен только для построенных трасс");
 
 
         }
@@ -91,12 +91,12 @@ namespace TaldeNix
 
                 // Revit internal units are feet; multiplying by 304.8 gives millimetres, so the
                 // 340 threshold is in mm.
-                double panelW300 = panelW * 304.8;
+                double panelW300 = panelW * GSmartConsts.ft2mm;
                 if(panelW300 < 340) //в однорядном
                 {
-                    double panelH300 = panelH * 304.8;
-                    double zuW300 = zuW * 304.8;
-                    double zuH300 = zuH * 304.8;
+                    double panelH300 = panelH * GSmartConsts.ft2mm;
+                    double zuW300 = zuW * GSmartConsts.ft2mm;
+                    double zuH300 = zuH * GSmartConsts.ft2mm;
 
                     // Narrow single-row boards derive their capacity from size. Example: 300 mm
                     // width over a 17.25 mm module is 17.39, rounded to 17, minus 2 gives 15
@@ -426,8 +426,7 @@ namespace TaldeNix
             {
                 // Each grid row is saved as a pair of its first two cells; an empty cell value
                 // would throw here.
-                var o = new List<string> { r.Cells[0].Value.ToString(), r.Cells[1].Value.ToString() };
-                p.Add(o);
+                p.Add(new List<string> { r.Cells[0].Value.ToString(), r.Cells[1].Value.ToString() });
             }
 
             // The pairs are written into the schedule keyed by GS_BaseID.
