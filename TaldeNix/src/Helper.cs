@@ -36,7 +36,7 @@ namespace TaldeNix
         {
             // Revit's internal length unit is the foot, and 304.8 mm = 1 ft; for example 1000 mm
             // gives about 3.281 ft.
-            return mm / 304.8;
+            return mm / GSmartConsts.ft2mm;
         }        
 
         static public ElementId Prompt4Select(UIDocument uiDoc, string prompt)

@@ -150,7 +150,7 @@ namespace TaldeNix
                 var p = line.Direction;
 
                 // если спуск в центре здания
-                if (Helper.Eqq(p.X, 0, 0.0001) && Helper.Eqq(p.Y, 0, 0.0001) && line.Length*304.8 > 5000)
+                if (Helper.Eqq(p.X, 0, 0.0001) && Helper.Eqq(p.Y, 0, 0.0001) && line.Length*GSmartConsts.ft2mm > 5000)
                     return false;
 
 
@@ -192,7 +192,7 @@ namespace TaldeNix
             // Search half-size of 2 mm on each axis, converted to feet, so the box is 4 mm wide
             // around the point.
             var pp1 = new XYZ(2,2,2);
-            pp1 /= 304.8;
+            pp1 /= GSmartConsts.ft2mm;
 
 
             var outline1 = new Outline(pp -pp1, pp+pp1);
