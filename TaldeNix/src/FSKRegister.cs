@@ -164,7 +164,7 @@ namespace TaldeNix
 				{
 					if (transaction != null)
 					{
-						((IDisposable)transaction).Dispose();
+						transaction.Dispose();
 					}
 				}
 				return true;
@@ -768,7 +768,7 @@ namespace TaldeNix
 			List<XElement> list = new List<XElement>();
 			foreach (TreeNode treeViewNode in treeViewNodes)
 			{
-				XElement xElement = new XElement((XName)treeViewNode.Text);
+				XElement xElement = new XElement(treeViewNode.Text);
 				// A node with exactly one descendant in total becomes a text element holding that
 				// child's text.
 				if (treeViewNode.GetNodeCount(includeSubTrees: true) == 1)

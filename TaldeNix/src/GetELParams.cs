@@ -33,7 +33,7 @@ namespace TaldeNix
 
             // The system voltage takes priority; the type parameter is read only when there is no
             // system or its voltage is near zero.
-            if (es != null) res = (double)es.Voltage / PSParams.ValOnVolt;
+            if (es != null) res = es.Voltage / PSParams.ValOnVolt;
             if (res < FSKParams.min_double)
             {
                 if (Helper.CSetGetParams.GetParamValue(fi.Symbol, FSKParams.LookupParams.gsNapr, out double voltage)) res = voltage / PSParams.ValOnVolt;
@@ -67,7 +67,7 @@ namespace TaldeNix
             int res = 0;
             Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.fskCabLinQty, out  res);
             // Unlike the phase count, this has no default and can return 0.
-            if (res == 0) if (es != null) res = (int)es.RunsNumber;
+            if (res == 0) if (es != null) res = es.RunsNumber;
             return res;
         }
 
@@ -76,7 +76,7 @@ namespace TaldeNix
             int res = 0;
             Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.ProvodFazQty, out  res);
             if (res == 0)
-                if (es != null) res = (int)es.HotConductorsNumber;
+                if (es != null) res = es.HotConductorsNumber;
             // Defaults to three phases.
             if (res == 0) res = 3;
             return res;

@@ -38,7 +38,7 @@ namespace TaldeNix
         public static (List<D_Level>, List<D_Level>) GetLevels(Document doc)
         {
             var filteredElementCollector = new FilteredElementCollector(doc);
-            var mylevs = (List<D_Level>)filteredElementCollector.OfClass(typeof(Level)).Cast<Level>().Select(
+            var mylevs = filteredElementCollector.OfClass(typeof(Level)).Cast<Level>().Select(
               (x) =>
               {
                   var l = new D_Level() { elev = x.Elevation, LevId = x.Id, LevName = x.Name, RevitLevel=x };
@@ -348,7 +348,7 @@ namespace TaldeNix
                 {
                     Helper.CSetGetParams.GetParam(x, FSKParams.LookupParams.gsUstanMoshn, out Helper.parr);
 
-                    if (Helper.parr == null && x as FamilyInstance is FamilyInstance fi)
+                    if (Helper.parr == null && x is FamilyInstance fi)
                         Helper.CSetGetParams.GetParam(fi.Symbol, FSKParams.LookupParams.gsUstanMoshn, out Helper.parr);
 
                     if (Helper.parr != null)

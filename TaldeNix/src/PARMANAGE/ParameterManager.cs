@@ -647,7 +647,7 @@ namespace PARMANAGE
             }
             List<ProjectParameterData> a = new List<ProjectParameterData>();
 
-            BindingMap bm = (BindingMap)doc.ParameterBindings;
+            BindingMap bm = doc.ParameterBindings;
 
             // Get definition through bindings iterate
 
