@@ -551,7 +551,7 @@ namespace TaldeNix
 
             // Each work item carries the wires of its own path. Wire ids already used block reuse
             // only within that path, so every distinct route to an end is listed.
-            var tts = qk(me11.ModelId_int, allprovs, queuid);
+            var tts = GetWiresByOtherEnd(me11.ModelId_int, allprovs, queuid);
             tts.ForEach(x =>
             {
                 var tt = new getWiresPaths();
@@ -577,7 +577,7 @@ namespace TaldeNix
 
                 // An element that is neither an end nor has unused wires drops its path with no
                 // result.
-                var tts3 = qk(cur.idout, allprovs, cur.fisids);
+                var tts3 = GetWiresByOtherEnd(cur.idout, allprovs, cur.fisids);
                 foreach (var item in tts3)
                 {
                     var tt = new getWiresPaths();
@@ -643,7 +643,7 @@ namespace TaldeNix
             return rets;
         }
 
-        internal static List<(List<FamilyInstance> fis, int idcur)> qk(int idd, List<(FamilyInstance, int, int, int)> allprovs2, List<ElementId> usedd)
+        internal static List<(List<FamilyInstance> fis, int idcur)> GetWiresByOtherEnd(int idd, List<(FamilyInstance, int, int, int)> allprovs2, List<ElementId> usedd)
         {
             var idqCurrentToOut = new List<(FamilyInstance fis, int id)>();
 
