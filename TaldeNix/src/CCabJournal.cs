@@ -319,7 +319,7 @@ namespace TaldeNix
 			return cabJournalToDataGrid;
 		}
 
-		static void CableList2Excel(List<CabJournalData> ttt, int nWithLotki) {
+		static void CableList2Excel(List<CabJournalData> cabJournalDatas, int nWithLotki) {
 			// The template file is opened directly and is never saved in place. Saving always goes
 			// through the dialog under a new name.
 			string path = nWithLotki == 0 ? FSKPaths.path_FSK_Data + "Журнал.xlsx" : FSKPaths.path_FSK_Data + "Журнал с лотком.xlsx";
@@ -343,7 +343,7 @@ namespace TaldeNix
 
 				workSheet.Activate();
 
-				int cableCount = ttt.Count;
+				int cableCount = cabJournalDatas.Count;
 				dynamic r1 = excelapp.Sheets[1];
 				// This is the last template column of the bordered block: 13 without trays, 17
 				// with trays.
@@ -363,7 +363,7 @@ namespace TaldeNix
 
 				int rowstart = 4;
 				if (nWithLotki == 0) {
-					foreach (var t in ttt) {
+					foreach (var t in cabJournalDatas) {
 						workSheet.Cells[rowstart, 1] = t.OboznCable;//Обозначение кабеля
 						workSheet.Cells[rowstart, 2] = t.TraceBegin; //От...
 						workSheet.Cells[rowstart, 3] = t.TraceEnd; //До...
@@ -376,7 +376,7 @@ namespace TaldeNix
 					}
 				}
 				else {
-					foreach (var t in ttt) {
+					foreach (var t in cabJournalDatas) {
 						workSheet.Cells[rowstart, 1] = t.OboznCable;//Обозначение кабеля
 						workSheet.Cells[rowstart, 2] = t.TraceBegin; //От...
 						workSheet.Cells[rowstart, 3] = t.TraceEnd; //До...
