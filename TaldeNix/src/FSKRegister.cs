@@ -112,9 +112,7 @@ namespace TaldeNix
 					}
 				}
 			}
-			string outerXml = xmlDocument.OuterXml;
-			xmlDocument = null;
-			return outerXml;
+			return xmlDocument.OuterXml;
 		}
 
 		/// <summary>
@@ -755,7 +753,6 @@ namespace TaldeNix
 					}
 				}
 			}
-			xmlDocument = null;
 			return (item: item, listMyELSE: list);
 		}
 

@@ -1037,20 +1037,17 @@ namespace TaldeNix
                 var ccc = ee.GetParameters(clnParName);
                 // Among parameters sharing the name, only the one of load-classification type is
                 // used; if there is none, the callers return an empty string.
-                var p = ccc.FirstOrDefault(x => x.Definition.ParameterType == ParameterType.LoadClassification);
-                return p;
+                return ccc.FirstOrDefault(x => x.Definition.ParameterType == ParameterType.LoadClassification);
             }
             public static string GetClassifNagrValue(Element ee, string clnParName)
             {
                 var p = GetClassifNagrParam(ee, clnParName);
-                var res = p == null ? "" : p.AsValueString();
-                return res;
+                return p == null ? "" : p.AsValueString();
             }
             public static string GetClassifNagrValue(Element ee)
             {
                 var p = GetClassifNagrParam(ee, LookupParams.gsClassifNagr);
-                var res = p == null ? "" : p.AsValueString();
-                return res;
+                return p == null ? "" : p.AsValueString();
             }
             public static bool GetClassifNagrIsParam(Element ee, string clnParName, out string res)
             {
@@ -1108,34 +1105,29 @@ namespace TaldeNix
             public static int GetIntFromGrid(System.Windows.Forms.DataGridView dgv, int nr, int nc, string defVal = "0") //индексы строки и столбца
             {
                 var cv = dgv.Rows[nr].Cells[nc].Value == null ? defVal : dgv.Rows[nr].Cells[nc].Value.ToString();
-                int val = int.Parse(cv);
-                return val;
+                return int.Parse(cv);
             }
 
             public static int GetIntFromGrid(System.Windows.Forms.DataGridView dgv, int nr, string nc, string defVal = "0") //индексы строки и столбца
             {
                 var cv = dgv.Rows[nr].Cells[nc].Value == null ? defVal : dgv.Rows[nr].Cells[nc].Value.ToString();
-                int val = int.Parse(cv);
-                return val;
+                return int.Parse(cv);
             }
             public static int GetIntFromGrid(System.Windows.Forms.DataGridViewRow dgvr, int nc, string defVal = "0")
             {
                 var cv = dgvr.Cells[nc].Value == null ? defVal : dgvr.Cells[nc].Value.ToString();
-                int val = int.Parse(cv);
-                return val;
+                return int.Parse(cv);
             }
             public static int GetIntFromGrid(System.Windows.Forms.DataGridViewRow dgvr, string sc, string defVal = "0")
             {
                 var cv = dgvr.Cells[sc].Value == null ? defVal : dgvr.Cells[sc].Value.ToString();
-                int val = int.Parse(cv);
-                return val;
+                return int.Parse(cv);
             }
             public static int GetIntFromGrid(System.Windows.Forms.DataGridView dgv, string sc, int nr, string defVal = "0") //индексы строки и столбца
             {
                 var dgvr = dgv.Rows[nr];
                 var cv = dgvr.Cells[sc].Value == null ? defVal : dgvr.Cells[sc].Value.ToString();
-                int val = int.Parse(cv);
-                return val;
+                return int.Parse(cv);
             }
 
             public static double GetDoubleFromCell(System.Windows.Forms.DataGridViewCell cc)
