@@ -200,9 +200,7 @@ namespace TaldeNix
 
             var collector1 = new FilteredElementCollector(doc);
 
-            var provodas4point = collector1.OfClass(typeof(FamilyInstance)).WherePasses(filter1).Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName.Contains("провод")).ToList();
-
-            return provodas4point;
+            return collector1.OfClass(typeof(FamilyInstance)).WherePasses(filter1).Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName.Contains("провод")).ToList();
        }
 
         
@@ -225,9 +223,7 @@ namespace TaldeNix
             var mainmyelseids_int = st.myELSEs.Select(x=>x.ModelId_int).ToList();
             mainmyelseids_int.Add(st.rpMyELSE.ModelId_int);
 
-            var res1 = ModelProvod.GetProvsWithBegEndIds(allModelProvs, mainmyelseids_int, withEndIds: true);
-
-            return res1;
+            return ModelProvod.GetProvsWithBegEndIds(allModelProvs, mainmyelseids_int, withEndIds: true);
         }
         
         public static List<FamilyInstance> GetKorobLineProvs(List<(FamilyInstance, int, int, int)> allModelProvs, int id1, int id2)
