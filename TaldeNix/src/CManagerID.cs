@@ -122,9 +122,8 @@ namespace TaldeNix
         {
             int n = maxNumbOnLevel;
             foreach ((Element elem, string idbase, string nameFk) in ee_ids) {
-                Element e = elem;
                 Parameter par;
-                if (Helper.CSetGetParams.GetParam(e, FSKParams.LookupParams.fskID, out par)) {
+                if (Helper.CSetGetParams.GetParam(elem, FSKParams.LookupParams.fskID, out par)) {
                     if (nameFk != "") par.Set(nameFk);
                     else par.Set(idbase + (idbase == "" ? "" : ".") + levelNumber + "." + (n += 1));
                 }
@@ -138,8 +137,7 @@ namespace TaldeNix
         public void SetIDsForCopies(List<(Element Element, string bIDbase, string nameFk)> ee_ids, string levelNumber) {
             {
                 foreach ((Element elem, string idbase, string nameFk) in ee_ids) {
-                    Element e = elem;
-                    if (Helper.CSetGetParams.GetParam(e, FSKParams.LookupParams.fskID, out Helper.parr)) {
+                    if (Helper.CSetGetParams.GetParam(elem, FSKParams.LookupParams.fskID, out Helper.parr)) {
                         string idCur = Helper.parr.AsString() ?? "";
                         int lastIndexOfDot = idCur.LastIndexOf('.');
                         if (lastIndexOfDot == -1) continue;

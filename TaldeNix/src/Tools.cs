@@ -18,9 +18,8 @@ namespace TaldeNix
             bool isSelected = uiDoc.Selection.IsValidObject;
             if (isSelected)
             {
-                ElementId invalid_ElementId = ElementId.InvalidElementId;
                 var ids = new List<ElementId>();
-                ids.Add(invalid_ElementId);
+                ids.Add(ElementId.InvalidElementId);
                 // The selection is replaced by a list holding only InvalidElementId, which leaves
                 // no real element selected.
                 uiDoc.Selection.SetElementIds(ids);
