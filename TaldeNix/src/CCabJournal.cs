@@ -281,7 +281,7 @@ namespace TaldeNix
 		/// collapse into one entry with their count, and the length of the first wire of the group
 		/// stands for all of them.
 		/// </summary>
-		public static List<(XYZ pt12, XYZ pt23, int length, List<(int bi, int ei, string marka, string sech, int cabLen, double cabLength)>)> PrepCabJournal(Document doc) {
+		public static List<(XYZ pt12, XYZ pt23, int ContID, List<(int bi, int ei, string marka, string sech, int cabQty, double cabLength)>)> PrepCabJournal(Document doc) {
 			List<(FamilyInstance, int, int, int)> modelProvs = ModelProvod.GetAllProvodaInModelIds(doc);
 			var provList = ModelProvod.GetAllProvodaInModelWithGrouping(doc, modelProvs.Select(x => x.Item1).ToList());
 
@@ -300,7 +300,7 @@ namespace TaldeNix
 			return cabJournalToDataGrid;
 		}
 
-		public static List<(XYZ pt12, XYZ pt23, int length, List<(int idb, int ide, string marka, string sech, int cabLen, double cabLength)>)> PrepCabJournal4Lotki(Document doc) {
+		public static List<(XYZ pt12, XYZ pt23, int ContID, List<(int idb, int ide, string marka, string sech, int cabQty, double cabLength)>)> PrepCabJournal4Lotki(Document doc) {
 			List<(FamilyInstance, int, int, int)> modelProvs = ModelProvod.GetAllProvodaInModelIds(doc);
 			var provList = ModelProvod.GetAllProvodaInModelWithGrouping(doc, modelProvs.Select(x => x.Item1).ToList());
 
