@@ -112,9 +112,7 @@ namespace TaldeNix
 					}
 				}
 			}
-			string outerXml = xmlDocument.OuterXml;
-			xmlDocument = null;
-			return outerXml;
+			return xmlDocument.OuterXml;
 		}
 
 		/// <summary>
@@ -164,7 +162,7 @@ namespace TaldeNix
 				{
 					if (transaction != null)
 					{
-						((IDisposable)transaction).Dispose();
+						transaction.Dispose();
 					}
 				}
 				return true;
@@ -755,7 +753,6 @@ namespace TaldeNix
 					}
 				}
 			}
-			xmlDocument = null;
 			return (item: item, listMyELSE: list);
 		}
 
@@ -768,7 +765,7 @@ namespace TaldeNix
 			List<XElement> list = new List<XElement>();
 			foreach (TreeNode treeViewNode in treeViewNodes)
 			{
-				XElement xElement = new XElement((XName)treeViewNode.Text);
+				XElement xElement = new XElement(treeViewNode.Text);
 				// A node with exactly one descendant in total becomes a text element holding that
 				// child's text.
 				if (treeViewNode.GetNodeCount(includeSubTrees: true) == 1)

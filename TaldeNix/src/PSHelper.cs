@@ -38,7 +38,7 @@ namespace TaldeNix
         public static (List<D_Level>, List<D_Level>) GetLevels(Document doc)
         {
             var filteredElementCollector = new FilteredElementCollector(doc);
-            var mylevs = (List<D_Level>)filteredElementCollector.OfClass(typeof(Level)).Cast<Level>().Select(
+            var mylevs = filteredElementCollector.OfClass(typeof(Level)).Cast<Level>().Select(
               (x) =>
               {
                   var l = new D_Level() { elev = x.Elevation, LevId = x.Id, LevName = x.Name, RevitLevel=x };
@@ -150,7 +150,7 @@ namespace TaldeNix
                 var p = line.Direction;
 
                 // если спуск в центре здания
-                if (Helper.Eqq(p.X, 0, 0.0001) && Helper.Eqq(p.Y, 0, 0.0001) && line.Length*304.8 > 5000)
+                if (Helper.Eqq(p.X, 0, 0.0001) && Helper.Eqq(p.Y, 0, 0.0001) && line.Length*GSmartConsts.ft2mm > 5000)
                     return false;
 
 
@@ -192,7 +192,7 @@ namespace TaldeNix
             // Search half-size of 2 mm on each axis, converted to feet, so the box is 4 mm wide
             // around the point.
             var pp1 = new XYZ(2,2,2);
-            pp1 /= 304.8;
+            pp1 /= GSmartConsts.ft2mm;
 
 
             var outline1 = new Outline(pp -pp1, pp+pp1);
@@ -200,9 +200,7 @@ namespace TaldeNix
 
             var collector1 = new FilteredElementCollector(doc);
 
-            var provodas4point = collector1.OfClass(typeof(FamilyInstance)).WherePasses(filter1).Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName.Contains("провод")).ToList();
-
-            return provodas4point;
+            return collector1.OfClass(typeof(FamilyInstance)).WherePasses(filter1).Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName.Contains("провод")).ToList();
        }
 
         
@@ -225,9 +223,7 @@ namespace TaldeNix
             var mainmyelseids_int = st.myELSEs.Select(x=>x.ModelId_int).ToList();
             mainmyelseids_int.Add(st.rpMyELSE.ModelId_int);
 
-            var res1 = ModelProvod.GetProvsWithBegEndIds(allModelProvs, mainmyelseids_int, withEndIds: true);
-
-            return res1;
+            return ModelProvod.GetProvsWithBegEndIds(allModelProvs, mainmyelseids_int, withEndIds: true);
         }
         
         public static List<FamilyInstance> GetKorobLineProvs(List<(FamilyInstance, int, int, int)> allModelProvs, int id1, int id2)
@@ -348,7 +344,7 @@ namespace TaldeNix
                 {
                     Helper.CSetGetParams.GetParam(x, FSKParams.LookupParams.gsUstanMoshn, out Helper.parr);
 
-                    if (Helper.parr == null && x as FamilyInstance is FamilyInstance fi)
+                    if (Helper.parr == null && x is FamilyInstance fi)
                         Helper.CSetGetParams.GetParam(fi.Symbol, FSKParams.LookupParams.gsUstanMoshn, out Helper.parr);
 
                     if (Helper.parr != null)
@@ -551,7 +547,7 @@ namespace TaldeNix
 
             // Each work item carries the wires of its own path. Wire ids already used block reuse
             // only within that path, so every distinct route to an end is listed.
-            var tts = qk(me11.ModelId_int, allprovs, queuid);
+            var tts = GetWiresByOtherEnd(me11.ModelId_int, allprovs, queuid);
             tts.ForEach(x =>
             {
                 var tt = new getWiresPaths();
@@ -577,7 +573,7 @@ namespace TaldeNix
 
                 // An element that is neither an end nor has unused wires drops its path with no
                 // result.
-                var tts3 = qk(cur.idout, allprovs, cur.fisids);
+                var tts3 = GetWiresByOtherEnd(cur.idout, allprovs, cur.fisids);
                 foreach (var item in tts3)
                 {
                     var tt = new getWiresPaths();
@@ -643,7 +639,7 @@ namespace TaldeNix
             return rets;
         }
 
-        internal static List<(List<FamilyInstance> fis, int idcur)> qk(int idd, List<(FamilyInstance, int, int, int)> allprovs2, List<ElementId> usedd)
+        internal static List<(List<FamilyInstance> fis, int idcur)> GetWiresByOtherEnd(int idd, List<(FamilyInstance, int, int, int)> allprovs2, List<ElementId> usedd)
         {
             var idqCurrentToOut = new List<(FamilyInstance fis, int id)>();
 
