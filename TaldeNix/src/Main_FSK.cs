@@ -79,14 +79,14 @@ namespace TaldeNix
             double x_extent = 5;
             double y_extent = 5;
 
-            // Revit stores lengths in feet, so each "* 304.8" turns a parameter value into
+            // Revit stores lengths in feet, so each "* GSmartConsts.ft2mm" turns a parameter value into
             // millimetres; a 0.5 ft tray width becomes 152.4 mm for the dialog.
             if (pickedElem is CableTray cableTray)
             {
                 Helper.CSetGetParams.GetParamValue(pickedElem, "Высота", out height, true);
-                height_mm = height * 304.8;
+                height_mm = height * GSmartConsts.ft2mm;
                 Helper.CSetGetParams.GetParamValue(pickedElem, "Ширина", out width, true);
-                width_mm = width * 304.8;
+                width_mm = width * GSmartConsts.ft2mm;
                 var locCurve = cableTray.Location as LocationCurve;
                 var cline = locCurve.Curve as Line;
                 dirLot = cline.Direction;
@@ -103,7 +103,7 @@ namespace TaldeNix
                 // The search box spans y_extent millimetres (5 mm, converted to feet) either way
                 // along the tray, a full tray width sideways and a full height across, all centred
                 // on the picked point, so only wires crossing near that section are collected.
-                XYZ extent = dirLot * y_extent / 304.8 + initPointDir * width + crossSect * height;
+                XYZ extent = dirLot * y_extent / GSmartConsts.ft2mm + initPointDir * width + crossSect * height;
 
                 XYZ pBoundFilterMin = refPnt - extent;
                 XYZ pBoundFilterMax = refPnt + extent;
@@ -141,9 +141,9 @@ namespace TaldeNix
                 // A conduit has one size, so "Размер" fills both height and width and the section
                 // is treated as square.
                 Helper.CSetGetParams.GetParamValue(pickedElem, "Размер", out height, true);
-                height_mm = height * 304.8;
+                height_mm = height * GSmartConsts.ft2mm;
                 Helper.CSetGetParams.GetParamValue(pickedElem, "Размер", out width, true);
-                width_mm = width * 304.8;
+                width_mm = width * GSmartConsts.ft2mm;
                 var locCurve = conduit.Location as LocationCurve;
                 var cline = locCurve.Curve as Line;
                 dirLot = cline.Direction;
@@ -154,7 +154,7 @@ namespace TaldeNix
                 // For a conduit the box is a cube 5 mm (x_extent) each side of the conduit's
                 // midpoint, not of the picked point, so wires are counted at the middle of the
                 // run.
-                double extentUni = x_extent / 304.8;
+                double extentUni = x_extent / GSmartConsts.ft2mm;
                 XYZ extentUniAll = new XYZ(extentUni, extentUni, extentUni);
                 XYZ mid = (p1 + p2) / 2;
                 outline = new Outline(mid - extentUniAll, mid + extentUniAll);
