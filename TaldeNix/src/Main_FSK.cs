@@ -195,23 +195,23 @@ namespace TaldeNix
                 if (!Helper.Eqq(Math.Abs(cosVert), 1, 0.0001)) continue;
 
                 Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.fskLineName, out string traceName);
-                Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.gsTipCab, out string tipsech);
-                Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.gsSechCab, out string diametr);
+                Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.gsTipCab, out string tipCab);
+                Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.gsSechCab, out string sech);
 
                 ModelProvod pr = new ModelProvod();
                 // Empty parameter values are shown as "не задано" instead of blank rows.
                 pr.traceName = traceName == "" ? "не задано" : traceName;
-                pr.tipCab = tipsech == "" ? "не задано" : tipsech;
-                pr.tipSech = diametr == "" ? "не задано" : diametr;
+                pr.tipCab = tipCab == "" ? "не задано" : tipCab;
+                pr.tipSech = sech == "" ? "не задано" : sech;
 
                 // The lookup uses the raw type value, so a wire with an empty type matches nothing
                 // and keeps its default diameter.
-                if (KeySpecif.Dict_MarkaProv_SechDiamMassa.TryGetValue(tipsech, out List<(string, double, double)> sdm_CurMark))
+                if (KeySpecif.Dict_MarkaProv_SechDiamMassa.TryGetValue(tipCab, out List<(string, double, double)> sdm_CurMark))
                 {
                     // Sections may be typed with a Latin "x" or a Cyrillic "х"; both spellings are
                     // tried so "3x2.5" matches a schedule row written "3х2.5".
-                    string diametr_rus = diametr.Replace("x", "х");
-                    int ind = sdm_CurMark.FindIndex(x => x.Item1 == diametr || x.Item1 == diametr_rus);
+                    string sech_rus = sech.Replace("x", "х");
+                    int ind = sdm_CurMark.FindIndex(x => x.Item1 == sech || x.Item1 == sech_rus);
                     if (ind > -1)
                     {
                         pr.diam = sdm_CurMark[ind].Item2;
