@@ -125,7 +125,7 @@ namespace TaldeNix
             sum_diams_pr_2 = sum_diams_pr_2 * Math.PI / 4;
             // Fill is cable area over width*height as a whole percent. For example, two 20 mm
             // cables give 628 over 100*50, which rounds to 13 %.
-            string FillCoefficient = ((int)(Math.Round((double)(sum_diams_pr_2 / lotok_model_ww / lotok_model_hh * 100)))).ToString() + " %";
+            string FillCoefficient = ((int)(Math.Round(sum_diams_pr_2 / lotok_model_ww / lotok_model_hh * 100))).ToString() + " %";
             string TotalWeightStr = (Math.Round(sum_ws, 2)).ToString() + " кг/м";
             return (provods, FillCoefficient, TotalWeightStr);
         }
