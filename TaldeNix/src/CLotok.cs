@@ -103,13 +103,13 @@ namespace TaldeNix
                 
                 // A cable with zero diameter, or one that finds no place in the tray (wider than
                 // it), still gets a row in the table but takes no space in the sketch.
-                if (!Helper.Eqq(pp.diam, 0, 0.0001) && pg(pp.diam, current_provs) is Krug4Provod p00)
+                if (!Helper.Eqq(pp.diam, 0, 0.0001) && PlaceKrug(pp.diam, current_provs) is Krug4Provod p00)
                 {
                     // area_all_prov is never changed from 0, so this shift adds nothing.
                     p00.centr_x = p00.centr_x + area_all_prov;
                     
 
-                    Ellipse elk = ph(p00.centr_x, p00.centr_y, p00.diam);                   
+                    Ellipse elk = CreateEllipse(p00.centr_x, p00.centr_y, p00.diam);                   
                     LotokForm.grid_row0.Children.Add(elk);
                     // Two-digit numbers are moved left so they stay centred in the circle.
                     double smesh_num = counter < 10 ? 0 : numb.FontSize * 0.3;
@@ -184,7 +184,7 @@ namespace TaldeNix
         /*
          Новый метод вычисляет позицию следующего 
          */
-        private Krug4Provod pg(double diam_mm, List<Krug4Provod> current_provs)
+        private Krug4Provod PlaceKrug(double diam_mm, List<Krug4Provod> current_provs)
         {
             Krug4Provod rrr;
             // A zero diameter, or no place for the circle in the tray, returns null and places
@@ -310,7 +310,7 @@ namespace TaldeNix
         /// <summary>
         /// Создаем эллипс для заданного по координатам центра и диаметру провода
         /// </summary>
-        private Ellipse ph(double xcentr, double ycentr, double diam)
+        private Ellipse CreateEllipse(double xcentr, double ycentr, double diam)
         {
             Ellipse ell = new Ellipse();
             // WPF margins measure from the bottom-left, so the model Y is used as the bottom
