@@ -265,12 +265,12 @@ namespace TaldeNix
                         //смотрим пересечения с кружками, которые лежат не на одном пограничном круге.
                         //то есть кружок получится как бы в подвешеном состоянии. Точка предложенная скриптом - не годится
                         bool all = true;
-                        foreach (var krurg in current_provs)
+                        foreach (var krug in current_provs)
                         {
-                            double rast = Math.Sqrt(((krurg.centr_x - new_krug_X) * (krurg.centr_x - new_krug_X)) + ((krurg.centr_y - new_krug_Y) * (krurg.centr_y - new_krug_Y)));
+                            double rast = Math.Sqrt(((krug.centr_x - new_krug_X) * (krug.centr_x - new_krug_X)) + ((krug.centr_y - new_krug_Y) * (krug.centr_y - new_krug_Y)));
                             // The candidate is dropped if it overlaps any placed circle; a touching
                             // one passes, within 0.0001 of the sum of the radii.
-                            if (rast < radius + krurg.radius - 0.0001)
+                            if (rast < radius + krug.radius - 0.0001)
                             {
                                 all = false;
                                 break;
