@@ -187,30 +187,30 @@ namespace TaldeNix
             Line geomLine = Line.CreateBound(new XYZ(x,
                 y,
                 0), new XYZ(x,
-                Convert.ToDouble(y + size),
+                y + size,
                 0));
             Line geomLine2 = Line.CreateBound(new XYZ(x,
-                Convert.ToDouble(y + size),
-                0), new XYZ(Convert.ToDouble(x + size),
-                Convert.ToDouble(y + size),
+                y + size,
+                0), new XYZ(x + size,
+                y + size,
                 0));
-            Line geomLine3 = Line.CreateBound(new XYZ(Convert.ToDouble(x + size),
-                Convert.ToDouble(y + size),
-                0), new XYZ(Convert.ToDouble(x + size),
+            Line geomLine3 = Line.CreateBound(new XYZ(x + size,
+                y + size,
+                0), new XYZ(x + size,
                 y,
                 0));
-            Line geomLine4 = Line.CreateBound(new XYZ(Convert.ToDouble(x + size),
+            Line geomLine4 = Line.CreateBound(new XYZ(x + size,
                 y,
                 0), new XYZ(x,
                 y,
                 0));
-            DetailCurve dc = doc.Create.NewDetailCurve((Autodesk.Revit.DB.View)rr,
+            DetailCurve dc = doc.Create.NewDetailCurve(rr,
                 geomLine);
-            DetailCurve dc2 = doc.Create.NewDetailCurve((Autodesk.Revit.DB.View)rr,
+            DetailCurve dc2 = doc.Create.NewDetailCurve(rr,
                 geomLine2);
-            DetailCurve dc3 = doc.Create.NewDetailCurve((Autodesk.Revit.DB.View)rr,
+            DetailCurve dc3 = doc.Create.NewDetailCurve(rr,
                 geomLine3);
-            DetailCurve dc4 = doc.Create.NewDetailCurve((Autodesk.Revit.DB.View)rr,
+            DetailCurve dc4 = doc.Create.NewDetailCurve(rr,
                 geomLine4);
         }
     }
