@@ -97,8 +97,7 @@ namespace TaldeNix
 
             UIApplication uiapp = commandData.Application;
             UIDocument uidoc2 = uiapp.ActiveUIDocument;
-               var appp = uiapp.Application;
-            convert(appp);
+            convert(uiapp.Application);
             return Result.Succeeded;
         }
         public static List<(ElementId, double)> zzz = null;
