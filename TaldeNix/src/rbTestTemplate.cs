@@ -66,10 +66,10 @@ namespace TaldeNix
                     // Saving it from this session writes it in the current version.
                     doc = app.OpenDocumentFile(file);
 
-                    string filnamme = Path.GetFileName(file);
+                    string fileName = Path.GetFileName(file);
                     // The target keeps the source file name, so each source file maps to exactly one
                     // file in the target folder.
-                    doc.SaveAs("S:\\zz\\" + filnamme);
+                    doc.SaveAs("S:\\zz\\" + fileName);
                     // Each family is closed once saved, so only one is open at a time.
                     doc.Close(false);
                     doc = null;
