@@ -103,13 +103,13 @@ namespace TaldeNix
                 
                 // A cable with zero diameter, or one that finds no place in the tray (wider than
                 // it), still gets a row in the table but takes no space in the sketch.
-                if (!Helper.Eqq(pp.diam, 0, 0.0001) && pg(pp.diam, current_provs) is Krug4Provod p00)
+                if (!Helper.Eqq(pp.diam, 0, 0.0001) && PlaceKrug(pp.diam, current_provs) is Krug4Provod p00)
                 {
                     // area_all_prov is never changed from 0, so this shift adds nothing.
                     p00.centr_x = p00.centr_x + area_all_prov;
                     
 
-                    Ellipse elk = ph(p00.centr_x, p00.centr_y, p00.diam);                   
+                    Ellipse elk = CreateEllipse(p00.centr_x, p00.centr_y, p00.diam);                   
                     LotokForm.grid_row0.Children.Add(elk);
                     // Two-digit numbers are moved left so they stay centred in the circle.
                     double smesh_num = counter < 10 ? 0 : numb.FontSize * 0.3;
@@ -125,7 +125,7 @@ namespace TaldeNix
             sum_diams_pr_2 = sum_diams_pr_2 * Math.PI / 4;
             // Fill is cable area over width*height as a whole percent. For example, two 20 mm
             // cables give 628 over 100*50, which rounds to 13 %.
-            string FillCoefficient = ((int)(Math.Round((double)(sum_diams_pr_2 / lotok_model_ww / lotok_model_hh * 100)))).ToString() + " %";
+            string FillCoefficient = ((int)(Math.Round(sum_diams_pr_2 / lotok_model_ww / lotok_model_hh * 100))).ToString() + " %";
             string TotalWeightStr = (Math.Round(sum_ws, 2)).ToString() + " кг/м";
             return (provods, FillCoefficient, TotalWeightStr);
         }
@@ -184,7 +184,7 @@ namespace TaldeNix
         /*
          Новый метод вычисляет позицию следующего 
          */
-        private Krug4Provod pg(double diam_mm, List<Krug4Provod> current_provs)
+        private Krug4Provod PlaceKrug(double diam_mm, List<Krug4Provod> current_provs)
         {
             Krug4Provod rrr;
             // A zero diameter, or no place for the circle in the tray, returns null and places
@@ -265,12 +265,12 @@ namespace TaldeNix
                         //смотрим пересечения с кружками, которые лежат не на одном пограничном круге.
                         //то есть кружок получится как бы в подвешеном состоянии. Точка предложенная скриптом - не годится
                         bool all = true;
-                        foreach (var krurg in current_provs)
+                        foreach (var krug in current_provs)
                         {
-                            double rast = Math.Sqrt(((krurg.centr_x - new_krug_X) * (krurg.centr_x - new_krug_X)) + ((krurg.centr_y - new_krug_Y) * (krurg.centr_y - new_krug_Y)));
+                            double rast = Math.Sqrt(((krug.centr_x - new_krug_X) * (krug.centr_x - new_krug_X)) + ((krug.centr_y - new_krug_Y) * (krug.centr_y - new_krug_Y)));
                             // The candidate is dropped if it overlaps any placed circle; a touching
                             // one passes, within 0.0001 of the sum of the radii.
-                            if (rast < radius + krurg.radius - 0.0001)
+                            if (rast < radius + krug.radius - 0.0001)
                             {
                                 all = false;
                                 break;
@@ -310,7 +310,7 @@ namespace TaldeNix
         /// <summary>
         /// Создаем эллипс для заданного по координатам центра и диаметру провода
         /// </summary>
-        private Ellipse ph(double xcentr, double ycentr, double diam)
+        private Ellipse CreateEllipse(double xcentr, double ycentr, double diam)
         {
             Ellipse ell = new Ellipse();
             // WPF margins measure from the bottom-left, so the model Y is used as the bottom

@@ -79,14 +79,14 @@ namespace TaldeNix
             double x_extent = 5;
             double y_extent = 5;
 
-            // Revit stores lengths in feet, so each "* 304.8" turns a parameter value into
+            // Revit stores lengths in feet, so each "* GSmartConsts.ft2mm" turns a parameter value into
             // millimetres; a 0.5 ft tray width becomes 152.4 mm for the dialog.
             if (pickedElem is CableTray cableTray)
             {
                 Helper.CSetGetParams.GetParamValue(pickedElem, "Высота", out height, true);
-                height_mm = height * 304.8;
+                height_mm = height * GSmartConsts.ft2mm;
                 Helper.CSetGetParams.GetParamValue(pickedElem, "Ширина", out width, true);
-                width_mm = width * 304.8;
+                width_mm = width * GSmartConsts.ft2mm;
                 var locCurve = cableTray.Location as LocationCurve;
                 var cline = locCurve.Curve as Line;
                 dirLot = cline.Direction;
@@ -103,7 +103,7 @@ namespace TaldeNix
                 // The search box spans y_extent millimetres (5 mm, converted to feet) either way
                 // along the tray, a full tray width sideways and a full height across, all centred
                 // on the picked point, so only wires crossing near that section are collected.
-                XYZ extent = dirLot * y_extent / 304.8 + initPointDir * width + crossSect * height;
+                XYZ extent = dirLot * y_extent / GSmartConsts.ft2mm + initPointDir * width + crossSect * height;
 
                 XYZ pBoundFilterMin = refPnt - extent;
                 XYZ pBoundFilterMax = refPnt + extent;
@@ -141,9 +141,9 @@ namespace TaldeNix
                 // A conduit has one size, so "Размер" fills both height and width and the section
                 // is treated as square.
                 Helper.CSetGetParams.GetParamValue(pickedElem, "Размер", out height, true);
-                height_mm = height * 304.8;
+                height_mm = height * GSmartConsts.ft2mm;
                 Helper.CSetGetParams.GetParamValue(pickedElem, "Размер", out width, true);
-                width_mm = width * 304.8;
+                width_mm = width * GSmartConsts.ft2mm;
                 var locCurve = conduit.Location as LocationCurve;
                 var cline = locCurve.Curve as Line;
                 dirLot = cline.Direction;
@@ -154,7 +154,7 @@ namespace TaldeNix
                 // For a conduit the box is a cube 5 mm (x_extent) each side of the conduit's
                 // midpoint, not of the picked point, so wires are counted at the middle of the
                 // run.
-                double extentUni = x_extent / 304.8;
+                double extentUni = x_extent / GSmartConsts.ft2mm;
                 XYZ extentUniAll = new XYZ(extentUni, extentUni, extentUni);
                 XYZ mid = (p1 + p2) / 2;
                 outline = new Outline(mid - extentUniAll, mid + extentUniAll);
@@ -195,23 +195,23 @@ namespace TaldeNix
                 if (!Helper.Eqq(Math.Abs(cosVert), 1, 0.0001)) continue;
 
                 Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.fskLineName, out string traceName);
-                Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.gsTipCab, out string tipsech);
-                Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.gsSechCab, out string diametr);
+                Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.gsTipCab, out string tipCab);
+                Helper.CSetGetParams.GetParamValue(fi, FSKParams.LookupParams.gsSechCab, out string sech);
 
                 ModelProvod pr = new ModelProvod();
                 // Empty parameter values are shown as "не задано" instead of blank rows.
                 pr.traceName = traceName == "" ? "не задано" : traceName;
-                pr.tipCab = tipsech == "" ? "не задано" : tipsech;
-                pr.tipSech = diametr == "" ? "не задано" : diametr;
+                pr.tipCab = tipCab == "" ? "не задано" : tipCab;
+                pr.tipSech = sech == "" ? "не задано" : sech;
 
                 // The lookup uses the raw type value, so a wire with an empty type matches nothing
                 // and keeps its default diameter.
-                if (KeySpecif.Dict_MarkaProv_SechDiamMassa.TryGetValue(tipsech, out List<(string, double, double)> sdm_CurMark))
+                if (KeySpecif.Dict_MarkaProv_SechDiamMassa.TryGetValue(tipCab, out List<(string, double, double)> sdm_CurMark))
                 {
                     // Sections may be typed with a Latin "x" or a Cyrillic "х"; both spellings are
                     // tried so "3x2.5" matches a schedule row written "3х2.5".
-                    string diametr_rus = diametr.Replace("x", "х");
-                    int ind = sdm_CurMark.FindIndex(x => x.Item1 == diametr || x.Item1 == diametr_rus);
+                    string sech_rus = sech.Replace("x", "х");
+                    int ind = sdm_CurMark.FindIndex(x => x.Item1 == sech || x.Item1 == sech_rus);
                     if (ind > -1)
                     {
                         pr.diam = sdm_CurMark[ind].Item2;

@@ -66,10 +66,10 @@ namespace TaldeNix
                     // Saving it from this session writes it in the current version.
                     doc = app.OpenDocumentFile(file);
 
-                    string filnamme = Path.GetFileName(file);
+                    string fileName = Path.GetFileName(file);
                     // The target keeps the source file name, so each source file maps to exactly one
                     // file in the target folder.
-                    doc.SaveAs("S:\\zz\\" + filnamme);
+                    doc.SaveAs("S:\\zz\\" + fileName);
                     // Each family is closed once saved, so only one is open at a time.
                     doc.Close(false);
                     doc = null;
@@ -97,8 +97,7 @@ namespace TaldeNix
 
             UIApplication uiapp = commandData.Application;
             UIDocument uidoc2 = uiapp.ActiveUIDocument;
-               var appp = uiapp.Application;
-            convert(appp);
+            convert(uiapp.Application);
             return Result.Succeeded;
         }
         public static List<(ElementId, double)> zzz = null;
@@ -187,30 +186,30 @@ namespace TaldeNix
             Line geomLine = Line.CreateBound(new XYZ(x,
                 y,
                 0), new XYZ(x,
-                Convert.ToDouble(y + size),
+                y + size,
                 0));
             Line geomLine2 = Line.CreateBound(new XYZ(x,
-                Convert.ToDouble(y + size),
-                0), new XYZ(Convert.ToDouble(x + size),
-                Convert.ToDouble(y + size),
+                y + size,
+                0), new XYZ(x + size,
+                y + size,
                 0));
-            Line geomLine3 = Line.CreateBound(new XYZ(Convert.ToDouble(x + size),
-                Convert.ToDouble(y + size),
-                0), new XYZ(Convert.ToDouble(x + size),
+            Line geomLine3 = Line.CreateBound(new XYZ(x + size,
+                y + size,
+                0), new XYZ(x + size,
                 y,
                 0));
-            Line geomLine4 = Line.CreateBound(new XYZ(Convert.ToDouble(x + size),
+            Line geomLine4 = Line.CreateBound(new XYZ(x + size,
                 y,
                 0), new XYZ(x,
                 y,
                 0));
-            DetailCurve dc = doc.Create.NewDetailCurve((Autodesk.Revit.DB.View)rr,
+            DetailCurve dc = doc.Create.NewDetailCurve(rr,
                 geomLine);
-            DetailCurve dc2 = doc.Create.NewDetailCurve((Autodesk.Revit.DB.View)rr,
+            DetailCurve dc2 = doc.Create.NewDetailCurve(rr,
                 geomLine2);
-            DetailCurve dc3 = doc.Create.NewDetailCurve((Autodesk.Revit.DB.View)rr,
+            DetailCurve dc3 = doc.Create.NewDetailCurve(rr,
                 geomLine3);
-            DetailCurve dc4 = doc.Create.NewDetailCurve((Autodesk.Revit.DB.View)rr,
+            DetailCurve dc4 = doc.Create.NewDetailCurve(rr,
                 geomLine4);
         }
     }
