@@ -45,7 +45,7 @@ namespace TaldeNix.Tests
             // 300 lx on 6.096 x 3.6576 m with 2000 lm at U = 0.5 gives 7 fixtures, laid out as 4 x 2 at 2700 mm.
             var lights = Placed("Светильник 2х1").OrderByDescending(p => p.Y).ThenBy(p => p.X).ToList();
             Assert.Equal(8, lights.Count);
-            double z = 2700 / 304.8;
+            double z = 2700 / GSmartConsts.ft2mm;
             for (int i = 0; i < 8; i++) Near(2.5 + 5 * (i % 4), i < 4 ? 9 : 3, z, lights[i]);
         }
 
@@ -60,12 +60,12 @@ namespace TaldeNix.Tests
 
             var space = doc.Changes.Added.Select(doc.GetElement).OfType<Autodesk.Revit.DB.Mechanical.Space>().Single();
             Assert.Equal("Коридор", space.LookupParameter("Имя").AsString());
-            Assert.Equal(4000 / 304.8, space.LookupParameter("TaldeNix.Интервал").AsDouble(), 6);
+            Assert.Equal(4000 / GSmartConsts.ft2mm, space.LookupParameter("TaldeNix.Интервал").AsDouble(), 6);
             // Every 4000 mm clockwise from the top-left corner: right wall, bottom wall (moved out of the door and its
             // 100 mm clearance), left wall; 200 mm above the level, hosted on the linked walls' faces.
             var sockets = Placed("Розетка 2P+PE");
             Assert.Equal(3, sockets.Count);
-            double step = 4000 / 304.8, z = 200 / 304.8, doorEdge = 25 - 100 / 304.8;
+            double step = 4000 / GSmartConsts.ft2mm, z = 200 / GSmartConsts.ft2mm, doorEdge = 25 - 100 / GSmartConsts.ft2mm;
             Near(30.5, 12 - (step - 10), z, sockets[0]);
             Near(doorEdge, 0, z, sockets[1]);
             Near(20.5, (22 + 30.5 - doorEdge) + step - 32, z, sockets[2]);
@@ -94,7 +94,7 @@ namespace TaldeNix.Tests
 
             // Every 3000 mm clockwise from the top-left corner of the 20 x 12 ft office, on the faces of its own walls.
             var sockets = host.Changes.Added.Select(host.GetElement).OfType<FamilyInstance>().ToList();
-            double step = 3000 / 304.8, z = 200 / 304.8;
+            double step = 3000 / GSmartConsts.ft2mm, z = 200 / GSmartConsts.ft2mm;
             Assert.Equal(6, sockets.Count);
             Near(step, 12, z, ((LocationPoint)sockets[0].Location).Point);
             Near(20 - (4 * step - 32), 0, z, ((LocationPoint)sockets[3].Location).Point);
@@ -123,7 +123,7 @@ namespace TaldeNix.Tests
             // Every 5000 mm clockwise from (88, 30.5): the first falls in the door and moves to its far edge (100 mm clear),
             // the next is on the left wall.
             var sockets = turned.Changes.Added.Select(turned.GetElement).OfType<FamilyInstance>().ToList();
-            double step = 5000 / 304.8, z = 10 + 200 / 304.8, doorEdge = 25 - 100 / 304.8;
+            double step = 5000 / GSmartConsts.ft2mm, z = 10 + 200 / GSmartConsts.ft2mm, doorEdge = 25 - 100 / GSmartConsts.ft2mm;
             Assert.Equal(2, sockets.Count);
             Near(100, doorEdge, z, ((LocationPoint)sockets[0].Location).Point);
             Near(88, 20.5 + (30.5 - doorEdge + 12) + step - 34, z, ((LocationPoint)sockets[1].Location).Point);

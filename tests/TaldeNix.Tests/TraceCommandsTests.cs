@@ -35,7 +35,7 @@ namespace TaldeNix.Tests
         static string Ends(FamilyInstance w) { var (a, b) = ModelProvod.GetProvEnds(w); return $"{a.X:0.##},{a.Y:0.##},{a.Z:0.##}-{b.X:0.##},{b.Y:0.##},{b.Z:0.##}"; }
         static string Color(Document doc, int view, int id) { var c = ((View)doc.GetElement(new ElementId(view))).GetElementOverrides(new ElementId(id)).ProjectionLineColor; return c == null ? "-" : $"{c.Red},{c.Green},{c.Blue}"; }
         static bool Gone(Document doc, params int[] ids) => ids.All(i => doc.GetElement(new ElementId(i)) == null);
-        static double Reserve(double zapas_m, double len) => zapas_m / 0.3048 + len * 2 / 200;
+        static double Reserve(double zapas_m, double len) => zapas_m / GSmartConsts.ft2m + len * 2 / 200;
 
         [Fact]
         public void TraceFromPickedDeviceRunsFromItsPanelOverTheTrayAndReplacesTheOldTrace()

@@ -242,7 +242,7 @@ namespace TaldeNix.Tests
             Assert.Equal(21.2, Length(doc, st));
             Assert.Contains(st, w => w.Symbol.Name == "GS_Вертикальный провод" && P(doc, w.Id.IntegerValue, "IdTray") == "303");
             // each reserve: 1 m at a panel plus 1 % of the 21.2 ft of wire, in feet
-            Assert.All(Family(doc, "GS_Запас кабельной продукции"), x => Assert.Equal(1 / 0.3048 + 0.212, x.LookupParameter("IdLength").AsDouble(), 6));
+            Assert.All(Family(doc, "GS_Запас кабельной продукции"), x => Assert.Equal(1 / GSmartConsts.ft2m + 0.212, x.LookupParameter("IdLength").AsDouble(), 6));
             Assert.Equal(2, Family(doc, "GS_Запас кабельной продукции").Count);
             var sj = Family(doc, "GS_Сжим").Single();
             Assert.True(((LocationPoint)sj.Location).Point.IsAlmostEqualTo(new XYZ(0, 0.6, 13)));
