@@ -55,7 +55,7 @@ namespace TaldeNix
             foreach (MyELSE rp in RevitModel.GetRevitElectStructWithCircuits(doc))
             {
                 if (rp.classifNagrNoPrefix != "Шкаф РП" && rp.classifNagrNoPrefix != "РП") continue;
-                foreach (MyELSE circ in rp.nexts_с)
+                foreach (MyELSE circ in rp.nexts_c)
                 {
                     var els = circ.nexts.OrderByDescending(x => x.LevelElev_f).ToList();
                     if (els.Count == 0) continue;
@@ -64,10 +64,10 @@ namespace TaldeNix
                     {
                         row.tip = "0f";
                         row.floorPanels = els;
-                        row.roomPanels4FloorPanel = els.Select(x => (x, x.nexts_с.SelectMany(y => y.nexts).ToList())).ToList();
+                        row.roomPanels4FloorPanel = els.Select(x => (x, x.nexts_c.SelectMany(y => y.nexts).ToList())).ToList();
                     }
                     foreach (MyELSE el in els)
-                        foreach (MyELSE circ2 in el.nexts_с)
+                        foreach (MyELSE circ2 in el.nexts_c)
                             foreach (MyELSE el2 in circ2.nexts)
                                 AddRow(provs, el, el2, circ2.CircuitNumber, false);
                 }

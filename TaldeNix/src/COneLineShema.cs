@@ -519,7 +519,7 @@ namespace TaldeNix
                     bool goon = true;
                     while (goon) { goon = false;
                         foreach (cur2next c2nItem in listcur2next) {
-                            nextProvs nextProvsList = c2nItem.aa.Find(x => x.idnext == cur);
+                            nextProvs nextProvsList = c2nItem.nexts.Find(x => x.idnext == cur);
                             if (nextProvsList != null) { nextProvsList.provstonext.ForEach(x => { Helper.CSetGetParams.GetParamValue(x, FSKParams.LookupParams.gsRazmerDlina, out double xLen, true); len2 +=  xLen; }); cur = c2nItem.idcur; goon = true; break; }
                         }
                     }
@@ -658,7 +658,7 @@ namespace TaldeNix
                 List<(FamilyInstance, int /*begincomp*/ , int /*endcomp*/ , int /*Idc*/ )> provs = ModelProvod.GetAllProvodaInModelIds(doc);
                 List<int> used2 = new List<int> { baseElemId };
                 List<cur2next> allresults = new List<cur2next>();
-                cur2next resbase = new cur2next() { prev = null, idcur = baseElemId, aa = new List<nextProvs>() };
+                cur2next resbase = new cur2next() { prev = null, idcur = baseElemId, nexts = new List<nextProvs>() };
                 var queue = new List<cur2next>() { resbase };
                 while (queue.Count > 0) {
                     cur2next items = queue[0];
@@ -674,7 +674,7 @@ namespace TaldeNix
             {
                 public cur2next prev;
                 public int idcur;
-                public List<nextProvs> aa;
+                public List<nextProvs> nexts;
             }
             public class nextProvs
             {
@@ -805,9 +805,9 @@ namespace TaldeNix
                     if (!used2.Contains(i.Item3)) {
                         used2.Add(i.Item3);
                         nextProvs n = new nextProvs() { idnext = i.Item3, provstonext = new List<FamilyInstance>() { i.Item1 } };
-                        curr.aa.Add(n);
+                        curr.nexts.Add(n);
                     } else {
-                        nextProvs n = curr.aa.Find(x => x.idnext == i.Item3);
+                        nextProvs n = curr.nexts.Find(x => x.idnext == i.Item3);
                         n.provstonext.Add(i.Item1);
                     }
                 }
@@ -824,16 +824,16 @@ namespace TaldeNix
                     if (!used2.Contains(i.Item2)) {
                         used2.Add(i.Item2);
                         nextProvs n = new nextProvs() { idnext = i.Item2, provstonext = new List<FamilyInstance>() { i.Item1 } };
-                        curr.aa.Add(n);
+                        curr.nexts.Add(n);
                     } else {
-                        nextProvs n = curr.aa.Find(x => x.idnext == i.Item2);
+                        nextProvs n = curr.nexts.Find(x => x.idnext == i.Item2);
                         n.provstonext.Add(i.Item1);
                     }
                 }
 
                 // Every next element becomes a new node to expand, linked back to this one.
-                foreach (nextProvs n in curr.aa) {
-                    cur2next c = new cur2next() { prev = curr, idcur = n.idnext, aa = new List<nextProvs>() };
+                foreach (nextProvs n in curr.nexts) {
+                    cur2next c = new cur2next() { prev = curr, idcur = n.idnext, nexts = new List<nextProvs>() };
                     res.Add(c);
                 }
 

@@ -1311,7 +1311,7 @@ namespace TaldeNix
                     {
                         // j multiplies the clamp count per panel. It is 1 by default. For a
                         // "GS_Щит этажный распределительный_тип 2" panel it becomes the total
-                        // of nexts counts over its nexts_с entries. With nProvs 5 and two
+                        // of nexts counts over its nexts_c entries. With nProvs 5 and two
                         // entries holding 3 and 2 nexts, j is 5 and 25 clamps are placed. A j
                         // of 0 places none.
                         int j = 1;
@@ -1321,7 +1321,7 @@ namespace TaldeNix
                             if (cType == "GS_Щит этажный распределительный_тип 2")
                             {
                                 j = 0;
-                                foreach (MyELSE mm2_ in mm_.nexts_с) j += mm2_.nexts.Count; // ОЩ
+                                foreach (MyELSE mm2_ in mm_.nexts_c) j += mm2_.nexts.Count; // ОЩ
                             }
                         }
 

@@ -23,9 +23,9 @@ namespace TaldeNix
 
         static public void GoNextc(MyELSE mainNode)
         {
-            // Descends through the nexts of each nexts_с node, skipping the nexts_с nodes
+            // Descends through the nexts of each nexts_c node, skipping the nexts_c nodes
             // themselves.
-            var mns = mainNode.nexts_с.SelectMany(x => x.nexts);
+            var mns = mainNode.nexts_c.SelectMany(x => x.nexts);
             foreach (MyELSE newMyElse in mns)
             {
                 allMyElse.Add(newMyElse);

@@ -31,7 +31,7 @@ namespace TaldeNix {
             if (rSchedL.Count == 0) {
                 // A missing schedule is copied from the template. The first copied id is taken as
                 // the schedule.
-                ICollection<ElementId> viewSchedules = qt(doc, keySpecName);
+                ICollection<ElementId> viewSchedules = CopyScheduleFromTemplate(doc, keySpecName);
                 if (viewSchedules != null) rSched = doc.GetElement(viewSchedules.First()) as ViewSchedule;
                 if (rSched == null) return 1;
             } else if (rSchedL.Count == 1) { rSched = rSchedL[0]; }
@@ -126,7 +126,7 @@ namespace TaldeNix {
         /// Opens the template on every call and closes it again. Returns null when the template has
         /// no schedule named sKey; otherwise returns the ids of the copies in docc.
         /// </summary>
-        internal static ICollection<ElementId>? qt(Document docc, string sKey) {
+        internal static ICollection<ElementId>? CopyScheduleFromTemplate(Document docc, string sKey) {
             ICollection<ElementId> ICollectionElementId = null;
             Document doctemp = docc.Application.OpenDocumentFile(FSKPaths.path_FSK_Template);
             FilteredElementCollector collector = new FilteredElementCollector(doctemp);

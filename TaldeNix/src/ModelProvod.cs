@@ -81,7 +81,7 @@ namespace TaldeNix
         /// <summary>
         /// Провода модели: (провод, IdBegin, IdEnd, IdTray)
         /// </summary>
-        public static List<(FamilyInstance provod, int provod2, int provod3, int idTray)> GetAllProvodaInModelIds(Document doc)
+        public static List<(FamilyInstance provod, int idBegin, int idEnd, int idTray)> GetAllProvodaInModelIds(Document doc)
         {
             return GetAllProvodaInModel(doc).Select(x =>
             {
@@ -191,7 +191,7 @@ namespace TaldeNix
         public static List<string> GetGS_IDsOfElemsWithProvoda(Document doc, List<ElementId> elemsIDs)
         {
             var provs = GetAllProvodaInModelIds(doc);
-            return elemsIDs.Where(id => provs.Any(x => x.provod2 == id.IntegerValue || x.provod3 == id.IntegerValue))
+            return elemsIDs.Where(id => provs.Any(x => x.idBegin == id.IntegerValue || x.idEnd == id.IntegerValue))
                 .Select(id =>
                 {
                     Helper.CSetGetParams.GetParamValue(doc.GetElement(id), FSKParams.LookupParams.fskID, out string gsid);

@@ -36,7 +36,7 @@ namespace TaldeNix
         public FSKCableTray myCableTray;
 
         public List<MyELSE> nexts = new List<MyELSE>();
-        public List<MyELSE> nexts_с = new List<MyELSE>();
+        public List<MyELSE> nexts_c = new List<MyELSE>();
         public List<MyELSE> panelGroups = new List<MyELSE>();
         public MyELSE prev;
 

@@ -620,7 +620,7 @@ namespace TaldeNix
                     // предков ищем
                     foreach (var item55 in curstonext)
                     {
-                        var f1 = item55.aa.Find(x => x.idnext == cur);
+                        var f1 = item55.nexts.Find(x => x.idnext == cur);
 
                         if (f1 != null)
                         {

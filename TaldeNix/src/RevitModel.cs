@@ -113,7 +113,7 @@ namespace TaldeNix
             return revitElSysStruct;
         }
         /// <summary>
-        /// Same root selection, but the trees keep circuit nodes in nexts_с between a panel and the
+        /// Same root selection, but the trees keep circuit nodes in nexts_c between a panel and the
         /// elements that circuit feeds.
         /// </summary>
         public static List<MyELSE> GetRevitElectStructWithCircuits(Document doc)
@@ -337,7 +337,7 @@ namespace TaldeNix
         }
         
         /// <summary>
-        /// Breadth-first search over nexts only; nodes kept in nexts_с are never visited. Returns
+        /// Breadth-first search over nexts only; nodes kept in nexts_c are never visited. Returns
         /// the first match in visiting order, or null when no node matches eid.
         /// </summary>
         public static MyELSE FindInRevitStruct(List<MyELSE> TotalStruct, ElementId eid)
@@ -496,7 +496,7 @@ namespace TaldeNix
             return rootMe;
         }
         /// <summary>
-        /// Builds panel, then circuit, then element. Circuit nodes go into nexts_с, and each
+        /// Builds panel, then circuit, then element. Circuit nodes go into nexts_c, and each
         /// element hangs under its circuit's nexts.
         /// </summary>
         internal static MyELSE tree_from_zero_in_s_circuits_with_circuits(FamilyInstance RootPanel)
@@ -508,9 +508,9 @@ namespace TaldeNix
             {
                 MyELSE curMe = alreadyCircuitsMe[0];
                 alreadyCircuitsMe.RemoveAt(0);
-                // nexts_с is reset at every node visited, so a previous build's circuit nodes are
+                // nexts_c is reset at every node visited, so a previous build's circuit nodes are
                 // dropped.
-                curMe.nexts_с = new List<MyELSE>();
+                curMe.nexts_c = new List<MyELSE>();
                 IEnumerator em = curMe.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
                 while (em.MoveNext())
                 {
@@ -522,7 +522,7 @@ namespace TaldeNix
                         if (meIds.Contains(es.Id)) continue;
                         meIds.Add(es.Id);
                         MyELSE new_tree_elem = new MyELSE(es, curMe);
-                        curMe.nexts_с.Add(new_tree_elem);
+                        curMe.nexts_c.Add(new_tree_elem);
                         var elset = es.Elements;
                         IEnumerator em2 = elset.GetEnumerator();
                         int nfaz_counter = 0;
@@ -570,7 +570,7 @@ namespace TaldeNix
             {
                 MyELSE curMe = elemsInTree[0];
                 elemsInTree.RemoveAt(0);
-                curMe.nexts_с = new List<MyELSE>();
+                curMe.nexts_c = new List<MyELSE>();
                 IEnumerator em = curMe.ModelFamInst.MEPModel.ElectricalSystems.GetEnumerator();
                 while (em.MoveNext())
                 {
@@ -579,7 +579,7 @@ namespace TaldeNix
                         if (meIds.Contains(es.Id)) continue;
                         meIds.Add(es.Id);
                         MyELSE new_tree_elem = new MyELSE(es, curMe);
-                        curMe.nexts_с.Add(new_tree_elem);
+                        curMe.nexts_c.Add(new_tree_elem);
                         var elset = es.Elements;
                         IEnumerator em2 = elset.GetEnumerator();
                         int nfaz_counter = 0;

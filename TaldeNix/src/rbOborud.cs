@@ -461,7 +461,7 @@ namespace TaldeNix
         /// sides. For example, E = 300 lx, 6 m by 4 m, Kz = 1, U = 0.5 and F = 2000 lm gives
         /// ceil(7200 / 1000) = 8.
         /// </summary>
-        internal static int rc(int reg, double A, double B, double H, double otragPol, double otragSteny, double otragPotolok, double svetSvesHeight, double hPlane, double kZap, double E_normativnOsvesch, double intensLampy)
+        internal static int GetCountSvetilnikov(int reg, double A, double B, double H, double otragPol, double otragSteny, double otragPotolok, double svetSvesHeight, double hPlane, double kZap, double E_normativnOsvesch, double intensLampy)
         {
             double indexPomesch = GetIndexPomesch(reg, A, B, H, svetSvesHeight, hPlane);
             double koefOtrag = GetKoefOtrag(otragPol, otragSteny, otragPotolok, indexPomesch);
@@ -922,7 +922,7 @@ namespace TaldeNix
                 // Passes the GetSpaceSides lengths in mm and the ceiling height converted to mm. Mode 1
                 // takes the height above the work plane from the fixture height alone, so the
                 // ceiling height is not used in the count.
-                int countSvetilnikov = rc(1, shirinaProem, dlinaProem, ceiling.Item1 * GSmartConsts.ft2mm, spaceData.otragPol, spaceData.otragSteny, spaceData.otragPotolok, spaceData.svetheight_mm, spaceData.rabPlane_mm, spaceData.koefZap, spaceData.normatOsvesch, spaceData.svetData.oneLampLumen);
+                int countSvetilnikov = GetCountSvetilnikov(1, shirinaProem, dlinaProem, ceiling.Item1 * GSmartConsts.ft2mm, spaceData.otragPol, spaceData.otragSteny, spaceData.otragPotolok, spaceData.svetheight_mm, spaceData.rabPlane_mm, spaceData.koefZap, spaceData.normatOsvesch, spaceData.svetData.oneLampLumen);
 
                 
                 // Sizes are converted from mm back to feet, the internal unit of the Revit API.

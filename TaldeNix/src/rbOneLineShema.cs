@@ -82,7 +82,7 @@ namespace TaldeNix
             for (int i = 0; i < elems.Count; i++)
             {
                 MyELSE panel = elems[i];
-                List<MyELSE> circuits = panel.nexts_с.FindAll(x => x.nexts.Count > 0);
+                List<MyELSE> circuits = panel.nexts_c.FindAll(x => x.nexts.Count > 0);
                 circuits.ForEach(x => elems.AddRange(x.nexts));
                 if (circuits.Count == 0) continue;
                 COneLineShema.BasePanel bp = new COneLineShema.BasePanel
@@ -129,7 +129,7 @@ namespace TaldeNix
                 polusQty_s = circuit.sGSPolusQty
             };
             List<int> ids = circuit.nexts.Select(x => x.ModelId_int).ToList();
-            COneLineShema.CalcOLShema.nextProvs toComp = cur2nexts.SelectMany(x => x.aa).FirstOrDefault(x => ids.Contains(x.idnext));
+            COneLineShema.CalcOLShema.nextProvs toComp = cur2nexts.SelectMany(x => x.nexts).FirstOrDefault(x => ids.Contains(x.idnext));
             if (toComp != null)
             {
                 Helper.CSetGetParams.GetParamValue(toComp.provstonext[0], FSKParams.LookupParams.gsTipCab, out comp.provtip);

@@ -134,7 +134,7 @@ namespace TaldeNix.Tests
         [InlineData(200, 5000, 2000, 1.0, 4000, 1)]    // 200 * 10 / 2000 = 1
         public void LumenMethodCount(double lux, double a_mm, double b_mm, double kz, double lumen, int count)
         {
-            var rc = typeof(rbOborud).GetMethod("rc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var rc = typeof(rbOborud).GetMethod("GetCountSvetilnikov", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
             Assert.Equal(count, rc.Invoke(null, new object[] { 1, a_mm, b_mm, 3000.0, 0.2, 0.5, 0.7, 2700.0, 800.0, kz, lux, lumen }));
         }
     }

@@ -81,7 +81,7 @@ namespace TaldeNix.Tests
             Assert.Equal("D", bcd); // the characteristic changes the cell and the riser, no model parameter
             Assert.DoesNotContain(doc.Changes.ParametersWritten, x => x.Item2 == "GS_Характеристика");
             // Single cores: each of the two segments of line 1 gets four copies of its wire, sections "1х10".
-            var wires1 = ModelProvod.GetAllProvodaInModelIds(doc).Where(x => x.provod2 == 102).Select(x => x.provod).ToList();
+            var wires1 = ModelProvod.GetAllProvodaInModelIds(doc).Where(x => x.idBegin == 102).Select(x => x.provod).ToList();
             Assert.Equal(10, wires1.Count);
             Assert.Equal(8, wires1.Count(x => x.LookupParameter("GS_Наименование").AsString() == "1х10"));
             Assert.All(wires1, x => Assert.Equal("ЛР-1", x.LookupParameter("GS_Имя линии(Маркировка)").AsString()));
@@ -123,11 +123,11 @@ namespace TaldeNix.Tests
             }, "pswires.json");
             // Single cores: each segment's two wires get four copies per cable line, 2 + 8.
             var wires = ModelProvod.GetAllProvodaInModelIds(doc);
-            Assert.Equal(20, wires.Count(x => x.provod2 == 103));
-            Assert.Equal(16, wires.Count(x => x.provod2 == 103 && x.provod.LookupParameter("GS_Наименование").AsString() == "1х10"));
-            Assert.Equal(10, wires.Count(x => x.provod2 == 101));
+            Assert.Equal(20, wires.Count(x => x.idBegin == 103));
+            Assert.Equal(16, wires.Count(x => x.idBegin == 103 && x.provod.LookupParameter("GS_Наименование").AsString() == "1х10"));
+            Assert.Equal(10, wires.Count(x => x.idBegin == 101));
             // Line 2's segment has fewer wires than cable lines: its one wire takes the PE section.
-            Assert.Single(wires, x => x.provod2 == 132);
+            Assert.Single(wires, x => x.idBegin == 132);
             Assert.Equal("1х1,5", P(503, "GS_Наименование").AsString());
         }
 
@@ -141,7 +141,7 @@ namespace TaldeNix.Tests
                 Dialogs.Click(f, "buttonRaschet");
             }, "pswires.json");
             // Both segments of line 1 (501 and its reverse 511, 502 and 512, with their copies): the first wire of each is PE.
-            var pe = ModelProvod.GetAllProvodaInModelIds(doc).Where(x => x.provod2 == 103 && x.provod.LookupParameter("GS_Сечение PE").AsString() != "");
+            var pe = ModelProvod.GetAllProvodaInModelIds(doc).Where(x => x.idBegin == 103 && x.provod.LookupParameter("GS_Сечение PE").AsString() != "");
             Assert.Equal(new[] { 501, 502 }, pe.Select(x => x.provod.Id.IntegerValue).OrderBy(x => x));
         }
 

@@ -240,7 +240,7 @@ namespace TaldeNix.Forms
 
                 while (ss)
                 {
-                    var allprovsWithId = allProvAll.FindAll(x => idEnds.Contains(x.provod2) || idEnds.Contains(x.provod3));
+                    var allprovsWithId = allProvAll.FindAll(x => idEnds.Contains(x.idBegin) || idEnds.Contains(x.idEnd));
 
                     ss = false;
 
@@ -256,8 +256,8 @@ namespace TaldeNix.Forms
 
                         // The base panel id is never added as an end, so the walk cannot pass
                         // through the panel into other circuits fed from it.
-                        if (!idEnds.Contains(allProvWithId.provod2) && allProvWithId.provod2 != comp_basepanel.basePanelRevitId) idEnds.Add(allProvWithId.provod2);
-                        if (!idEnds.Contains(allProvWithId.provod3) && allProvWithId.provod3 != comp_basepanel.basePanelRevitId) idEnds.Add(allProvWithId.provod3);
+                        if (!idEnds.Contains(allProvWithId.idBegin) && allProvWithId.idBegin != comp_basepanel.basePanelRevitId) idEnds.Add(allProvWithId.idBegin);
+                        if (!idEnds.Contains(allProvWithId.idEnd) && allProvWithId.idEnd != comp_basepanel.basePanelRevitId) idEnds.Add(allProvWithId.idEnd);
                     }
                 }
 
